@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+
+namespace Autodesk.FamilyMapping
+{
+    /// <summary>
+    /// Maps section profiles and families in both directions; the bool results report whether a
+    /// match was found.
+    /// </summary>
+    public interface IProfileDataProvider
+    {
+        bool AllowFamilyMapping();
+        IReadOnlyList<string> GetFamilyNames(String sectionClass);
+        bool GetProfile(FamilyDescriptor descriptor, out String sectionClass, out String sectionSize);
+        bool GetFamily(FamilyDescriptor descriptor, Country country, RevitVersion version, out String familyName, out String symbolName);
+    }
+
+    /// <summary>
+    /// The I-Support comments mark the members taken from that system's object types.
+    /// </summary>
+    public enum SyncObjectType
+    {
+        Unknown,
+        Wall,
+        Slab,
+        FootingC,
+        Beam,
+        Column,
+        FootingI,
+        Load,
+        Joint,
+	    Node,		//I-Support
+	    SpecialPart,	//I-Support
+        Hole,
+        Plate,
+        Support,
+        Grid,
+        Bolt,
+        Anchor,
+        Weld,
+        CustomJoint,
+        Feature
+    }
+
+    /// <summary>
+    /// The first nine values form a three-by-three grid read row by row from top left, so the
+    /// center is 4; eContourCenter lies outside that grid.
+    /// </summary>
+    public enum GeomRefAxis
+    {
+        eTopLeft = 0,
+        eTop,
+        eTopRight,
+        eMidLeft,
+        eCenter,
+        eMidRight,
+        eBottomLeft,
+        eBottom,
+        eBottomRight,
+        eContourCenter,
+    }
+
+    public enum Country
+    {
+        Unknown,
+        UK,
+        Canada,
+        France,
+        Romania,
+        US,
+        Germany,
+        Australia,
+        Czech,
+        Polish,
+        Italy,
+        Russia,
+        Spain,
+        Benelux,
+        China,
+        Hungary,
+        Japan
+    }
+
+    /// <summary>
+    /// The numbering starts at 1 for kUnknown, so a default 0 is not a named value.
+    /// </summary>
+    public enum RevitVersion
+    {
+        kUnknown = 1,
+        k2009 = 2,
+        k2010 = 3,
+        k2011 = 4,
+        k2012 = 5,
+        k2013 = 6,
+    }
+}
