@@ -44,20 +44,20 @@ namespace Autodesk.FamilyMapping
 
     /// <summary>
     /// The first nine values form a three-by-three grid read row by row from top left, so the
-    /// center is 4; eContourCenter lies outside that grid.
+    /// center is 4; kContourCenter lies outside that grid.
     /// </summary>
     public enum GeomRefAxis
     {
-        eTopLeft = 0,
-        eTop,
-        eTopRight,
-        eMidLeft,
-        eCenter,
-        eMidRight,
-        eBottomLeft,
-        eBottom,
-        eBottomRight,
-        eContourCenter,
+        kUpperLeft = 0,
+        kUpperSys,
+        kUpperRight,
+        kMidLeft,
+        kSysSys,
+        kMidRight,
+        kLowerLeft,
+        kLowerSys,
+        kLowerRight,
+        kContourCenter,
     }
 
     public enum Country
@@ -65,20 +65,20 @@ namespace Autodesk.FamilyMapping
         Unknown,
         UK,
         Canada,
-        France,
+        FRA,
         Romania,
         US,
-        Germany,
+        GER,
         Australia,
-        Czech,
-        Polish,
-        Italy,
+        CZE,
+        PL,
+        ITA,
         Russia,
-        Spain,
+        SPA,
         Benelux,
-        China,
-        Hungary,
-        Japan
+        CHS,
+        HUN,
+        JPN
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ namespace Autodesk.FamilyMapping.FamilyProfile
             JustificationOnY = YJustification.Origin;
             JustificationOnZ = ZJustification.Origin;
             JustificationOnYZ = YZJustificationOption.Uniform;
-            ReferenceAxis = GeomRefAxis.eCenter;
+            ReferenceAxis = GeomRefAxis.kSysSys;
 
             OffsetOnY = 0.0;
             OffsetOnZ = 0.0;

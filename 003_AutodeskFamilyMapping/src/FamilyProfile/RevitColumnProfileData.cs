@@ -41,7 +41,7 @@ namespace Autodesk.FamilyMapping.FamilyProfile
                     _data.Normal = defData.Normal;
                     // The dynamic path always uses the contour center as reference axis;
                     // justification and offsets stay at their defaults.
-                    _data.ReferenceAxis = GeomRefAxis.eContourCenter;
+                    _data.ReferenceAxis = GeomRefAxis.kContourCenter;
 
                     _data.StartPoint = defData.CenterCurve.GetEndPoint(0);
                     _data.EndPoint = defData.CenterCurve.GetEndPoint(1);

@@ -1,0 +1,32 @@
+using System;
+using Autodesk.Revit.DB;
+using BIMConnect.Utils;
+
+namespace BIMConnect.Addin.Utils
+{
+    /// <summary>
+    /// The warnings the add-in posts to the host. The host accepts failure definitions only while the add-in
+    /// starts, so Register runs from the application's start-up.
+    /// </summary>
+    public static class RevitWarnings
+    {
+        public static readonly FailureDefinitionId BackgroundCalculationsInProgress =
+            new FailureDefinitionId(new Guid("{6B0C6E0A-4D0B-4F7E-9C64-3A0F2D9E1B21}"));
+
+        public static void Register()
+        {
+            FailureDefinition.CreateFailureDefinition(BackgroundCalculationsInProgress, FailureSeverity.Warning,
+                                                      BIMConnectResManager.GetString("R118"));
+        }
+
+        /// <summary>Posts the warning in the document, in its own transaction unless one is open.</summary>
+        public static void PostWarning(FailureDefinitionId warning, Document doc)
+        {
+            TransactionManager.StartAndCommit(doc, BIMConnectResManager.GetString("R119"), () =>
+            {
+                doc.PostFailure(new FailureMessage(warning));
+                return true;
+            });
+        }
+    }
+}

@@ -1,0 +1,107 @@
+// Host example: a stand-in for the host application's start. It reads the add-in manifest, creates the
+// application with one document, starts the add-in's application class, runs the commands named on the command
+// line in order (their dialogs are real windows), raises Idling after each, and prints the document's elements.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+namespace Host
+{
+    public static class Program
+    {
+        /// <summary>Usage: Host.exe [manifest.addin] Command...; the language comes from HOST_LANGUAGE (default English_USA).</summary>
+        [STAThread]
+        public static int Main(string[] args)
+        {
+            string hostDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            string manifest = args.FirstOrDefault(a => a.EndsWith(".addin", StringComparison.OrdinalIgnoreCase))
+                              ?? Path.Combine(hostDir, "..", "..", "..", "..", "..", "001_BIMConnect", "bin", "Debug", "net48", "BIMConnect.addin");
+            if (!File.Exists(manifest))
+            {
+                Console.Error.WriteLine("Add-in manifest not found: " + manifest);
+                return 2;
+            }
+            string addinDir = Path.GetDirectoryName(Path.GetFullPath(manifest));
+            var addins = XDocument.Load(manifest).Root.Elements("AddIn").ToList();
+
+            LanguageType language;
+            if (!Enum.TryParse(Environment.GetEnvironmentVariable("HOST_LANGUAGE") ?? "English_USA", out language))
+                language = LanguageType.English_USA;
+            var libraries = new Dictionary<string, string> { { "Metric Library", Path.Combine(hostDir, "Content", "Libraries", "US Metric") } };
+            var application = new Application(language, "2020", libraries);
+            var uiApplication = new UIApplication(application) { ActiveUIDocument = new UIDocument(new Document(application, "Project1")) };
+            var controlled = new UIControlledApplication(application);
+            Assembly.Load("RvtDwgAddon");
+
+            var started = new List<IExternalApplication>();
+            foreach (var addin in addins.Where(a => (string)a.Attribute("Type") == "Application"))
+            {
+                var app = (IExternalApplication)Create(addinDir, addin);
+                Result result = app.OnStartup(controlled);
+                Console.WriteLine("Application " + (string)addin.Element("FullClassName") + ": " + result);
+                if (result == Result.Succeeded)
+                    started.Add(app);
+            }
+
+            int exitCode = 0;
+            foreach (string name in args.Where(a => !a.EndsWith(".addin", StringComparison.OrdinalIgnoreCase)))
+            {
+                var addin = addins.FirstOrDefault(a => (string)a.Attribute("Type") == "Command" &&
+                                                       string.Equals((string)a.Element("Text"), name, StringComparison.OrdinalIgnoreCase));
+                if (addin == null)
+                {
+                    Console.WriteLine("Command " + name + ": not in the manifest");
+                    exitCode = 1;
+                    continue;
+                }
+                try
+                {
+                    var command = (IExternalCommand)Create(addinDir, addin);
+                    string message = string.Empty;
+                    Result result = command.Execute(new ExternalCommandData(uiApplication), ref message, new ElementSet());
+                    Console.WriteLine("Command " + name + ": " + result + (string.IsNullOrEmpty(message) ? "" : " (" + message + ")"));
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("Command " + name + ": cannot run: " + (ex.InnerException ?? ex).Message);
+                    exitCode = 1;
+                }
+                uiApplication.RaiseIdling();
+            }
+
+            foreach (var app in started)
+                app.OnShutdown(controlled);
+            Print(uiApplication.ActiveUIDocument.Document);
+            return exitCode;
+        }
+
+        private static object Create(string addinDir, XElement addin)
+        {
+            var assembly = Assembly.LoadFrom(Path.Combine(addinDir, (string)addin.Element("Assembly")));
+            return Activator.CreateInstance(assembly.GetType((string)addin.Element("FullClassName"), true));
+        }
+
+        private static void Print(Document doc)
+        {
+            Console.WriteLine("Elements of " + doc.Title + ":");
+            foreach (var element in new FilteredElementCollector(doc))
+            {
+                var type = doc.GetElement(element.GetTypeId()) as ElementType;
+                var family = (type as FamilySymbol)?.Family?.Name ?? "";
+                var level = doc.GetElement(element.LevelId)?.Name ?? "";
+                string location = element.Location is LocationPoint point ? point.Point.ToString()
+                                : element.Location is LocationCurve curve ? curve.Curve.GetEndPoint(0) + " - " + curve.Curve.GetEndPoint(1) : "";
+                Console.WriteLine(string.Join(" | ", element.Id, element.Category?.Name ?? "", family, type?.Name ?? "", level, location,
+                                              element.GetType().Name, element.Name));
+            }
+            foreach (var failure in doc.Failures)
+                Console.WriteLine("Warning: " + failure.GetDescriptionText());
+        }
+    }
+}

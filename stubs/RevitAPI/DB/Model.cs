@@ -1,0 +1,410 @@
+// Stand-in for the host application's element classes, parameters, categories, filters and units
+// (Autodesk.Revit.DB): plain data as a host program keeps it.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class Definition
+    {
+        public Definition(string name) { Name = name; }
+
+        public string Name { get; }
+    }
+
+    public class Parameter
+    {
+        private object _value;
+
+        internal Parameter(Element element, string name, StorageType storageType, BuiltInParameter builtIn)
+        {
+            Element = element;
+            Definition = new Definition(name);
+            StorageType = storageType;
+            BuiltInParameter = builtIn;
+        }
+
+        public Element Element { get; }
+        public Definition Definition { get; }
+        public StorageType StorageType { get; }
+        public BuiltInParameter BuiltInParameter { get; }
+        public bool IsReadOnly { get; set; }
+        public bool HasValue => _value != null;
+
+        public string AsString() => StorageType == StorageType.String ? (string)_value : null;
+        public int AsInteger() => StorageType == StorageType.Integer && _value != null ? (int)_value : 0;
+        public double AsDouble() => StorageType == StorageType.Double && _value != null ? (double)_value : 0.0;
+        public ElementId AsElementId() => StorageType == StorageType.ElementId ? (ElementId)_value ?? ElementId.InvalidElementId : null;
+        public string AsValueString() => _value == null ? null : Convert.ToString(_value, System.Globalization.CultureInfo.InvariantCulture);
+
+        public bool Set(string value) => Assign(StorageType.String, value);
+        public bool Set(int value) => Assign(StorageType.Integer, value);
+        public bool Set(double value) => Assign(StorageType.Double, value);
+        public bool Set(ElementId value) => Assign(StorageType.ElementId, value);
+
+        private bool Assign(StorageType type, object value)
+        {
+            if (IsReadOnly)
+                throw new InvalidOperationException("The parameter is read-only.");
+            if (type != StorageType)
+                throw new ArgumentException("The value does not match the parameter's storage type.");
+            Element.Document?.CheckModifiable();
+            _value = value;
+            return true;
+        }
+    }
+
+    public class Category
+    {
+        internal Category(BuiltInCategory builtIn, string name)
+        {
+            Id = new ElementId(builtIn);
+            Name = name;
+        }
+
+        public ElementId Id { get; }
+        public string Name { get; }
+        public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
+
+        public static Category GetCategory(Document doc, BuiltInCategory categoryId) => doc.Settings.Categories.get_Item(categoryId);
+    }
+
+    public class CategoryNameMap : IEnumerable<Category>
+    {
+        private readonly List<Category> _items = new List<Category>();
+
+        public int Size => _items.Count;
+        public void Insert(Category category) => _items.Add(category);
+        public IEnumerator<Category> GetEnumerator() => _items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    /// <summary>The document's categories; one per built-in category, named from the enum.</summary>
+    public class Categories : IEnumerable<Category>
+    {
+        private readonly Dictionary<BuiltInCategory, Category> _items = new Dictionary<BuiltInCategory, Category>();
+
+        internal Categories()
+        {
+            foreach (BuiltInCategory bic in Enum.GetValues(typeof(BuiltInCategory)))
+                if (bic != BuiltInCategory.INVALID)
+                    _items[bic] = new Category(bic, bic.ToString().Substring(4).Replace("Struct", "Structural "));
+        }
+
+        public Category get_Item(BuiltInCategory categoryId)
+        {
+            Category category;
+            return _items.TryGetValue(categoryId, out category) ? category : null;
+        }
+
+        public IEnumerator<Category> GetEnumerator() => _items.Values.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public class Settings
+    {
+        internal Settings(Document doc) { Categories = new Categories(); }
+
+        public Categories Categories { get; }
+    }
+
+    public class CategorySet : IEnumerable<Category>
+    {
+        private readonly List<Category> _items = new List<Category>();
+
+        public int Size => _items.Count;
+
+        public bool Insert(Category category)
+        {
+            if (category == null || _items.Contains(category))
+                return false;
+            _items.Add(category);
+            return true;
+        }
+
+        public IEnumerator<Category> GetEnumerator() => _items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public class Units
+    {
+        private readonly Dictionary<UnitType, FormatOptions> _options = new Dictionary<UnitType, FormatOptions>
+        {
+            { UnitType.UT_Length, new FormatOptions(DisplayUnitType.DUT_MILLIMETERS) }
+        };
+
+        public FormatOptions GetFormatOptions(UnitType unitType) => _options[unitType];
+
+        public void SetFormatOptions(UnitType unitType, FormatOptions options) => _options[unitType] = options;
+    }
+
+    public class FormatOptions
+    {
+        public FormatOptions(DisplayUnitType displayUnits) { DisplayUnits = displayUnits; }
+
+        public DisplayUnitType DisplayUnits { get; set; }
+    }
+
+    public class Options
+    {
+        public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Medium;
+        public bool ComputeReferences { get; set; }
+    }
+
+    public class GeometryElement : IEnumerable<GeometryObject>
+    {
+        private readonly List<GeometryObject> _objects;
+
+        public GeometryElement(IEnumerable<GeometryObject> objects) { _objects = objects.ToList(); }
+
+        public IEnumerator<GeometryObject> GetEnumerator() => _objects.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    /// <summary>A closed volume; the stand-in keeps its volume and faces, it has no geometry kernel.</summary>
+    public class Solid : GeometryObject
+    {
+        public Solid(double volume, IList<Face> faces)
+        {
+            Volume = volume;
+            Faces = faces;
+        }
+
+        public double Volume { get; }
+        public IList<Face> Faces { get; }
+    }
+
+    public abstract class ElementFilter
+    {
+        public abstract bool PassesFilter(Element element);
+    }
+
+    public class ElementCategoryFilter : ElementFilter
+    {
+        private readonly ElementId _categoryId;
+
+        public ElementCategoryFilter(BuiltInCategory category) { _categoryId = new ElementId(category); }
+
+        public override bool PassesFilter(Element element) => element?.Category != null && element.Category.Id == _categoryId;
+    }
+
+    public class ElementClassFilter : ElementFilter
+    {
+        private readonly Type _type;
+
+        public ElementClassFilter(Type type) { _type = type; }
+
+        public override bool PassesFilter(Element element) => element != null && _type.IsInstanceOfType(element);
+    }
+
+    public class LogicalOrFilter : ElementFilter
+    {
+        private readonly List<ElementFilter> _filters;
+
+        public LogicalOrFilter(IList<ElementFilter> filters) { _filters = filters.ToList(); }
+
+        public override bool PassesFilter(Element element) => _filters.Any(f => f.PassesFilter(element));
+    }
+
+    public class FilteredElementCollector : IEnumerable<Element>
+    {
+        private readonly Document _doc;
+        private readonly List<ElementFilter> _filters = new List<ElementFilter>();
+
+        public FilteredElementCollector(Document document)
+        {
+            _doc = document ?? throw new ArgumentNullException("document");
+        }
+
+        public FilteredElementCollector OfClass(Type type) => WherePasses(new ElementClassFilter(type));
+
+        public FilteredElementCollector OfCategory(BuiltInCategory category) => WherePasses(new ElementCategoryFilter(category));
+
+        public FilteredElementCollector WhereElementIsElementType() => WherePasses(new ElementClassFilter(typeof(ElementType)));
+
+        public FilteredElementCollector WherePasses(ElementFilter filter)
+        {
+            _filters.Add(filter);
+            return this;
+        }
+
+        public IList<Element> ToElements() => this.ToList();
+
+        public IEnumerator<Element> GetEnumerator() => _doc.Elements.Where(e => _filters.All(f => f.PassesFilter(e))).ToList().GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public class Family : Element
+    {
+        private readonly List<ElementId> _symbolIds = new List<ElementId>();
+
+        public ISet<ElementId> GetFamilySymbolIds() => new HashSet<ElementId>(_symbolIds);
+    }
+
+    public class FamilySymbol : ElementType
+    {
+        public FamilySymbol(Family family)
+        {
+            Family = family;
+            Category = family.Category;
+        }
+
+        public Family Family { get; }
+    }
+
+    public class FamilyInstance : Element
+    {
+        public FamilyInstance(FamilySymbol symbol)
+        {
+            Symbol = symbol;
+            Category = symbol.Category;
+            TypeId = symbol.Id;
+        }
+
+        public FamilySymbol Symbol { get; }
+        public Structure.AnalyticalModel AnalyticalModel { get; set; }
+        public SweptProfile SweptProfile { get; set; }
+
+        public Structure.AnalyticalModel GetAnalyticalModel() => AnalyticalModel;
+        public bool HasSweptProfile() => SweptProfile != null;
+        public SweptProfile GetSweptProfile() => SweptProfile;
+    }
+
+    public class SweptProfile
+    {
+        private readonly Profile _profile;
+
+        public SweptProfile(Profile profile) { _profile = profile; }
+
+        public Profile GetSweptProfile() => _profile;
+    }
+
+    public class Profile
+    {
+        public CurveArray Curves { get; set; } = new CurveArray();
+    }
+
+    public class Grid : Element
+    {
+        private Grid(Curve curve)
+        {
+            Curve = curve;
+        }
+
+        public Curve Curve { get; }
+
+        public static Grid Create(Document document, Line line)
+        {
+            var grid = new Grid(line) { Category = document.Settings.Categories.get_Item(BuiltInCategory.OST_Grids) };
+            return document.AddElement(grid);
+        }
+    }
+
+    public class DefinitionFile
+    {
+        internal DefinitionFile(string filename) { Filename = filename; }
+
+        public string Filename { get; }
+        public DefinitionGroups Groups { get; } = new DefinitionGroups();
+    }
+
+    public class DefinitionGroups : IEnumerable<DefinitionGroup>
+    {
+        private readonly List<DefinitionGroup> _groups = new List<DefinitionGroup>();
+
+        public DefinitionGroup get_Item(string name) => _groups.FirstOrDefault(g => g.Name == name);
+
+        public DefinitionGroup Create(string name)
+        {
+            if (get_Item(name) != null)
+                throw new ArgumentException("A group with this name already exists.");
+            var group = new DefinitionGroup(name);
+            _groups.Add(group);
+            return group;
+        }
+
+        public IEnumerator<DefinitionGroup> GetEnumerator() => _groups.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public class DefinitionGroup
+    {
+        internal DefinitionGroup(string name) { Name = name; }
+
+        public string Name { get; }
+        public Definitions Definitions { get; } = new Definitions();
+    }
+
+    public class Definitions : IEnumerable<Definition>
+    {
+        private readonly List<ExternalDefinition> _items = new List<ExternalDefinition>();
+
+        public Definition get_Item(string name) => _items.FirstOrDefault(d => d.Name == name);
+
+        public Definition Create(ExternalDefinitionCreationOptions options)
+        {
+            var definition = new ExternalDefinition(options);
+            _items.Add(definition);
+            return definition;
+        }
+
+        public IEnumerator<Definition> GetEnumerator() => _items.Cast<Definition>().GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public class ExternalDefinition : Definition
+    {
+        internal ExternalDefinition(ExternalDefinitionCreationOptions options) : base(options.Name)
+        {
+            ParameterType = options.Type;
+            Visible = options.Visible;
+            UserModifiable = options.UserModifiable;
+        }
+
+        public ParameterType ParameterType { get; }
+        public bool Visible { get; }
+        public bool UserModifiable { get; }
+    }
+
+    public class ExternalDefinitionCreationOptions
+    {
+        public ExternalDefinitionCreationOptions(string name, ParameterType type)
+        {
+            Name = name;
+            Type = type;
+        }
+
+        public string Name { get; }
+        public ParameterType Type { get; }
+        public bool UserModifiable { get; set; } = true;
+        public bool Visible { get; set; } = true;
+    }
+
+    public abstract class Binding
+    {
+    }
+
+    public class InstanceBinding : Binding
+    {
+        public InstanceBinding(CategorySet categories) { Categories = categories; }
+
+        public CategorySet Categories { get; }
+    }
+
+    public class BindingMap
+    {
+        private readonly Dictionary<string, Binding> _bindings = new Dictionary<string, Binding>();
+
+        public int Size => _bindings.Count;
+
+        public bool Insert(Definition key, Binding item, BuiltInParameterGroup parameterGroup)
+        {
+            if (_bindings.ContainsKey(key.Name))
+                return false;
+            _bindings[key.Name] = item;
+            return true;
+        }
+    }
+}

@@ -1,0 +1,105 @@
+// Stand-in for the host application's UI and add-in interfaces (Autodesk.Revit.UI, Autodesk.Revit.Attributes):
+// a plain stand-in of a host program.
+using System;
+using System.Collections.Generic;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.UI
+{
+    public enum Result
+    {
+        Failed = -1,
+        Succeeded = 0,
+        Cancelled = 1
+    }
+
+    public class UIDocument
+    {
+        public UIDocument(Document document) { Document = document; }
+
+        public Document Document { get; }
+    }
+
+    public class UIApplication
+    {
+        public UIApplication(Application application) { Application = application; }
+
+        public Application Application { get; }
+        public UIDocument ActiveUIDocument { get; set; }
+
+        public event EventHandler<Events.IdlingEventArgs> Idling;
+
+        /// <summary>Called by the host when it has nothing else to do.</summary>
+        public void RaiseIdling() => Idling?.Invoke(this, new Events.IdlingEventArgs());
+    }
+
+    public class UIControlledApplication
+    {
+        public UIControlledApplication(ControlledApplication controlledApplication)
+        {
+            ControlledApplication = controlledApplication;
+        }
+
+        public ControlledApplication ControlledApplication { get; }
+    }
+
+    public class ExternalCommandData
+    {
+        public ExternalCommandData(UIApplication application) { Application = application; }
+
+        public UIApplication Application { get; }
+    }
+
+    public class ElementSet : List<Element>
+    {
+    }
+
+    public interface IExternalCommand
+    {
+        Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements);
+    }
+
+    public interface IExternalApplication
+    {
+        Result OnStartup(UIControlledApplication application);
+        Result OnShutdown(UIControlledApplication application);
+    }
+}
+
+namespace Autodesk.Revit.UI.Events
+{
+    public class IdlingEventArgs : EventArgs
+    {
+    }
+}
+
+namespace Autodesk.Revit.Attributes
+{
+    public enum TransactionMode
+    {
+        Manual = 1,
+        ReadOnly = 2
+    }
+
+    public enum RegenerationOption
+    {
+        Manual = 1
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public class TransactionAttribute : Attribute
+    {
+        public TransactionAttribute(TransactionMode mode) { Mode = mode; }
+
+        public TransactionMode Mode { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public class RegenerationAttribute : Attribute
+    {
+        public RegenerationAttribute(RegenerationOption option) { Option = option; }
+
+        public RegenerationOption Option { get; }
+    }
+}

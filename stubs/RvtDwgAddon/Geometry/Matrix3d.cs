@@ -1,0 +1,204 @@
+// Stand-in for the steel modeler's geometry library (Autodesk.AdvanceSteel.Geometry): 4x4 affine matrix with real math.
+using System;
+
+namespace Autodesk.AdvanceSteel.Geometry
+{
+    /// <summary>
+    /// 4x4 affine transformation acting on column vectors (world = M * local).
+    /// Methods that modify it work in place and return this.
+    /// </summary>
+    public class Matrix3d
+    {
+        private readonly double[,] m = new double[4, 4];
+
+        /// <summary>
+        /// Creates the identity matrix.
+        /// </summary>
+        public Matrix3d()
+        {
+            SetToIdentity();
+        }
+
+        /// <summary>
+        /// Makes this the transform from the given coordinate system to world coordinates.
+        /// </summary>
+        public Matrix3d SetCoordSystem(Point3d origin, Vector3d xAxis, Vector3d yAxis, Vector3d zAxis)
+        {
+            SetToIdentity();
+            SetColumn(0, xAxis.x, xAxis.y, xAxis.z);
+            SetColumn(1, yAxis.x, yAxis.y, yAxis.z);
+            SetColumn(2, zAxis.x, zAxis.y, zAxis.z);
+            SetColumn(3, origin.x, origin.y, origin.z);
+            return this;
+        }
+
+        public void GetCoordSystem(out Point3d origin, out Vector3d xAxis, out Vector3d yAxis, out Vector3d zAxis)
+        {
+            xAxis = new Vector3d(m[0, 0], m[1, 0], m[2, 0]);
+            yAxis = new Vector3d(m[0, 1], m[1, 1], m[2, 1]);
+            zAxis = new Vector3d(m[0, 2], m[1, 2], m[2, 2]);
+            origin = new Point3d(m[0, 3], m[1, 3], m[2, 3]);
+        }
+
+        /// <summary>
+        /// Makes this a uniform scaling about the center point.
+        /// </summary>
+        public Matrix3d SetToScaling(double scale, Point3d center)
+        {
+            SetToIdentity();
+            for (int i = 0; i < 3; i++)
+            {
+                m[i, i] = scale;
+            }
+            SetColumn(3, center.x * (1.0 - scale), center.y * (1.0 - scale), center.z * (1.0 - scale));
+            return this;
+        }
+
+        /// <summary>
+        /// Returns a new matrix that undoes this one.
+        /// </summary>
+        public Matrix3d GetInverse()
+        {
+            double[,] a = (double[,])m.Clone();
+            var result = new Matrix3d();
+            double[,] inv = result.m;
+            for (int col = 0; col < 4; col++)
+            {
+                int pivot = col;
+                for (int row = col + 1; row < 4; row++)
+                {
+                    if (Math.Abs(a[row, col]) > Math.Abs(a[pivot, col]))
+                    {
+                        pivot = row;
+                    }
+                }
+                if (Math.Abs(a[pivot, col]) < 1e-300)
+                {
+                    throw new InvalidOperationException("The matrix is singular and has no inverse.");
+                }
+                if (pivot != col)
+                {
+                    SwapRows(a, pivot, col);
+                    SwapRows(inv, pivot, col);
+                }
+                double factor = a[col, col];
+                for (int k = 0; k < 4; k++)
+                {
+                    a[col, k] /= factor;
+                    inv[col, k] /= factor;
+                }
+                for (int row = 0; row < 4; row++)
+                {
+                    if (row == col)
+                    {
+                        continue;
+                    }
+                    double f = a[row, col];
+                    if (f == 0.0)
+                    {
+                        continue;
+                    }
+                    for (int k = 0; k < 4; k++)
+                    {
+                        a[row, k] -= f * a[col, k];
+                        inv[row, k] -= f * inv[col, k];
+                    }
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// this = left * this (the left transform is applied after this one).
+        /// </summary>
+        public Matrix3d PreMultBy(Matrix3d left)
+        {
+            CopyFrom(Multiply(left.m, m));
+            return this;
+        }
+
+        /// <summary>
+        /// this = this * right (the right transform is applied before this one).
+        /// </summary>
+        public Matrix3d PostMultBy(Matrix3d right)
+        {
+            CopyFrom(Multiply(m, right.m));
+            return this;
+        }
+
+        /// <summary>
+        /// Transforms coordinates in place; vectors ignore the translation.
+        /// </summary>
+        internal void Apply(ref double x, ref double y, ref double z, bool isPoint)
+        {
+            double w = isPoint ? 1.0 : 0.0;
+            double nx = m[0, 0] * x + m[0, 1] * y + m[0, 2] * z + m[0, 3] * w;
+            double ny = m[1, 0] * x + m[1, 1] * y + m[1, 2] * z + m[1, 3] * w;
+            double nz = m[2, 0] * x + m[2, 1] * y + m[2, 2] * z + m[2, 3] * w;
+            if (isPoint)
+            {
+                double nw = m[3, 0] * x + m[3, 1] * y + m[3, 2] * z + m[3, 3];
+                if (nw != 1.0 && nw != 0.0)
+                {
+                    nx /= nw;
+                    ny /= nw;
+                    nz /= nw;
+                }
+            }
+            x = nx;
+            y = ny;
+            z = nz;
+        }
+
+        private void SetToIdentity()
+        {
+            for (int i = 0; i < 4; i++)
+            {
+                for (int j = 0; j < 4; j++)
+                {
+                    m[i, j] = i == j ? 1.0 : 0.0;
+                }
+            }
+        }
+
+        private void SetColumn(int column, double x, double y, double z)
+        {
+            m[0, column] = x;
+            m[1, column] = y;
+            m[2, column] = z;
+        }
+
+        private void CopyFrom(double[,] source)
+        {
+            Array.Copy(source, m, 16);
+        }
+
+        private static double[,] Multiply(double[,] a, double[,] b)
+        {
+            var r = new double[4, 4];
+            for (int i = 0; i < 4; i++)
+            {
+                for (int j = 0; j < 4; j++)
+                {
+                    double sum = 0.0;
+                    for (int k = 0; k < 4; k++)
+                    {
+                        sum += a[i, k] * b[k, j];
+                    }
+                    r[i, j] = sum;
+                }
+            }
+            return r;
+        }
+
+        private static void SwapRows(double[,] a, int r1, int r2)
+        {
+            for (int k = 0; k < 4; k++)
+            {
+                double t = a[r1, k];
+                a[r1, k] = a[r2, k];
+                a[r2, k] = t;
+            }
+        }
+    }
+}

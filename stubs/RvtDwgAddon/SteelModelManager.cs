@@ -1,0 +1,22 @@
+// Stand-in for the host's steel add-on model manager (RvtDwgAddon, Autodesk.Revit.DB.Steel): it keeps the
+// callback through which the steel modeler reports its background tasks.
+namespace Autodesk.Revit.DB.Steel
+{
+    public interface IModelCallback
+    {
+        bool IsAnyTaskInProgress(Document doc);
+    }
+
+    public class SteelModelManager
+    {
+        private static readonly SteelModelManager _instance = new SteelModelManager();
+        private IModelCallback _modelCallback;
+
+        public static SteelModelManager GetInstance() => _instance;
+
+        /// <summary>Null until the steel modeler registers its callback.</summary>
+        public IModelCallback GetModelCallback() => _modelCallback;
+
+        public void SetModelCallback(IModelCallback modelCallback) => _modelCallback = modelCallback;
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using BIMConnect;
+using Microsoft.Win32;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace BIMConnect.Tests
+{
+    /// <summary>Starts the add-in as the host does, on a settings key of the tests' own.</summary>
+    public static class TestHost
+    {
+        public const string LibraryPath = "/data/Content/Libraries/US Metric";
+        private static bool _started;
+
+        public static UIApplication Start(LanguageType language = LanguageType.English_USA, bool clearSettings = true)
+        {
+            HardcodedValues.RegSettings = "Software\\BIMConnectTests\\Settings";
+            if (clearSettings)
+                Registry.CurrentUser.DeleteSubKeyTree(HardcodedValues.RegSettings, false);
+            var application = new Application(language, "2020", new Dictionary<string, string> { { "Metric", LibraryPath } });
+            // The host starts the add-in once a session; later tests only read the settings again.
+            if (_started)
+                Assert.True(BIMConnectSettings.Init(application));
+            else
+                Assert.Equal(Result.Succeeded, new BIMConnectApplication().OnStartup(new UIControlledApplication(application)));
+            _started = true;
+            return new UIApplication(application) { ActiveUIDocument = new UIDocument(new Document(application, "Test")) };
+        }
+
+        public static object RegistryValue(string name)
+        {
+            using (var key = Registry.CurrentUser.OpenSubKey(HardcodedValues.RegSettings))
+                return key?.GetValue(name);
+        }
+    }
+}
