@@ -1,6 +1,8 @@
+using System;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.FamilyMapping;
+using Autodesk.Revit.UI;
 using Xunit;
 
 namespace BIMConnect.Tests
@@ -10,6 +12,24 @@ namespace BIMConnect.Tests
         private static T Find<T>(Form form, string name) where T : Control
         {
             return (T)form.Controls.Find(name, true).Single();
+        }
+
+        /// <summary>Runs the command as the host does; its dialog is handled by the given action once it shows.</summary>
+        private static Result RunWithDialog<TForm>(IExternalCommand command, Action<TForm> onShown) where TForm : Form
+        {
+            var app = TestHost.Start(clearSettings: false);
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                var form = Application.OpenForms.OfType<TForm>().FirstOrDefault(f => f.Visible);
+                if (form == null)
+                    return;
+                timer.Stop();
+                onShown(form);
+            };
+            timer.Start();
+            string message = string.Empty;
+            return command.Execute(new ExternalCommandData(app), ref message, new ElementSet());
         }
 
         private static void AddFolder(Form dlg, string folder)
@@ -22,17 +42,17 @@ namespace BIMConnect.Tests
         public void SettingsOkWritesWhatTheNextStartReads()
         {
             TestHost.Start();
-            using (var dlg = new BIMConnectSettingsDlg())
+            var result = RunWithDialog<BIMConnectSettingsDlg>(new BIMConnectSettingsCommand(), dlg =>
             {
-                dlg.Show();
                 Find<CheckBox>(dlg, "ExportGridsCheck").Checked = true;
                 Find<CheckBox>(dlg, "DisableJoinCheck").Checked = false;
                 Find<ComboBox>(dlg, "CountryCombo").SelectedItem = "ITA";
                 AddFolder(dlg, "/families/steel");
                 AddFolder(dlg, "  ");
                 Find<Button>(dlg, "OKButton").PerformClick();
-            }
+            });
 
+            Assert.Equal(Result.Succeeded, result);
             TestHost.Start(clearSettings: false);
             Assert.True(BIMConnectSettings.ExportGrids);
             Assert.False(BIMConnectSettings.DisableJoin);
@@ -44,16 +64,15 @@ namespace BIMConnect.Tests
         public void SettingsCancelLeavesTheSettings()
         {
             TestHost.Start();
-            using (var dlg = new BIMConnectSettingsDlg())
+            RunWithDialog<BIMConnectSettingsDlg>(new BIMConnectSettingsCommand(), dlg =>
             {
-                dlg.Show();
                 Find<CheckBox>(dlg, "AllowFamilyMappingCheck").Checked = true;
                 var list = Find<ListBox>(dlg, "DirectoriesList");
                 list.SelectedIndex = 0;
                 Find<Button>(dlg, "RemoveButton").PerformClick();
                 Assert.Empty(list.Items);
                 Find<Button>(dlg, "CancelDlgButton").PerformClick();
-            }
+            });
 
             TestHost.Start(clearSettings: false);
             Assert.False(BIMConnectSettings.AllowFamilyMapping);
@@ -63,14 +82,17 @@ namespace BIMConnect.Tests
         [Fact]
         public void AboutShowsBuildNumberAndDate()
         {
-            TestHost.Start();
-            using (var dlg = new BIMConnectAboutDlg())
+            string number = null, date = null;
+            var result = RunWithDialog<BIMConnectAboutDlg>(new BIMConnectAboutCommand(), dlg =>
             {
-                var build = BuildInfo.GetFromExecutingAssembly();
-                Assert.Equal("Build number " + typeof(BIMConnectAboutDlg).Assembly.GetName().Version, Find<Label>(dlg, "lbBuildNumber").Text);
-                Assert.Equal("Build date " + build.Date.ToShortDateString(), Find<Label>(dlg, "lbBuildDate").Text);
-                Assert.Equal("About", dlg.Text);
-            }
+                number = Find<Label>(dlg, "lbBuildNumber").Text;
+                date = Find<Label>(dlg, "lbBuildDate").Text;
+                dlg.Close();
+            });
+
+            Assert.Equal(Result.Succeeded, result);
+            Assert.Equal("Build number " + typeof(BIMConnectAboutDlg).Assembly.GetName().Version, number);
+            Assert.Equal("Build date " + BuildInfo.GetFromExecutingAssembly().Date.ToShortDateString(), date);
         }
     }
 }

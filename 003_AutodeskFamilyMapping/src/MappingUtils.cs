@@ -19,7 +19,7 @@ namespace Autodesk.FamilyMapping.Mapping
 
         private static XDocument _tables;
 
-        public static string TablesPath
+        private static string TablesPath
         {
             get { return Path.Combine(Path.GetDirectoryName(typeof(MappingUtils).Assembly.Location), "SectionMappings.xml"); }
         }

@@ -153,7 +153,7 @@ namespace Autodesk.Revit.DB
         {
             var parts = (uniqueId ?? string.Empty).Split('=');
             var element = GetElement(parts[0]);
-            return element == null ? null : new Subelement(element, uniqueId);
+            return element == null ? null : new Subelement(element);
         }
 
         /// <summary>Adds an element created by the API; needs an open transaction.</summary>
@@ -163,16 +163,6 @@ namespace Autodesk.Revit.DB
             Register(element);
             OpenTransaction.Added.Add(element);
             return element;
-        }
-
-        public ICollection<ElementId> Delete(ElementId id)
-        {
-            CheckModifiable();
-            var element = GetElement(id);
-            if (element == null)
-                throw new ArgumentException("The element does not exist in the document.");
-            _elements.Remove(element);
-            return new List<ElementId> { id };
         }
 
         public void PostFailure(FailureMessage message)
@@ -202,13 +192,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly Element _element;
 
-        internal Subelement(Element element, string uniqueId)
-        {
-            _element = element;
-            UniqueId = uniqueId;
-        }
-
-        public string UniqueId { get; }
+        internal Subelement(Element element) { _element = element; }
 
         public Reference GetReference() => new Reference(_element);
     }
@@ -352,6 +336,5 @@ namespace Autodesk.Revit.DB
 
         public FailureDefinitionId FailureDefinitionId { get; }
         public string GetDescriptionText() => FailureDefinition.Find(FailureDefinitionId).Description;
-        public FailureSeverity GetSeverity() => FailureDefinition.Find(FailureDefinitionId).Severity;
     }
 }

@@ -32,8 +32,6 @@ namespace Autodesk.Revit.DB
 
         public double Z { get; }
 
-        public static XYZ Zero => new XYZ(0.0, 0.0, 0.0);
-
         public static XYZ BasisX => new XYZ(1.0, 0.0, 0.0);
 
         public static XYZ BasisY => new XYZ(0.0, 1.0, 0.0);
@@ -116,13 +114,6 @@ namespace Autodesk.Revit.DB
         public double AngleTo(XYZ source)
         {
             return Math.Atan2(CrossProduct(source).GetLength(), DotProduct(source));
-        }
-
-        public bool IsAlmostEqualTo(XYZ source, double tolerance = DefaultTolerance)
-        {
-            return Math.Abs(X - source.X) <= tolerance
-                && Math.Abs(Y - source.Y) <= tolerance
-                && Math.Abs(Z - source.Z) <= tolerance;
         }
 
         public static XYZ operator +(XYZ left, XYZ right)
@@ -381,8 +372,6 @@ namespace Autodesk.Revit.DB
 
         public int Size => items.Count;
 
-        public bool IsEmpty => items.Count == 0;
-
         [IndexerName("Items")]
         public T this[int index] => items[index];
 
@@ -416,11 +405,6 @@ namespace Autodesk.Revit.DB
         public Edge(Curve curve)
         {
             this.curve = curve ?? throw new ArgumentNullException(nameof(curve));
-        }
-
-        public Curve AsCurve()
-        {
-            return curve;
         }
 
         public IList<XYZ> Tessellate()

@@ -37,7 +37,6 @@ namespace Autodesk.Revit.DB
         public int AsInteger() => StorageType == StorageType.Integer && _value != null ? (int)_value : 0;
         public double AsDouble() => StorageType == StorageType.Double && _value != null ? (double)_value : 0.0;
         public ElementId AsElementId() => StorageType == StorageType.ElementId ? (ElementId)_value ?? ElementId.InvalidElementId : null;
-        public string AsValueString() => _value == null ? null : Convert.ToString(_value, System.Globalization.CultureInfo.InvariantCulture);
 
         public bool Set(string value) => Assign(StorageType.String, value);
         public bool Set(int value) => Assign(StorageType.Integer, value);
@@ -75,8 +74,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Category> _items = new List<Category>();
 
-        public int Size => _items.Count;
-        public void Insert(Category category) => _items.Add(category);
         public IEnumerator<Category> GetEnumerator() => _items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -114,8 +111,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Category> _items = new List<Category>();
 
-        public int Size => _items.Count;
-
         public bool Insert(Category category)
         {
             if (category == null || _items.Contains(category))
@@ -136,8 +131,6 @@ namespace Autodesk.Revit.DB
         };
 
         public FormatOptions GetFormatOptions(UnitType unitType) => _options[unitType];
-
-        public void SetFormatOptions(UnitType unitType, FormatOptions options) => _options[unitType] = options;
     }
 
     public class FormatOptions
@@ -150,7 +143,6 @@ namespace Autodesk.Revit.DB
     public class Options
     {
         public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Medium;
-        public bool ComputeReferences { get; set; }
     }
 
     public class GeometryElement : IEnumerable<GeometryObject>
@@ -163,17 +155,12 @@ namespace Autodesk.Revit.DB
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    /// <summary>A closed volume; the stand-in keeps its volume and faces, it has no geometry kernel.</summary>
+    /// <summary>A closed volume; the stand-in keeps its volume, it has no geometry kernel.</summary>
     public class Solid : GeometryObject
     {
-        public Solid(double volume, IList<Face> faces)
-        {
-            Volume = volume;
-            Faces = faces;
-        }
+        public Solid(double volume) { Volume = volume; }
 
         public double Volume { get; }
-        public IList<Face> Faces { get; }
     }
 
     public abstract class ElementFilter
@@ -222,15 +209,11 @@ namespace Autodesk.Revit.DB
 
         public FilteredElementCollector OfCategory(BuiltInCategory category) => WherePasses(new ElementCategoryFilter(category));
 
-        public FilteredElementCollector WhereElementIsElementType() => WherePasses(new ElementClassFilter(typeof(ElementType)));
-
         public FilteredElementCollector WherePasses(ElementFilter filter)
         {
             _filters.Add(filter);
             return this;
         }
-
-        public IList<Element> ToElements() => this.ToList();
 
         public IEnumerator<Element> GetEnumerator() => _doc.Elements.Where(e => _filters.All(f => f.PassesFilter(e))).ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -288,18 +271,7 @@ namespace Autodesk.Revit.DB
 
     public class Grid : Element
     {
-        private Grid(Curve curve)
-        {
-            Curve = curve;
-        }
-
-        public Curve Curve { get; }
-
-        public static Grid Create(Document document, Line line)
-        {
-            var grid = new Grid(line) { Category = document.Settings.Categories.get_Item(BuiltInCategory.OST_Grids) };
-            return document.AddElement(grid);
-        }
+        public Curve Curve { get; protected set; }
     }
 
     public class DefinitionFile
@@ -310,7 +282,7 @@ namespace Autodesk.Revit.DB
         public DefinitionGroups Groups { get; } = new DefinitionGroups();
     }
 
-    public class DefinitionGroups : IEnumerable<DefinitionGroup>
+    public class DefinitionGroups
     {
         private readonly List<DefinitionGroup> _groups = new List<DefinitionGroup>();
 
@@ -324,9 +296,6 @@ namespace Autodesk.Revit.DB
             _groups.Add(group);
             return group;
         }
-
-        public IEnumerator<DefinitionGroup> GetEnumerator() => _groups.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public class DefinitionGroup
@@ -337,35 +306,18 @@ namespace Autodesk.Revit.DB
         public Definitions Definitions { get; } = new Definitions();
     }
 
-    public class Definitions : IEnumerable<Definition>
+    public class Definitions
     {
-        private readonly List<ExternalDefinition> _items = new List<ExternalDefinition>();
+        private readonly List<Definition> _items = new List<Definition>();
 
         public Definition get_Item(string name) => _items.FirstOrDefault(d => d.Name == name);
 
         public Definition Create(ExternalDefinitionCreationOptions options)
         {
-            var definition = new ExternalDefinition(options);
+            var definition = new Definition(options.Name);
             _items.Add(definition);
             return definition;
         }
-
-        public IEnumerator<Definition> GetEnumerator() => _items.Cast<Definition>().GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-
-    public class ExternalDefinition : Definition
-    {
-        internal ExternalDefinition(ExternalDefinitionCreationOptions options) : base(options.Name)
-        {
-            ParameterType = options.Type;
-            Visible = options.Visible;
-            UserModifiable = options.UserModifiable;
-        }
-
-        public ParameterType ParameterType { get; }
-        public bool Visible { get; }
-        public bool UserModifiable { get; }
     }
 
     public class ExternalDefinitionCreationOptions
@@ -396,8 +348,6 @@ namespace Autodesk.Revit.DB
     public class BindingMap
     {
         private readonly Dictionary<string, Binding> _bindings = new Dictionary<string, Binding>();
-
-        public int Size => _bindings.Count;
 
         public bool Insert(Definition key, Binding item, BuiltInParameterGroup parameterGroup)
         {

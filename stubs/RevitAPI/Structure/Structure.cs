@@ -41,12 +41,11 @@ namespace Autodesk.Revit.DB.Structure
     public class StructuralConnectionHandlerType : ElementType
     {
         public Guid ConnectionGuid { get; private set; }
-        public string FamilyName { get; private set; }
 
         public static StructuralConnectionHandlerType Create(Document doc, string name, Guid guid, string familyName, ElementId categoryId)
         {
             var category = doc.Settings.Categories.FirstOrDefault(c => c.Id == categoryId);
-            var type = new StructuralConnectionHandlerType { ConnectionGuid = guid, FamilyName = familyName, Category = category };
+            var type = new StructuralConnectionHandlerType { ConnectionGuid = guid, Category = category };
             type.Name = name;
             return doc.AddElement(type);
         }

@@ -32,14 +32,6 @@ namespace Autodesk.AdvanceSteel.Geometry
             return this;
         }
 
-        public void GetCoordSystem(out Point3d origin, out Vector3d xAxis, out Vector3d yAxis, out Vector3d zAxis)
-        {
-            xAxis = new Vector3d(m[0, 0], m[1, 0], m[2, 0]);
-            yAxis = new Vector3d(m[0, 1], m[1, 1], m[2, 1]);
-            zAxis = new Vector3d(m[0, 2], m[1, 2], m[2, 2]);
-            origin = new Point3d(m[0, 3], m[1, 3], m[2, 3]);
-        }
-
         /// <summary>
         /// Makes this a uniform scaling about the center point.
         /// </summary>
@@ -106,24 +98,6 @@ namespace Autodesk.AdvanceSteel.Geometry
                 }
             }
             return result;
-        }
-
-        /// <summary>
-        /// this = left * this (the left transform is applied after this one).
-        /// </summary>
-        public Matrix3d PreMultBy(Matrix3d left)
-        {
-            CopyFrom(Multiply(left.m, m));
-            return this;
-        }
-
-        /// <summary>
-        /// this = this * right (the right transform is applied before this one).
-        /// </summary>
-        public Matrix3d PostMultBy(Matrix3d right)
-        {
-            CopyFrom(Multiply(m, right.m));
-            return this;
         }
 
         /// <summary>

@@ -33,11 +33,6 @@ namespace Autodesk.AdvanceSteel.Geometry
         }
 
         /// <summary>
-        /// A new point at (0, 0, 0).
-        /// </summary>
-        public static Point3d kOrigin => new Point3d();
-
-        /// <summary>
         /// Moves this point by the vector.
         /// </summary>
         public Point3d Add(Vector3d vector)
@@ -67,9 +62,5 @@ namespace Autodesk.AdvanceSteel.Geometry
             return Subtract(other).GetLength();
         }
 
-        public bool IsEqualTo(Point3d other)
-        {
-            return DistanceTo(other) <= EqualPointTolerance;
-        }
     }
 }
