@@ -62,11 +62,6 @@ namespace Autodesk.Revit.DB
             return new XYZ(X / value, Y / value, Z / value);
         }
 
-        public XYZ Negate()
-        {
-            return new XYZ(-X, -Y, -Z);
-        }
-
         /// <summary>
         /// Returns the unit vector with the same direction; a zero-length vector gives the zero vector.
         /// </summary>
@@ -114,31 +109,6 @@ namespace Autodesk.Revit.DB
         public double AngleTo(XYZ source)
         {
             return Math.Atan2(CrossProduct(source).GetLength(), DotProduct(source));
-        }
-
-        public static XYZ operator +(XYZ left, XYZ right)
-        {
-            return left.Add(right);
-        }
-
-        public static XYZ operator -(XYZ left, XYZ right)
-        {
-            return left.Subtract(right);
-        }
-
-        public static XYZ operator -(XYZ source)
-        {
-            return source.Negate();
-        }
-
-        public static XYZ operator *(XYZ left, double value)
-        {
-            return left.Multiply(value);
-        }
-
-        public static XYZ operator *(double value, XYZ right)
-        {
-            return right.Multiply(value);
         }
 
         public override string ToString()
@@ -226,8 +196,6 @@ namespace Autodesk.Revit.DB
         /// Unit vector from the start point to the end point.
         /// </summary>
         public XYZ Direction => end.Subtract(start).Normalize();
-
-        public XYZ Origin => start;
 
         public override bool IsBound => true;
 

@@ -16,20 +16,7 @@ namespace Autodesk.AdvanceSteel.Geometry
         {
         }
 
-        public Polyline3d(Point3d[] vertices)
-        {
-            if (vertices != null)
-            {
-                foreach (Point3d vertex in vertices)
-                {
-                    Append(vertex);
-                }
-            }
-        }
-
         public int VertexCount => vertices.Count;
-
-        public Point3d[] Vertices => vertices.Select(v => new Point3d(v)).ToArray();
 
         /// <summary>
         /// Unit normal of the best-fitting plane (Newell's method), counter-clockwise vertices

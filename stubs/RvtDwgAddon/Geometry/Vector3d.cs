@@ -162,15 +162,6 @@ namespace Autodesk.AdvanceSteel.Geometry
             return CrossProduct(other).GetLength() / lengths <= ParallelTolerance;
         }
 
-        /// <summary>
-        /// Applies the linear part of the matrix (no translation).
-        /// </summary>
-        public Vector3d TransformBy(Matrix3d matrix)
-        {
-            matrix.Apply(ref x, ref y, ref z, false);
-            return this;
-        }
-
         public static Vector3d operator *(Vector3d vector, double value)
         {
             return new Vector3d(vector.x * value, vector.y * value, vector.z * value);
