@@ -7,7 +7,6 @@ using BIMConnect.Utils;
 using Autodesk.Revit.Attributes;
 using Autodesk.FamilyMapping;
 using Autodesk.IndexingService;
-using BIMConnect.ReportingUI;
 
 namespace BIMConnect
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.IndexingService;
+using Autodesk.FamilyMapping.Mapping;
 using Autodesk.FamilyMapping;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;

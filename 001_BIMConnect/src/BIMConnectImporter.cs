@@ -6,7 +6,6 @@ using Autodesk.Revit.UI;
 using System.Windows.Forms;
 using Autodesk.FamilyMapping;
 using Autodesk.IndexingService;
-using BIMConnect.ReportingUI;
 using BIMConnect.Utils;
 using BIMConnect.Objects;
 using BIMConnect.ExtensibleStorage;

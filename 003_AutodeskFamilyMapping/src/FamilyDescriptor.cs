@@ -8,6 +8,11 @@ namespace Autodesk.FamilyMapping
     /// </summary>
     public class FamilyDescriptor
     {
+        /// <summary>An empty descriptor, for callers that set only the properties they need.</summary>
+        public FamilyDescriptor()
+        {
+        }
+
         public FamilyDescriptor(string sectionName, string sectionClass, string sectionStandard, SyncObjectType objectType,
                                 bool isConcrete, bool isSectionType)
         {

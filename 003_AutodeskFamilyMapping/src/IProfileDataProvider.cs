@@ -23,10 +23,10 @@ namespace Autodesk.FamilyMapping
         Unknown,
         Wall,
         Slab,
-        FootingC,
+        ContinuousFooting,
         Beam,
         Column,
-        FootingI,
+        IsolatedFooting,
         Load,
         Joint,
 	    Node,		//I-Support
@@ -39,7 +39,18 @@ namespace Autodesk.FamilyMapping
         Anchor,
         Weld,
         CustomJoint,
-        Feature
+        Feature,
+        POLYBEAM,
+        Opening,
+        CuttingPlane,
+        Cope,
+        Modifier,
+        SyncCADObjectType,
+        SyncBeamPartObjectType,
+        SyncPointVertebraeObjectType,
+        SyncRebarObjectType,
+        SyncRoofObjectType,
+        SyncWallObjectType
     }
 
     /// <summary>
@@ -92,5 +103,8 @@ namespace Autodesk.FamilyMapping
         k2011 = 4,
         k2012 = 5,
         k2013 = 6,
+        Revit2020 = 7,
+        /// <summary>The version this library maps for.</summary>
+        Current = Revit2020,
     }
 }

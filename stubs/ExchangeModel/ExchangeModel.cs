@@ -1,7 +1,9 @@
 // Small working replacement for the exchange model COM library (ADVANCEEXCHANGEMODELLib16): the interfaces and
 // classes the add-in calls, as data holders with real ids.
+// Lengths are held in metres and angles in radians, as the add-in's readers and writers expect.
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 
 namespace ADVANCEEXCHANGEMODELLib16
 {
@@ -11,6 +13,13 @@ namespace ADVANCEEXCHANGEMODELLib16
         eApplicationPrefix_GTC = 4
     }
 
+    public enum eMaterialType
+    {
+        eMaterial_Steel,
+        kMaterialTypeConcrete
+    }
+
+    /// <summary>The reference point of a cross section: a corner, an edge middle, the system point or the centroid.</summary>
     public enum eReferenceAxis
     {
         eUpperLeft = 0,
@@ -23,21 +32,6 @@ namespace ADVANCEEXCHANGEMODELLib16
         eLowerSys = 7,
         eLowerRight = 8,
         eContourCenter = 9
-    }
-
-    public enum eSectionFamily
-    {
-        Geneirc = 0,
-        eRolled = 1,
-        eWelded = 2
-    }
-
-    public enum eMaterialType
-    {
-        eMaterialUnknown = 0,
-        eMaterialSteel = 1,
-        eMaterialConcrete = 2,
-        eMaterialWood = 3
     }
 
     public interface GREXGeometryPoint
@@ -54,11 +48,17 @@ namespace ADVANCEEXCHANGEMODELLib16
         public double z { get; set; }
     }
 
-    public interface GREXGeometryVector
+    public interface GREXDirection
     {
         double x { get; set; }
         double y { get; set; }
         double z { get; set; }
+    }
+
+    /// <summary>A vector; any vector is also a direction.</summary>
+    [ComImport, Guid("5C1F3A2E-7B64-4D0A-9E1B-2A6F8C3D4E03"), CoClass(typeof(GREXGeometryVectorClass))]
+    public interface GREXGeometryVector : GREXDirection
+    {
     }
 
     public class GREXGeometryVectorClass : GREXGeometryVector
@@ -68,81 +68,91 @@ namespace ADVANCEEXCHANGEMODELLib16
         public double z { get; set; }
     }
 
+    /// <summary>Forces and moments (or, for releases and supports, their stiffness values).</summary>
+    [ComImport, Guid("5C1F3A2E-7B64-4D0A-9E1B-2A6F8C3D4E01"), CoClass(typeof(GREXGeometryTorsorClass))]
+    public interface GREXGeometryTorsor
+    {
+        double Fx { get; set; }
+        double Fy { get; set; }
+        double Fz { get; set; }
+        double Mx { get; set; }
+        double My { get; set; }
+        double Mz { get; set; }
+    }
+
+    public class GREXGeometryTorsorClass : GREXGeometryTorsor
+    {
+        public double Fx { get; set; }
+        public double Fy { get; set; }
+        public double Fz { get; set; }
+        public double Mx { get; set; }
+        public double My { get; set; }
+        public double Mz { get; set; }
+    }
+
+    public interface IGREXCoordinateSystem
+    {
+        GREXGeometryPoint Origin { get; set; }
+        GREXGeometryVector Xaxis { get; set; }
+        GREXGeometryVector Yaxis { get; set; }
+    }
+
+    public interface GREXCoordinateSystem : IGREXCoordinateSystem
+    {
+    }
+
+    public class GREXCoordinateSystemClass : GREXCoordinateSystem
+    {
+        public GREXGeometryPoint Origin { get; set; } = new GREXGeometryPointClass();
+        public GREXGeometryVector Xaxis { get; set; } = new GREXGeometryVectorClass { x = 1.0 };
+        public GREXGeometryVector Yaxis { get; set; } = new GREXGeometryVectorClass { y = 1.0 };
+    }
+
     public interface IGREXObject
     {
         int ID { get; set; }
     }
 
-    public interface IGREXExternalReferenceLink
+    public interface IGREXMaterial : IGREXObject
     {
-        void LinkExternalReference(string tokenKey);
-    }
-
-    public interface GREXMaterial
-    {
+        string Name { get; set; }
         eMaterialType MaterialType { get; set; }
     }
 
-    public interface IGREXSection : IGREXObject
+    public interface GREXMaterial : IGREXMaterial
+    {
+    }
+
+    public class GREXMaterialClass : GREXMaterial
+    {
+        public int ID { get; set; }
+        public string Name { get; set; } = string.Empty;
+        public eMaterialType MaterialType { get; set; }
+    }
+
+    public interface IGREXLevel : IGREXObject
     {
         string Name { get; set; }
-        string Standard { get; set; }
-        string Class { get; set; }
-        eSectionFamily Family { get; set; }
+        double Elevation { get; set; }
     }
 
-    public interface IGREXSectionType : IGREXSection
+    public interface GREXLevel : IGREXLevel
     {
     }
 
-    public interface IGREXLine : IGREXObject
+    public class GREXLevelClass : GREXLevel
     {
-        GREXGeometryPoint CADStart { get; set; }
-        GREXGeometryPoint CADEnd { get; set; }
-        GREXGeometryVector CADBulge { get; set; }
-        GREXGeometryVector AnalyticBulge { get; set; }
-        GREXGeometryVector Normal { get; set; }
-        IGREXSection SectionStart { get; set; }
-        GREXMaterial Material { get; set; }
-    }
-
-    public interface IGREXBeam : IGREXLine
-    {
-    }
-
-    public interface IGREXColumn : IGREXLine
-    {
-    }
-
-    public interface IGREXPolyBeam : IGREXLine
-    {
-    }
-
-    public interface IGREXSurface : IGREXObject
-    {
-        int NbOfPoints { get; }
-        GREXGeometryPoint get_Point(int index);
-    }
-
-    public interface IGREXJoint : IGREXObject
-    {
-        string InternalName { get; set; }
-        int NbOfLinks { get; }
-        object get_Link(int index);
-        string get_StringParameter(string name);
-    }
-
-    public interface IGREXGridLine : IGREXObject
-    {
-        string Name { get; set; }
-        GREXGeometryPoint Start { get; set; }
-        GREXGeometryPoint End { get; set; }
+        public int ID { get; set; }
+        public string Name { get; set; } = string.Empty;
+        public double Elevation { get; set; }
     }
 
     public interface IGREXModel
     {
         int Seed { get; set; }
+        object[] Objects { get; }
         int GenerateNextID();
+        void AddObject(IGREXObject grexObject);
     }
 
     public interface GREXModel : IGREXModel
@@ -153,14 +163,13 @@ namespace ADVANCEEXCHANGEMODELLib16
         string ConstructionDate { get; set; }
         string ProjectStatus { get; set; }
         void SetPrefix(eApplicationPrefix prefix);
-        void AddObject(IGREXObject grexObject);
         object GetObjectFromId(int id);
         void AddExternalReference(string path, string description, out string tokenKey);
     }
 
     /// <summary>
     /// An id is the seed times 16 plus the application prefix, so the seed of a model can be worked out from
-    /// the largest id in it.
+    /// the largest id in it. An object added without an id gets the next one.
     /// </summary>
     public class GREXModelClass : GREXModel
     {
@@ -175,6 +184,8 @@ namespace ADVANCEEXCHANGEMODELLib16
         public string ProjectStatus { get; set; } = string.Empty;
         public int Seed { get; set; }
 
+        public object[] Objects => _objects.Cast<object>().ToArray();
+
         public void SetPrefix(eApplicationPrefix prefix) => _prefix = prefix;
 
         public int GenerateNextID()
@@ -185,6 +196,8 @@ namespace ADVANCEEXCHANGEMODELLib16
 
         public void AddObject(IGREXObject grexObject)
         {
+            if (grexObject == null || _objects.Contains(grexObject))
+                return;
             if (grexObject.ID == 0)
                 grexObject.ID = GenerateNextID();
             _objects.Add(grexObject);

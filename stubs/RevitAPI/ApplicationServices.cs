@@ -1,5 +1,5 @@
-// Stand-in for the host application's application services and creation factory
-// (Autodesk.Revit.ApplicationServices, Autodesk.Revit.Creation): a plain stand-in of a host program.
+// Stand-in for the host application's application services (Autodesk.Revit.ApplicationServices): a plain stand-in
+// of a host program.
 using System.Collections.Generic;
 using System.IO;
 using Autodesk.Revit.DB;
@@ -57,6 +57,17 @@ namespace Autodesk.Revit.ApplicationServices
         public Creation.Application Create { get; }
         public string SharedParametersFilename { get; set; } = string.Empty;
 
+        /// <summary>The folder of the family templates; the host example sets it.</summary>
+        public string FamilyTemplatePath { get; set; } = string.Empty;
+
+        /// <summary>A new family document from a family template (a family file of the stand-in's form without
+        /// types): the family gets the template's category.</summary>
+        public Document NewFamilyDocument(string templateFileName)
+        {
+            var template = FamilyFile.Read(templateFileName);
+            return new Document(this, "Family1", template.Category);
+        }
+
         /// <summary>The stand-in keeps one definition set per existing file; it does not parse the file.</summary>
         public DefinitionFile OpenSharedParameterFile()
         {
@@ -67,17 +78,5 @@ namespace Autodesk.Revit.ApplicationServices
                 _definitionFiles[SharedParametersFilename] = file = new DefinitionFile(SharedParametersFilename);
             return file;
         }
-    }
-}
-
-namespace Autodesk.Revit.Creation
-{
-    public class Application
-    {
-        public CategorySet NewCategorySet() => new CategorySet();
-
-        public InstanceBinding NewInstanceBinding(CategorySet categorySet) => new InstanceBinding(categorySet);
-
-        public Options NewGeometryOptions() => new Options();
     }
 }

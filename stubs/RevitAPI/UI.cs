@@ -82,6 +82,12 @@ namespace Autodesk.Revit.Attributes
         ReadOnly = 2
     }
 
+    public enum JournalingMode
+    {
+        UsingCommandData = 0,
+        NoCommandData = 1
+    }
+
     public enum RegenerationOption
     {
         Manual = 1
@@ -93,6 +99,14 @@ namespace Autodesk.Revit.Attributes
         public TransactionAttribute(TransactionMode mode) { Mode = mode; }
 
         public TransactionMode Mode { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public class JournalingAttribute : Attribute
+    {
+        public JournalingAttribute(JournalingMode mode) { Mode = mode; }
+
+        public JournalingMode Mode { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

@@ -14,9 +14,20 @@ namespace Autodesk.Revit.DB.Steel
 
         public static SteelModelManager GetInstance() => _instance;
 
+        /// <summary>The same manager, for the add-on's own use.</summary>
+        internal static SteelModelManager Instance => _instance;
+
         /// <summary>Null until the steel modeler registers its callback.</summary>
         public IModelCallback GetModelCallback() => _modelCallback;
 
         public void SetModelCallback(IModelCallback modelCallback) => _modelCallback = modelCallback;
+
+        /// <summary>
+        /// Runs the steel modeler's pending tasks for the document. The stand-in's modeler does its
+        /// work at once, so no task is ever pending and there is nothing to run.
+        /// </summary>
+        internal void ExecuteAllTasks(Document doc, bool waitForCompletion)
+        {
+        }
     }
 }

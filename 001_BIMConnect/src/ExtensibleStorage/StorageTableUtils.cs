@@ -48,7 +48,7 @@ namespace BIMConnect.ExtensibleStorage
         /// Adds a mapping only when both arguments exist and the element is not yet mapped; an
         /// existing mapping is never overwritten.
         /// </summary>
-        public static void Insert(Element element, IGREXObject grexObject)
+        public static void Insert(this Element element, IGREXObject grexObject)
         {
             if (element != null && grexObject != null && !_mappingTable.Table.ContainsKey(element.UniqueId))
             {
@@ -61,7 +61,7 @@ namespace BIMConnect.ExtensibleStorage
         /// Same rule for references, and also rejects non-positive numbers. The reference itself
         /// must not be null.
         /// </summary>
-        public static void Insert(Reference reference, int gtcId)
+        public static void Insert(this Reference reference, int gtcId)
         {
             var uniqueId = reference.GetUniqueId(_mappingTable.Document);
             if (!string.IsNullOrEmpty(uniqueId) && gtcId > 0 && !_mappingTable.Table.ContainsKey(uniqueId))

@@ -33,7 +33,7 @@ namespace BIMConnect.Objects
             NumberOnX = 1;
             NumberOnY = 1;
             CS = new Matrix3d();
-            AssemblyLocation = ePlaceOfAssembly.PoaWorkshop;
+            AssemblyLocation = ePlaceOfAssembly.eSite;
             Orientation = eOrientationType.OrientationIndividual;
             Origins = new List<Point3d>();
             Locations = new List<Point3d>();
@@ -44,7 +44,7 @@ namespace BIMConnect.Objects
         {
             get
             {
-                return SyncObjectType.UniversalBoltAssemblyDef;
+                return SyncObjectType.Anchor;
             }
         }
 
@@ -98,7 +98,7 @@ namespace BIMConnect.Objects
                 // The set removes any member that appears more than once in the list returned for
                 // ConnectedElementIds.
                 HashSet<FilerObject> members = new HashSet<FilerObject>(SteelUtils.AddFabricationInformationForRevitElements(doc, ConnectedElementIds));
-                anchorPattern.Connect(members, AssemblyLocation == ePlaceOfAssembly.PoaShop ? Autodesk.AdvanceSteel.ConstructionTypes.AtomicElement.eAssemblyLocation.kFactory : Autodesk.AdvanceSteel.ConstructionTypes.AtomicElement.eAssemblyLocation.kSite);
+                anchorPattern.Connect(members, AssemblyLocation == ePlaceOfAssembly.eFactory ? Autodesk.AdvanceSteel.ConstructionTypes.AtomicElement.eAssemblyLocation.kFactory : Autodesk.AdvanceSteel.ConstructionTypes.AtomicElement.eAssemblyLocation.kSite);
                 // Role is assigned once more after Connect, so the value read back is
                 // JointTransferID whatever Connect did to it.
                 anchorPattern.Role = JointTransferID;
@@ -223,10 +223,9 @@ namespace BIMConnect.Objects
                     Grade = pattern.Grade;
                     Diameter = pattern.ScrewDiameter;
                     Length = pattern.ScrewLength;
-                    // The mapping is asymmetric: kSite becomes PoaWorkshop and anything else
-                    // PoaShop, while CreateToRevit sends only PoaShop to kFactory, so PoaWorkshop
-                    // and kSite map to each other in both directions.
-                    AssemblyLocation = pattern.AssemblyLocation == AtomicElement.eAssemblyLocation.kSite ? ePlaceOfAssembly.PoaWorkshop : ePlaceOfAssembly.PoaShop;
+                    // kSite becomes eSite and anything else eFactory; CreateToRevit sends eFactory
+                    // to kFactory and the rest to kSite.
+                    AssemblyLocation = pattern.AssemblyLocation == AtomicElement.eAssemblyLocation.kSite ? ePlaceOfAssembly.eSite : ePlaceOfAssembly.eFactory;
                     Orientation = GetOrientation(pattern.OrientationType);
 
                     // Each midpoint gives one orientation vector and one location, so

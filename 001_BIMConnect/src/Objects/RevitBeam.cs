@@ -94,7 +94,7 @@ namespace BIMConnect.Objects
 
       beam.ReleaseStart = ReleaseStart;
       beam.ReleaseEnd = ReleaseEnd;
-      beam.ReferenceAxis = profileData.ReferenceAxis;
+      beam.ReferenceAxis = (eReferenceAxis)profileData.ReferenceAxis;
       beam.CutBackStart = profileData.StartExtension.FeetToMeter();
       beam.CutBackEnd = profileData.EndExtension.FeetToMeter();
 
@@ -125,7 +125,7 @@ namespace BIMConnect.Objects
       Name = Section.Name;
       // When the section has no standard, its class is used as the standard.
       Standard = string.IsNullOrEmpty(Section.Standard) ? Section.Class : Section.Standard;
-      if (Section.Family == eSectionFamily.eFabricationSectionFamily)
+      if (Section.Family == eSectionFamily.GREXSection_Custom)
       {
         // Unnamed fabrication sections fall back to a resource name, with the beam name as the
         // standard. Characters invalid in file names or paths are removed from that standard.
@@ -164,7 +164,7 @@ namespace BIMConnect.Objects
       GREXMaterial material = RevitLinkUtils.TryCatch(() => beam.Material);
       // The beam counts as concrete only when its material can be read and is of the concrete
       // type. Otherwise it is treated as steel.
-      IsConcrete = material != null && material.MaterialType == eMaterialType.eMaterialConcrete;
+      IsConcrete = material != null && material.MaterialType == eMaterialType.kMaterialTypeConcrete;
 
       FamilyInfoImpl fi = new FamilyInfoImpl(SyncType, Standard, Name, Class, true, Section is IGREXSectionType);
       _provider = new GTCBeamProfileData(beam, fi);
@@ -327,7 +327,7 @@ namespace BIMConnect.Objects
     #endregion
     #region public properties
 
-    public override SyncObjectType SyncType { get { return SyncObjectType.GenericBeam; } }
+    public override SyncObjectType SyncType { get { return SyncObjectType.Beam; } }
 
     public string Name { get; set; } = string.Empty;
 

@@ -157,7 +157,7 @@ namespace BIMConnect.Objects
 
         public override SyncObjectType SyncType
         {
-            get { return SyncObjectType.BoundaryConditions; }
+            get { return SyncObjectType.Support; }
         }
 
         #endregion

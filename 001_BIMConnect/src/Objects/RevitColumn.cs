@@ -17,6 +17,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using GeometryVector = ADVANCEEXCHANGEMODELLib16.GREXGeometryVector;
+using Plane = Autodesk.Revit.DB.Plane;
 
 namespace BIMConnect.Objects
 {
@@ -99,7 +100,7 @@ namespace BIMConnect.Objects
 
             column.ReleaseStart = ReleaseStart;
             column.ReleaseEnd = ReleaseEnd;
-            column.ReferenceAxis = profileData.ReferenceAxis;
+            column.ReferenceAxis = (eReferenceAxis)profileData.ReferenceAxis;
             column.RigidLinks = _rigidLinks;
 
             //Export custom features
@@ -168,7 +169,7 @@ namespace BIMConnect.Objects
                 Height = Section.get_DoubleParameter("WebHeight").MeterToFeet();
 
             var material = RevitLinkUtils.TryCatch(() => column.Material);
-            IsConcrete = (material != null && material.MaterialType == eMaterialType.GREXMaterial_Concrete);
+            IsConcrete = (material != null && material.MaterialType == eMaterialType.kMaterialTypeConcrete);
 
             var info = new Utils.FamilyInfoImpl(SyncType, Standard, Name, Class, true, Section is IGREXSectionType);
 

@@ -21,7 +21,7 @@ namespace BIMConnect.Objects
 
         public override SyncObjectType SyncType
         {
-            get { return SyncObjectType.Others; }
+            get { return SyncObjectType.CustomJoint; }
         }
 
         public override Element CreateToRevit(UIApplication app, Element element)

@@ -9,7 +9,6 @@ using Autodesk.FamilyMapping;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BIMConnect.Objects.Features;
-using BIMConnect.Properties;
 using BIMConnect.Utils;
 using RvtDwgAddon;
 using System;
@@ -35,7 +34,7 @@ namespace BIMConnect.Objects
 		{
 			get
 			{
-				return SyncObjectType.SteelPlate;
+				return SyncObjectType.Plate;
 			}
 		}
 
@@ -174,7 +173,7 @@ namespace BIMConnect.Objects
 		/// Writes the plate, each fold and each relation to the exchange model in metres, and marks
 		/// the main fold by its exchange ID.
 		/// </summary>
-		public override IGREXObject GetALDENORObject(GREXModel model)
+		public override IGREXObject GetGTCObject(GREXModel model)
 		{
 			GREXFoldedPlate aldenorObject = new GREXFoldedPlateClass();
 			SetInfo(aldenorObject);
@@ -184,12 +183,12 @@ namespace BIMConnect.Objects
 			aldenorObject.Normal = Normal.ToGeometryVector();
 			aldenorObject.AddPolyline(Contour.MMToMeter());
 			_featManager.SetAdapter(new PlateAdapter(aldenorObject as GREXPlate));
-			_featManager.SaveToALDENOR(model);
+			_featManager.SaveToGTC(model);
 
 			Dictionary<int, GREXPlateFold> grexFolds = new Dictionary<int, GREXPlateFold>();
 			foreach (RevitPlateFold fold in Folds)
 			{
-				GREXPlateFold grexFold = fold.GetALDENORObject(model) as GREXPlateFold;
+				GREXPlateFold grexFold = fold.GetGTCObject(model) as GREXPlateFold;
 				if (grexFold != null)
 				{
 					aldenorObject.AddFold(grexFold);
@@ -236,9 +235,9 @@ namespace BIMConnect.Objects
 		/// Reads folds and their relations back from the exchange file; the driver Id is taken from
 		/// the fold that owns each relation.
 		/// </summary>
-		public override bool SetFromALDENOR(IGREXObject grexObject)
+		public override bool SetFromGTC(IGREXObject grexObject)
 		{
-			var res = base.SetFromALDENOR(grexObject);
+			var res = base.SetFromGTC(grexObject);
 			var grexFoldedPlate = grexObject as GREXFoldedPlate;
 
 			Thickness = grexFoldedPlate.Thickness.MeterToMM();
@@ -251,13 +250,13 @@ namespace BIMConnect.Objects
 			CS = RevitGeometryUtils.GetCS(Contour);
 
 			_featManager.SetAdapter(new PlateAdapter(grexFoldedPlate as GREXPlate));
-			_featManager.SetFromALDENOR();
+			_featManager.SetFromGTC();
 			int nbOfFolds = grexFoldedPlate.NbOfFolds;
 			for (int i = 0; i < nbOfFolds; i++)
 			{
 				GREXPlateFold grexFold = grexFoldedPlate.get_Fold(i);
 				RevitPlateFold fold = new RevitPlateFold();
-				fold.SetFromALDENOR(grexFold);
+				fold.SetFromGTC(grexFold);
 				if (grexFold.ID == grexFoldedPlate.MainFoldID)
 				{
 					fold.IsMainFold = true;

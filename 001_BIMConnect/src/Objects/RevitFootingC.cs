@@ -32,7 +32,7 @@ namespace BIMConnect.Objects
     {
       get
       {
-        return SyncObjectType.Footing;
+        return SyncObjectType.ContinuousFooting;
       }
     }
 
@@ -415,7 +415,7 @@ namespace BIMConnect.Objects
       section.AddBulge(0);
       section.AddBulge(0);
       section.AddBulge(0);
-      section.Family = eSectionFamily.PROFILE;
+      section.Family = eSectionFamily.GREXSection_Custom;
       section.put_IntParameter("ApplicationPrefix", 4);
       return section;
     }

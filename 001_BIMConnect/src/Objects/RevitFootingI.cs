@@ -178,7 +178,7 @@ namespace BIMConnect.Objects
         #endregion
 
         #region Property
-        public override Autodesk.FamilyMapping.SyncObjectType SyncType { get { return SyncObjectType.Footing; } }
+        public override Autodesk.FamilyMapping.SyncObjectType SyncType { get { return SyncObjectType.IsolatedFooting; } }
 
         public double Length { get; set; }
         public double Width { get; set; }

@@ -15,6 +15,7 @@ using RvtDwgAddon;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Plane = Autodesk.AdvanceSteel.Geometry.Plane;
 
 namespace BIMConnect.Objects
 {
@@ -320,7 +321,7 @@ namespace BIMConnect.Objects
         #region Synch                               
         public override SyncObjectType SyncType
         {
-            get { return SyncObjectType.RuleTypeCreationData; }
+            get { return SyncObjectType.Joint; }
         }
 
         public static void SetApprovalStatus(Document doc, ref StructuralConnectionHandler connection ,ADVANCEEXCHANGEMODELLib16.eApprovalStatus approvalStatus)

@@ -29,7 +29,7 @@ namespace BIMConnect.Objects
         {
             get
             {
-                return SyncObjectType.GtcRevitNode;
+                return SyncObjectType.Node;
             }
         }
 

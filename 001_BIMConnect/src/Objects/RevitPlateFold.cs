@@ -29,7 +29,7 @@ namespace BIMConnect.Objects
 
 		public int Id { get; set; }
 
-		public override IGREXObject GetALDENORObject(GREXModel model)
+		public override IGREXObject GetGTCObject(GREXModel model)
 		{
 			GREXPlateFold aldenorObject = new GREXPlateFoldClass();
 			SetInfo(aldenorObject);
@@ -39,7 +39,7 @@ namespace BIMConnect.Objects
 			aldenorObject.Normal = Normal.ToGeometryVector();
 			aldenorObject.AddPolyline(Contour.MMToMeter());
 			_featManager.SetAdapter(new PlateAdapter(aldenorObject as GREXPlate));
-			_featManager.SaveToALDENOR(model);
+			_featManager.SaveToGTC(model);
 
 			model.AddObject(aldenorObject);
 			return aldenorObject;
@@ -60,9 +60,9 @@ namespace BIMConnect.Objects
 		/// Returns false when the object is not a plate fold; base data is still copied in that
 		/// case.
 		/// </summary>
-		public override bool SetFromALDENOR(IGREXObject grexObject)
+		public override bool SetFromGTC(IGREXObject grexObject)
 		{
-			base.SetFromALDENOR(grexObject);
+			base.SetFromGTC(grexObject);
 			if (grexObject is GREXPlateFold plateFold)
 			{
 				Id = plateFold.ID;

@@ -378,7 +378,7 @@ namespace BIMConnect.Objects
         {
             get
             {
-                return Autodesk.FamilyMapping.SyncObjectType.BMT_ELE_PLATE;
+                return Autodesk.FamilyMapping.SyncObjectType.Plate;
             }
         }
         #region Methods

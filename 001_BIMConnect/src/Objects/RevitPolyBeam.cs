@@ -6,7 +6,6 @@ using Autodesk.Revit.UI;
 using BIMConnect.ExtensibleStorage;
 using System;
 using System.Collections.Generic;
-using System.Windows.Media.Media3D;
 using BIMConnect.Utils;
 using ADVANCEEXCHANGEMODELLib16;
 

@@ -197,7 +197,7 @@ namespace BIMConnect.Objects
             return createdFloor;
         }
 
-        public override SyncObjectType SyncType => SyncObjectType.GREXSLAB;
+        public override SyncObjectType SyncType => SyncObjectType.Slab;
 
         #endregion
 

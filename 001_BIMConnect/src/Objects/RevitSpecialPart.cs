@@ -60,7 +60,7 @@ namespace BIMConnect.Objects
             return null;
         }
 
-        public override SyncObjectType SyncType => SyncObjectType.SPECIALPART;
+        public override SyncObjectType SyncType => SyncObjectType.SpecialPart;
 
         public string Name { get; set; }
         public string Role { get; set; }

@@ -9,7 +9,6 @@ using Autodesk.FamilyMapping;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BIMConnect.Objects.Features;
-using BIMConnect.Properties;
 using BIMConnect.Utils;
 using RvtDwgAddon;
 using System;
@@ -39,7 +38,7 @@ namespace BIMConnect.Objects
 		{
 			get
 			{
-				return SyncObjectType.SteelPlate;
+				return SyncObjectType.Plate;
 			}
 		}
 
@@ -81,7 +80,7 @@ namespace BIMConnect.Objects
 			return revitElement;
 		}
 
-		public override IGREXObject GetALDENORObject(GREXModel model)
+		public override IGREXObject GetGTCObject(GREXModel model)
 		{
 			GREXPlate aldenorObject = new GREXPlateClass();
 
@@ -92,15 +91,15 @@ namespace BIMConnect.Objects
 			aldenorObject.Normal = Normal.ToGeometryVector();
 			aldenorObject.AddPolyline(Contour.MMToMeter());
 			_featManager.SetAdapter(new PlateAdapter(aldenorObject));
-			_featManager.SaveToALDENOR(model);
+			_featManager.SaveToGTC(model);
 
 			model.AddObject(aldenorObject);
 			return aldenorObject;
 		}
 
-		public override bool SetFromALDENOR(IGREXObject grexObject)
+		public override bool SetFromGTC(IGREXObject grexObject)
 		{
-			var res = base.SetFromALDENOR(grexObject);
+			var res = base.SetFromGTC(grexObject);
 			var grexPlate = grexObject as GREXPlate;
 
 			Thickness = grexPlate.Thickness.MeterToMM();
@@ -112,7 +111,7 @@ namespace BIMConnect.Objects
 			CS = RevitGeometryUtils.GetCS(Contour);
 
 			_featManager.SetAdapter(new PlateAdapter(grexPlate));
-			_featManager.SetFromALDENOR();
+			_featManager.SetFromGTC();
 
 			return true;
 		}

@@ -96,7 +96,7 @@ namespace BIMConnect.Objects
             SetInfo(geo);
             geo.PlaceOfAssembly = AssemblyLocation;
             geo.AdditionalData = AdditionalData;
-            geo.FaceType = SurfaceType;
+            geo.FaceType = (int)SurfaceType;
             geo.PlaceOfAssembly = AssemblyLocation;
             // Only the origin of CS is exported; its axes are dropped, and SetFromGTC rebuilds CS
             // with world X, Y and Z axes.
@@ -130,7 +130,7 @@ namespace BIMConnect.Objects
             Thickness = geo.Thickness.MeterToMM();
             Point = geo.Point.ToPoint3d().MeterToMM();
             AssemblyLocation = geo.PlaceOfAssembly;
-            SurfaceType = geo.FaceType;
+            SurfaceType = (WeldPattern.eWeldSurface)geo.FaceType;
             // WeldPreparation is exported but is not read back here.
             WeldType = (WeldPattern.eWeldType)geo.WeldType;
 

@@ -4,15 +4,14 @@ using Autodesk.FamilyMapping.FamilyProfile;
 using ADVANCEEXCHANGEMODELLib16;
 using Autodesk.FamilyMapping.Utils;
 using Autodesk.FamilyMapping;
-using BIMConnectForRevitLib.Models;
 
 namespace BIMConnect.Utils
 {
-    public class ALDENORBeamProfileData : IFamilyProfileDataProvider
+    public class GTCBeamProfileData : IFamilyProfileDataProvider
     {
         private FamilyProfileData m_Data;
 
-        public ALDENORBeamProfileData(IGREXBeam beam, IFamilyProfileInfo info)
+        public GTCBeamProfileData(IGREXBeam beam, IFamilyProfileInfo info)
         {
             // With a null beam or info, m_Data stays null and GetProfileData returns null.
             if (null == beam || null == info)
@@ -97,7 +96,7 @@ namespace BIMConnect.Utils
 
         private void SetRefAxis(IGREXBeam beam, IFamilyProfileInfo info)
         {
-            GeomRefAxis axis = beam.ReferenceAxis;
+            GeomRefAxis axis = (GeomRefAxis)beam.ReferenceAxis;
             // Only quarter-turn mapping angles rotate the reference axis; other angles leave it
             // unchanged.
             if (RevitLinkUtils.ISEQUAL(info.Angle, 90, 1e-9) ||

@@ -5,16 +5,14 @@ using Autodesk.Revit.DB.Structure;
 using ADVANCEEXCHANGEMODELLib16;
 using Autodesk.FamilyMapping.Utils;
 using Autodesk.FamilyMapping.FamilyProfile;
-using BIMConnectForRevitLib.Models;
-using BIMConnectForRevitLib.Profiles;
 
 namespace BIMConnect.Utils
 {
-    public class ALDENORColumnProfileData : IFamilyProfileDataProvider
+    public class GTCColumnProfileData : IFamilyProfileDataProvider
     {
         private FamilyProfileData _data;
 
-        public ALDENORColumnProfileData(IGREXColumn column, IFamilyProfileInfo info)
+        public GTCColumnProfileData(IGREXColumn column, IFamilyProfileInfo info)
         {
             // On null input _data stays null and GetProfileData returns null.
             if (column == null || info == null || column == null)
@@ -83,7 +81,7 @@ namespace BIMConnect.Utils
             _data.StartPoint = profileHelper.GetPhysStartPoint().ToXYZ().MeterToFeet();
             _data.EndPoint = profileHelper.GetPhysEndPoint().ToXYZ().MeterToFeet();
 
-            _data.ReferenceAxis = column.ReferenceAxis;
+            _data.ReferenceAxis = (Autodesk.FamilyMapping.GeomRefAxis)column.ReferenceAxis;
         }
 
         public FamilyProfileData GetProfileData()

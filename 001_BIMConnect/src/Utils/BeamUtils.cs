@@ -4,8 +4,6 @@ using Autodesk.Revit.UI;
 
 using Autodesk.FamilyMapping;
 using Autodesk.FamilyMapping.FamilyProfile;
-using Autodesk.FamilyMapping.FamilyRelease;
-using Autodesk.FamilyMapping.Filtering;
 using Autodesk.FamilyMapping.Utils;
 
 using Autodesk.AdvanceSteel.CADAccess;
@@ -28,7 +26,7 @@ namespace BIMConnect.Utils
         /// Levels must be set before justification and mirroring, which operate relative to the
         /// placed beam.
         /// </summary>
-        public static void SetOptions(FamilyInstance element, UIApplication app, FamilyProfileData data)
+        public static void SetOptions(this FamilyInstance element, UIApplication app, FamilyProfileData data)
         {
             if (element == null || app == null || data == null || !element.IsBeam())
             {
@@ -160,7 +158,7 @@ namespace BIMConnect.Utils
         /// A null torsor leaves that end's release untouched. Nothing is set when the beam has no
         /// analytical model.
         /// </summary>
-        public static void SetReleases(FamilyInstance element, GREXGeometryTorsor releaseStart, GREXGeometryTorsor releaseEnd)
+        public static void SetReleases(this FamilyInstance element, GREXGeometryTorsor releaseStart, GREXGeometryTorsor releaseEnd)
         {
             if (element == null || !element.IsBeam())
             {
@@ -198,7 +196,7 @@ namespace BIMConnect.Utils
         /// Extensions are written with the opposite sign, so a positive source extension shortens
         /// the beam. Zero values leave the existing parameter unchanged.
         /// </summary>
-        public static void SetExtensions(FamilyInstance element, FamilyProfileData data)
+        public static void SetExtensions(this FamilyInstance element, FamilyProfileData data)
         {
             if (element == null || data == null || !element.IsBeam())
             {

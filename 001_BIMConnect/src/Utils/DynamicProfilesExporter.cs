@@ -80,7 +80,7 @@ namespace BIMConnect.Utils
                     type.Name = symbol.Name;
                     type.Standard = symbol.Family.Name;
                     // Every exported type is marked as steel, whatever its shape.
-                    type.Family = eSectionFamily.SF_Steel; //only steel section are supported
+                    type.Family = eSectionFamily.eSectionFamily_Parametric; //only steel section are supported
 
                     return type;
                 }

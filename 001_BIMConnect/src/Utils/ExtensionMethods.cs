@@ -35,14 +35,126 @@ namespace BIMConnect.Utils
             { LanguageType.Chinese_Simplified, "CHS" }
         };
 
+        private const double MMPerFoot = 304.8;
+
         public static double FeetToMeter(this double value)
         {
             return value / FeetPerMeter;
         }
 
-        public static Polyline3d MeterToMM(this Polyline3d polyline)
+        public static double MeterToFeet(this double value)
         {
-            return polyline.TransformBy(new Matrix3d().SetToScaling(1000.0, new Point3d()));
+            return value * FeetPerMeter;
+        }
+
+        public static double FeetToMM(this double value)
+        {
+            return value * MMPerFoot;
+        }
+
+        public static double MMToFeet(this double value)
+        {
+            return value / MMPerFoot;
+        }
+
+        public static double MeterToMM(this double value)
+        {
+            return value * 1000.0;
+        }
+
+        public static double MMToMeter(this double value)
+        {
+            return value / 1000.0;
+        }
+
+        public static double FeetCubeToMeterCube(this double value)
+        {
+            return value / (FeetPerMeter * FeetPerMeter * FeetPerMeter);
+        }
+
+        public static XYZ FeetToMeter(this XYZ value) => value * FeetToMeter(1.0);
+        public static XYZ MeterToFeet(this XYZ value) => value * MeterToFeet(1.0);
+        public static XYZ MMToFeet(this XYZ value) => value * MMToFeet(1.0);
+
+        public static Point3d FeetToMeter(this Point3d value) => Scale(value, FeetToMeter(1.0));
+        public static Point3d MeterToFeet(this Point3d value) => Scale(value, MeterToFeet(1.0));
+        public static Point3d FeetToMM(this Point3d value) => Scale(value, FeetToMM(1.0));
+        public static Point3d MMToFeet(this Point3d value) => Scale(value, MMToFeet(1.0));
+        public static Point3d MeterToMM(this Point3d value) => Scale(value, MeterToMM(1.0));
+        public static Point3d MMToMeter(this Point3d value) => Scale(value, MMToMeter(1.0));
+
+        public static Polyline3d FeetToMeter(this Polyline3d value) => Scale(value, FeetToMeter(1.0));
+        public static Polyline3d MeterToFeet(this Polyline3d value) => Scale(value, MeterToFeet(1.0));
+        public static Polyline3d FeetToMM(this Polyline3d value) => Scale(value, FeetToMM(1.0));
+        public static Polyline3d MMToFeet(this Polyline3d value) => Scale(value, MMToFeet(1.0));
+        public static Polyline3d MeterToMM(this Polyline3d value) => Scale(value, MeterToMM(1.0));
+        public static Polyline3d MMToMeter(this Polyline3d value) => Scale(value, MMToMeter(1.0));
+
+        /// <summary>Unit conversions of a coordinate system change its origin only; its axes keep their length.</summary>
+        public static Matrix3d FeetToMeter(this Matrix3d value) => Scale(value, FeetToMeter(1.0));
+        public static Matrix3d MeterToFeet(this Matrix3d value) => Scale(value, MeterToFeet(1.0));
+        public static Matrix3d FeetToMM(this Matrix3d value) => Scale(value, FeetToMM(1.0));
+        public static Matrix3d MMToFeet(this Matrix3d value) => Scale(value, MMToFeet(1.0));
+        public static Matrix3d MeterToMM(this Matrix3d value) => Scale(value, MeterToMM(1.0));
+        public static Matrix3d MMToMeter(this Matrix3d value) => Scale(value, MMToMeter(1.0));
+
+        private static Point3d Scale(Point3d point, double factor)
+        {
+            return new Point3d(point.x * factor, point.y * factor, point.z * factor);
+        }
+
+        private static Polyline3d Scale(Polyline3d polyline, double factor)
+        {
+            return new Polyline3d(polyline).TransformBy(new Matrix3d().SetToScaling(factor, new Point3d()));
+        }
+
+        private static Matrix3d Scale(Matrix3d matrix, double factor)
+        {
+            matrix.GetCoordSystem(out Point3d origin, out Vector3d x, out Vector3d y, out Vector3d z);
+            return new Matrix3d().SetCoordSystem(Scale(origin, factor), x, y, z);
+        }
+
+        public static GREXGeometryPoint ToGeometryPoint(this XYZ point)
+        {
+            return new GREXGeometryPointClass { x = point.X, y = point.Y, z = point.Z };
+        }
+
+        public static GREXGeometryPoint ToGeometryPoint(this Point3d point)
+        {
+            return new GREXGeometryPointClass { x = point.x, y = point.y, z = point.z };
+        }
+
+        public static GREXGeometryVector ToGeometryVector(this XYZ vector)
+        {
+            return new GREXGeometryVectorClass { x = vector.X, y = vector.Y, z = vector.Z };
+        }
+
+        public static GREXGeometryVector ToGeometryVector(this Vector3d vector)
+        {
+            return new GREXGeometryVectorClass { x = vector.x, y = vector.y, z = vector.z };
+        }
+
+        public static Vector3d ToVector3d(this GREXDirection vector)
+        {
+            return new Vector3d(vector.x, vector.y, vector.z);
+        }
+
+        /// <summary>The coordinate system as a matrix: its z axis is x cross y.</summary>
+        public static Matrix3d ToMatrix3d(this GREXCoordinateSystem cs)
+        {
+            Vector3d x = cs.Xaxis.ToVector3d(), y = cs.Yaxis.ToVector3d();
+            return new Matrix3d().SetCoordSystem(cs.Origin.ToPoint3d(), x, y, x.CrossProduct(y));
+        }
+
+        public static GREXCoordinateSystem ToCoordinateSystem(this Matrix3d matrix)
+        {
+            matrix.GetCoordSystem(out Point3d origin, out Vector3d x, out Vector3d y, out Vector3d z);
+            return new GREXCoordinateSystemClass { Origin = origin.ToGeometryPoint(), Xaxis = x.ToGeometryVector(), Yaxis = y.ToGeometryVector() };
+        }
+
+        public static GREXCoordinateSystem TransformBy(this GREXCoordinateSystem cs, Matrix3d matrix)
+        {
+            return cs.ToMatrix3d().TransformBy(matrix).ToCoordinateSystem();
         }
 
         public static Point3d ToPoint3d(this XYZ point)
@@ -80,19 +192,90 @@ namespace BIMConnect.Utils
             return new XYZ(vector.x, vector.y, vector.z);
         }
 
-        /// <summary>The outline of an exchange model surface, its points in order.</summary>
+        /// <summary>The outline of an exchange model surface, closed, each point followed by the bulge of its segment.</summary>
         public static Polyline3d ToPolyline(this IGREXSurface surface)
         {
-            var polyline = new Polyline3d();
-            for (int i = 0; i < surface.NbOfPoints; i++)
+            return ToPolyline(surface.NbOfPoints, surface.get_Point, surface.get_Bulge, surface.Normal.ToVector3d());
+        }
+
+        /// <summary>The outline of an exchange model section in its own plane.</summary>
+        public static Polyline3d ToPolyline(this IGREXSection section)
+        {
+            return ToPolyline(section.NbOfPoints, section.get_Point, section.get_Bulge, Vector3d.kZAxis);
+        }
+
+        /// <summary>The outline made of the curves in order: lines and arcs, closed.</summary>
+        public static Polyline3d ToPolyline(this CurveArray curves)
+        {
+            var polyline = new Polyline3d(true);
+            foreach (Curve curve in curves)
             {
-                polyline.Append(surface.get_Point(i).ToPoint3d());
+                Point3d start = curve.GetEndPoint(0).ToPoint3d();
+                if (curve is Arc arc)
+                    polyline.Append(start, new VertexInfo(arc.Radius, arc.Center.ToPoint3d(), arc.Normal.ToVector3d()));
+                else
+                    polyline.Append(start);
+            }
+            return polyline;
+        }
+
+        /// <summary>Adds the outline's points to an exchange model surface, each followed by the bulge of its segment.</summary>
+        public static void AddPolyline(this IGREXSurface surface, Polyline3d polyline)
+        {
+            Point3d[] vertices = polyline.Vertices;
+            VertexInfo[] infos = polyline.VertexInformation;
+            for (int i = 0; i < vertices.Length; i++)
+            {
+                surface.AddPoint(vertices[i].ToGeometryPoint());
+                surface.AddBulge(infos[i].GetBulge(vertices[i], vertices[(i + 1) % vertices.Length], polyline.Normal));
+            }
+        }
+
+        /// <summary>The host curve loop of a closed outline: a line or an arc per segment.</summary>
+        public static CurveLoop ToCurveLoop(this Polyline3d polyline)
+        {
+            var loop = new CurveLoop();
+            Point3d[] vertices = polyline.Vertices;
+            VertexInfo[] infos = polyline.VertexInformation;
+            Vector3d normal = polyline.Normal;
+            for (int i = 0; i < vertices.Length; i++)
+            {
+                Point3d start = vertices[i], end = vertices[(i + 1) % vertices.Length];
+                double bulge = infos[i].GetBulge(start, end, normal);
+                if (bulge == 0.0)
+                {
+                    loop.Append(Line.CreateBound(start.ToXYZ(), end.ToXYZ()));
+                    continue;
+                }
+                // The arc's middle lies off the chord's middle by the sagitta, bulge times half the chord.
+                Vector3d chord = end.Subtract(start);
+                Point3d middle = start + chord * 0.5 + chord.CrossProduct(normal).Normalize() * (bulge * chord.GetLength() / 2.0);
+                loop.Append(Arc.Create(start.ToXYZ(), end.ToXYZ(), middle.ToXYZ()));
+            }
+            return loop;
+        }
+
+        public static CurveArray ToCurveArray(this IEnumerable<Curve> loop)
+        {
+            var curves = new CurveArray();
+            foreach (Curve curve in loop)
+                curves.Append(curve);
+            return curves;
+        }
+
+        private static Polyline3d ToPolyline(int count, Func<int, GREXGeometryPoint> point, Func<int, double> bulge, Vector3d normal)
+        {
+            var polyline = new Polyline3d(true);
+            for (int i = 0; i < count; i++)
+            {
+                Point3d start = point(i).ToPoint3d();
+                polyline.Append(start, new VertexInfo(start, point((i + 1) % count).ToPoint3d(), normal, bulge(i)));
             }
             return polyline;
         }
 
         /// <summary>True when the two vectors are parallel or opposite: the sine of their angle is below the tolerance.</summary>
-        public static bool IsParallelTo(this XYZ vector, XYZ other, double tolerance)
+        public static bool IsParallelTo(this XYZ vector, XYZ other, double tolerance = 1e-9)
         {
             var lengths = vector.GetLength() * other.GetLength();
             return lengths > 0 && vector.CrossProduct(other).GetLength() / lengths < tolerance;
@@ -120,6 +303,79 @@ namespace BIMConnect.Utils
         {
             var element = doc?.GetElement(reference);
             return element == null ? string.Empty : element.UniqueId;
+        }
+
+        /// <summary>A beam whose axis runs along z.</summary>
+        public static bool IsVertical(this IGREXBeam beam)
+        {
+            return beam.CADEnd.ToXYZ().Subtract(beam.CADStart.ToXYZ()).IsParallelTo(XYZ.BasisZ);
+        }
+
+        /// <summary>A wall whose location line is an arc.</summary>
+        public static bool IsCilindricalWall(this Element element)
+        {
+            return element is Wall && (element.Location as LocationCurve)?.Curve is Arc;
+        }
+
+        public static bool IsFooting(this FamilyInstance instance)
+        {
+            return instance.StructuralType == Autodesk.Revit.DB.Structure.StructuralType.Footing;
+        }
+
+        /// <summary>A plate of the older kind: an instance of one of the add-in's own "plate_" families.</summary>
+        public static bool IsOldSteelPlate(this Element element)
+        {
+            return (element as FamilyInstance)?.Symbol?.FamilyName.StartsWith(Objects.RevitPlateObsolete.FamilyPlate) == true;
+        }
+
+        public static bool IsConcreteBeam(this FamilyInstance instance)
+        {
+            return Autodesk.FamilyMapping.Utils.Utilities.IsBeam(instance) && instance.StructuralMaterialType == Autodesk.Revit.DB.Structure.StructuralMaterialType.Concrete;
+        }
+
+        public static bool IsConcreteColumn(this FamilyInstance instance)
+        {
+            return Autodesk.FamilyMapping.Utils.Utilities.IsColumn(instance) && instance.StructuralMaterialType == Autodesk.Revit.DB.Structure.StructuralMaterialType.Concrete;
+        }
+
+        /// <summary>The first planar face of the solid whose normal is the given one, within the tolerance.</summary>
+        public static PlanarFace GetPlanarFace(this Solid solid, XYZ normal, double tolerance)
+        {
+            return solid.Faces.OfType<PlanarFace>().FirstOrDefault(f => f.FaceNormal.IsAlmostEqualTo(normal, tolerance));
+        }
+
+        public static T GetPropertyValue<T>(this object obj, string name)
+        {
+            return (T)obj.GetType().GetProperty(name).GetValue(obj);
+        }
+
+        public static void SetPropertyValue<T>(this object obj, string name, T value)
+        {
+            obj.GetType().GetProperty(name).SetValue(obj, value);
+        }
+
+        /// <summary>The plane of a planar face, as a plane of the steel modeler.</summary>
+        public static Autodesk.AdvanceSteel.Geometry.Plane AsPlane(this Face face)
+        {
+            var planar = face as PlanarFace;
+            return planar == null ? null : new Autodesk.AdvanceSteel.Geometry.Plane(planar.Origin.ToPoint3d(), planar.FaceNormal.ToVector3d());
+        }
+
+        /// <summary>The face a host's openings are cut in: a wall's exterior side, else the top of its solid.</summary>
+        public static Face GetHostFace(this HostObject host)
+        {
+            if (host is Wall)
+            {
+                Reference side = HostObjectUtils.GetSideFaces(host, ShellLayerType.Exterior).FirstOrDefault();
+                return side == null ? null : host.GetGeometryObjectFromReference(side) as Face;
+            }
+            return host.GetSolids(new Options(), false).Select(s => s.GetPlanarFace(XYZ.BasisZ, 0.01)).FirstOrDefault(f => f != null);
+        }
+
+        /// <summary>The curve of the element's analytical model; null without one.</summary>
+        public static Curve GetAnalyticalCurve(this Element element)
+        {
+            return element.GetAnalyticalModel()?.GetCurve();
         }
     }
 }

@@ -1,5 +1,6 @@
 using Autodesk.FamilyMapping.FamilyProfile;
-using Autodesk.FamilyMapping.SectionMappingAdmin;
+using Autodesk.FamilyMapping;
+using Autodesk.FamilyMapping.Mapping;
 using System;
 
 namespace BIMConnect.Utils
@@ -30,11 +31,11 @@ namespace BIMConnect.Utils
                     // get rotation and isMirror values from XML
                     HasRecord = MappingUtils.GetRotationAndMirror(standard, type, out _angle, out _isMirror);
 
-                    if (!HasRecord && type == SyncObjectType.Columns)
+                    if (!HasRecord && type == SyncObjectType.Column)
                         _angle = -90.0;
 
                 }
-                else if (type == SyncObjectType.Columns)
+                else if (type == SyncObjectType.Column)
                 {
                     // For columns on the new mapping, W and T classes are rotated +90 degrees and
                     // all others -90 degrees.

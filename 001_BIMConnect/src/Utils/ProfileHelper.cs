@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Autodesk.AdvanceSteel.Geometry;
 using ADVANCEEXCHANGEMODELLib16;
+using Autodesk.FamilyMapping.Mapping;
 
 namespace BIMConnect.Utils
 {
@@ -127,8 +128,8 @@ namespace BIMConnect.Utils
             if (_profile.SectionStart is IGREXSectionType)
             {
                 GREXGeometryVector refOffset = (_profile.SectionStart as IGREXSectionType).getRefOffset(_referenceAxis);
-                x = refOffset.X;
-                y = refOffset.Y;
+                x = refOffset.x;
+                y = refOffset.y;
             }
             else
             {

@@ -29,7 +29,7 @@ namespace BIMConnect.Utils
         /// </summary>
         /// <param name="contour"></param>
         /// <returns></returns>
-        public static Asgx.Matrix3d GetCS(Asgx.Polyline3d contour)
+        public static Asgx.Matrix3d GetCS(this Asgx.Polyline3d contour)
         {
             // An invalid contour gets the identity matrix rather than an exception. A valid one
             // must have at least two vertices, or one vertex when it is a circle.
@@ -188,7 +188,7 @@ namespace BIMConnect.Utils
         /// <summary>
         /// Returns an empty list when the instance has no solids. Only the first solid is searched.
         /// </summary>
-        public static List<RevitCuttingPlane> GetCuttingPlanesFromFamilyInstance(Revit.FamilyInstance family, Document doc)
+        public static List<RevitCuttingPlane> GetCuttingPlanesFromFamilyInstance(this Revit.FamilyInstance family, Document doc)
         {
             Options opt = new Options() { DetailLevel = ViewDetailLevel.Fine };
             var solids = family.GetSolids(opt, true);
@@ -390,7 +390,7 @@ namespace BIMConnect.Utils
             return contours;
         }
 
-        public static Asgx.Matrix3d GetMatPhysCSStart(ADVANCEEXCHANGEMODELLib16.IGREXLine line)
+        public static Asgx.Matrix3d GetMatPhysCSStart(this ADVANCEEXCHANGEMODELLib16.IGREXLine line)
         {
             // A null line gives a default-constructed matrix, whereas the provider overload
             // returns the identity matrix.

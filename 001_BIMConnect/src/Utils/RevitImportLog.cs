@@ -32,18 +32,18 @@ namespace BIMConnect.Utils
         public RevitImportLog()
         {
             _dict = new Dictionary<SyncObjectType, SyncInfo>();
-            // Only these types are counted. Other types still get failure messages, labelled with
-            // the beam name.
-            _dict.Add(SyncObjectType.SyncBeamObjectType, new SyncInfo(0, BIMConnectResManager.GetString("S101")));
-            _dict.Add(SyncObjectType.SyncBoltObjectType, new SyncInfo(0, BIMConnectResManager.GetString("S102")));
-            _dict.Add(SyncObjectType.SyncBracingObjectType, new SyncInfo(0, BIMConnectResManager.GetString("S103")));
-            _dict.Add(SyncObjectType.SyncColumnObjectType, new SyncInfo(0, BIMConnectResManager.GetString("S104")));
-            _dict.Add(SyncObjectType.SyncConnInstanceObjectType, new SyncInfo(0, BIMConnectResManager.GetString("S105")));
-            _dict.Add(SyncObjectType.SyncConnTypeObjectType, new SyncInfo(0, BIMConnectResManager.GetString("S106")));
-            _dict.Add(SyncObjectType.SyncContourPlateObjectType, new SyncInfo(0, BIMConnectResManager.GetString("S108")));
-            _dict.Add(SyncObjectType.SyncEmbedPartObjectType, new SyncInfo(0, BIMConnectResManager.GetString("S109")));
-            _dict.Add(SyncObjectType.SyncGenericObjectType, new SyncInfo(0, BIMConnectResManager.GetString("S111")));
-            _dict.Add(SyncObjectType.SyncWeldObjectType, new SyncInfo(0, BIMConnectResManager.GetString("S119")));
+            // Only these types are counted. Other types still get failure messages, labelled as
+            // not mapped.
+            _dict.Add(SyncObjectType.Unknown, new SyncInfo(0, BIMConnectResManager.GetString("S101")));
+            _dict.Add(SyncObjectType.Wall, new SyncInfo(0, BIMConnectResManager.GetString("S102")));
+            _dict.Add(SyncObjectType.Plate, new SyncInfo(0, BIMConnectResManager.GetString("S103")));
+            _dict.Add(SyncObjectType.Joint, new SyncInfo(0, BIMConnectResManager.GetString("S104")));
+            _dict.Add(SyncObjectType.IsolatedFooting, new SyncInfo(0, BIMConnectResManager.GetString("S105")));
+            _dict.Add(SyncObjectType.ContinuousFooting, new SyncInfo(0, BIMConnectResManager.GetString("S106")));
+            _dict.Add(SyncObjectType.Column, new SyncInfo(0, BIMConnectResManager.GetString("S108")));
+            _dict.Add(SyncObjectType.Beam, new SyncInfo(0, BIMConnectResManager.GetString("S109")));
+            _dict.Add(SyncObjectType.Slab, new SyncInfo(0, BIMConnectResManager.GetString("S111")));
+            _dict.Add(SyncObjectType.Grid, new SyncInfo(0, BIMConnectResManager.GetString("S119")));
             _dict.Add(SyncObjectType.SyncCADObjectType, new SyncInfo(0, BIMConnectResManager.GetString("R196")));
             _dict.Add(SyncObjectType.SyncBeamPartObjectType, new SyncInfo(0, BIMConnectResManager.GetString("R197")));
             _dict.Add(SyncObjectType.SyncPointVertebraeObjectType, new SyncInfo(0, BIMConnectResManager.GetString("R198")));
@@ -64,7 +64,7 @@ namespace BIMConnect.Utils
                 return;
             }
             // Fallback label for failures whose type has no entry in the table.
-            string newType = _dict[SyncObjectType.SyncBeamObjectType].Name;
+            string newType = _dict[SyncObjectType.Unknown].Name;
             if (_dict.ContainsKey(syncType))
             {
                 if (element != null)

@@ -24,7 +24,7 @@ using Autodesk.Revit.ApplicationServices;
 
 namespace BIMConnect.Utils
 {
-    public class RevitLinkUtils
+    public static class RevitLinkUtils
     {
         #region Constants
         public const string GTC_GROUP = "IdGtcGroup";
@@ -49,7 +49,7 @@ namespace BIMConnect.Utils
 
         #region Revit specific methods
 
-        public static Document getActiveDocument(Autodesk.Revit.UI.UIApplication app)
+        public static Document getActiveDocument(this Autodesk.Revit.UI.UIApplication app)
         {
             UIDocument ui_doc = app.ActiveUIDocument;
             if (ui_doc != null) return ui_doc.Document;
@@ -361,7 +361,7 @@ namespace BIMConnect.Utils
         /// <summary>
         /// Return the parameter based on the name.
         /// </summary>
-        public static Parameter ParameterByName(Element element, string name)
+        public static Parameter ParameterByName(this Element element, string name)
         {
             if (element == null || string.IsNullOrEmpty(name)) { return null; }
             return element.LookupParameter(name);
@@ -795,7 +795,7 @@ namespace BIMConnect.Utils
         /// <summary>
         ///   Get end point for a Revit curve.
         /// </summary>
-        public static XYZ GetCurveEndPoint(Curve curve, int index)
+        public static XYZ GetCurveEndPoint(this Curve curve, int index)
         {
             // On failure the zero point is returned instead of throwing.
             XYZ retXYZ = new XYZ();
@@ -1342,7 +1342,7 @@ namespace BIMConnect.Utils
             {
                 IGREXSection section = TryCatch(() => line.SectionStart);
                 // Generic-family sections are skipped.
-                if (section != null && section.Family != eSectionFamily.Geneirc && section.ID == sectionID)
+                if (section != null && section.Family != eSectionFamily.eSectionFamily_Other && section.ID == sectionID)
                 {
                     GREXMaterial material = TryCatch(() => line.Material);
                     // Lines whose material cannot be read are ignored.
@@ -1350,7 +1350,7 @@ namespace BIMConnect.Utils
                     {
                         // The first concrete line fills concrete. Any later line reaching here
                         // while steel is empty fills steel, and the scan stops once both are set.
-                        if (concrete == null && material.MaterialType == eMaterialType.eMaterialConcrete)
+                        if (concrete == null && material.MaterialType == eMaterialType.kMaterialTypeConcrete)
                         {
                             concrete = line;
                         }

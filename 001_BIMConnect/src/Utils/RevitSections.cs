@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using AE = Autodesk.AdvanceSteel.Modelling;
 using ADVANCEEXCHANGEMODELLib16;
+using Autodesk.FamilyMapping.Mapping;
 using Autodesk.FamilyMapping;
 using Autodesk.FamilyMapping.FamilyProfile;
 using Autodesk.AdvanceSteel.Profiles;
@@ -122,7 +123,7 @@ namespace BIMConnect.Utils
                     section.Portioning = unfoldedBeam.Portioning;
                     section.Standard = standard;
                     section.Name = name;
-                    section.Family = eSectionFamily.cGREXSectionFamilyUnknownSection;
+                    section.Family = eSectionFamily.GREXSection_Custom;
                     IFamilyProfileInfo info = new FamilyInfoImpl(type, section.Standard, section.Name, section.Class, 
                         true, section is IGREXSectionType);
                     sectionStruct = new SectionStructure()
@@ -149,7 +150,7 @@ namespace BIMConnect.Utils
                     classNameUsed = profType.RunName;
                 }
 
-                const eSectionFamily family = eSectionFamily.cGREXSectionFamilyISection;
+                const eSectionFamily family = eSectionFamily.eSectionFamily_I;
                 // The Advance Steel mapping is tried first, then the Revit mapping. If both fail,
                 // the raw name pair is used as standard and name.
                 if (!MappingUtils.GetGTCProfileForAS(nameUsed, classNameUsed, out string standard, out string name)

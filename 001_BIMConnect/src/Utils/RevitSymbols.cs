@@ -1405,7 +1405,7 @@ namespace BIMConnect.Utils
         public static bool IsPSDynamic(IGREXSection section)
         {
             bool isDynamic = false;
-            if (section.Family == eSectionFamily.eSectYouValue)
+            if (section.Family == eSectionFamily.GREXSection_Custom)
             {
                 isDynamic = true;
             }

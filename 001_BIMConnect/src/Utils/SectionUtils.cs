@@ -1,6 +1,7 @@
 using Autodesk.AdvanceSteel.Geometry;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure.StructuralSections;
+using Autodesk.FamilyMapping.Mapping;
 using Autodesk.FamilyMapping.Utils;
 using System;
 using System.Linq;

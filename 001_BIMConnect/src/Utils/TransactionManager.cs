@@ -12,7 +12,7 @@ namespace BIMConnect.Utils
         /// <summary>
         /// Starts a new transaction and runs the method. If the transaction was started, it silently commits it.
         /// </summary>
-        public static T StartAndCommit<T>(RevitDB.Document doc, string name, Func<T> function, RevitDB.IFailuresPreprocessor preprocessor = null)
+        public static T StartAndCommit<T>(this RevitDB.Document doc, string name, Func<T> function, RevitDB.IFailuresPreprocessor preprocessor = null)
         {
             var result = default(T);
 

@@ -26,6 +26,12 @@ namespace Autodesk.FamilyMapping.Utils
             return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
         }
 
+        /// <summary>The value of an element's built-in parameter converted to T; default(T) when it has none.</summary>
+        public static T ParameterValue<T>(this Element element, BuiltInParameter parameterId)
+        {
+            return element == null ? default(T) : element.get_Parameter(parameterId).GetParameterValue<T>();
+        }
+
         /// <summary>
         /// Writes the value converted to the parameter's storage type. Returns false for a missing or read-only
         /// parameter or a null value.
@@ -42,6 +48,12 @@ namespace Autodesk.FamilyMapping.Utils
                 case StorageType.ElementId: return value is ElementId && parameter.Set(value as ElementId);
             }
             return false;
+        }
+
+        /// <summary>The same as SetParameterValue(ref parameter, value), for use on the parameter itself.</summary>
+        public static bool SetParameterValue<T>(this Parameter parameter, T value)
+        {
+            return SetParameterValue(ref parameter, value);
         }
     }
 }

@@ -38,6 +38,40 @@ namespace Autodesk.Revit.DB
 
         public static XYZ BasisZ => new XYZ(0.0, 0.0, 1.0);
 
+        public static XYZ Zero => new XYZ(0.0, 0.0, 0.0);
+
+        public static XYZ operator +(XYZ left, XYZ right) => left.Add(right);
+
+        public static XYZ operator -(XYZ left, XYZ right) => left.Subtract(right);
+
+        public static XYZ operator -(XYZ source) => source.Negate();
+
+        public static XYZ operator *(XYZ left, double value) => left.Multiply(value);
+
+        public static XYZ operator *(double value, XYZ right) => right.Multiply(value);
+
+        public static XYZ operator /(XYZ left, double value) => left.Divide(value);
+
+        public double this[int index] => index == 0 ? X : index == 1 ? Y : index == 2 ? Z : throw new ArgumentOutOfRangeException("index");
+
+        public XYZ Negate()
+        {
+            return new XYZ(-X, -Y, -Z);
+        }
+
+        /// <summary>
+        /// True when the points are within the tolerance of each other (1e-9 by default).
+        /// </summary>
+        public bool IsAlmostEqualTo(XYZ source, double tolerance)
+        {
+            return DistanceTo(source) <= tolerance;
+        }
+
+        public bool IsAlmostEqualTo(XYZ source)
+        {
+            return IsAlmostEqualTo(source, DefaultTolerance);
+        }
+
         public XYZ Add(XYZ source)
         {
             return new XYZ(X + source.X, Y + source.Y, Z + source.Z);
@@ -127,6 +161,30 @@ namespace Autodesk.Revit.DB
     /// </summary>
     public abstract class GeometryObject
     {
+        /// <summary>
+        /// Points that bound the object, for extents.
+        /// </summary>
+        internal static IEnumerable<XYZ> PointsOf(GeometryObject geometry)
+        {
+            if (geometry is Curve curve)
+            {
+                return curve.IsBound ? curve.Tessellate() : new List<XYZ>();
+            }
+            if (geometry is Face face)
+            {
+                return face.LoopPoints();
+            }
+            if (geometry is Solid solid)
+            {
+                var points = new List<XYZ>();
+                foreach (Face item in solid.Faces)
+                {
+                    points.AddRange(item.LoopPoints());
+                }
+                return points;
+            }
+            return new List<XYZ>();
+        }
     }
 
     /// <summary>
@@ -150,6 +208,18 @@ namespace Autodesk.Revit.DB
 
         public abstract IList<XYZ> Tessellate();
 
+        /// <summary>
+        /// The reference to the curve when it is the geometry of an element (a model curve).
+        /// </summary>
+        public Reference Reference { get; internal set; }
+
+        /// <summary>
+        /// The same curve running the other way.
+        /// </summary>
+        public abstract Curve CreateReversed();
+
+        internal abstract Curve CreateTransformed(Transform transform);
+
         protected static void CheckEndIndex(int index)
         {
             if (index != 0 && index != 1)
@@ -168,12 +238,33 @@ namespace Autodesk.Revit.DB
 
         private readonly XYZ start;
         private readonly XYZ end;
+        private readonly bool bound;
 
-        private Line(XYZ start, XYZ end)
+        private Line(XYZ start, XYZ end, bool bound = true)
         {
             this.start = start;
             this.end = end;
+            this.bound = bound;
         }
+
+        /// <summary>
+        /// An unbound line through the origin along the direction; its end points are the origin and the origin
+        /// plus the unit direction.
+        /// </summary>
+        public static Line CreateUnbound(XYZ origin, XYZ direction)
+        {
+            if (origin == null)
+            {
+                throw new ArgumentNullException(nameof(origin));
+            }
+            if (direction == null || direction.IsZeroLength())
+            {
+                throw new ArgumentException("The direction must not be zero.");
+            }
+            return new Line(origin, origin.Add(direction.Normalize()), false);
+        }
+
+        public XYZ Origin => start;
 
         public static Line CreateBound(XYZ endpoint1, XYZ endpoint2)
         {
@@ -197,9 +288,9 @@ namespace Autodesk.Revit.DB
         /// </summary>
         public XYZ Direction => end.Subtract(start).Normalize();
 
-        public override bool IsBound => true;
+        public override bool IsBound => bound;
 
-        public override double Length => start.DistanceTo(end);
+        public override double Length => bound ? start.DistanceTo(end) : double.PositiveInfinity;
 
         public override XYZ GetEndPoint(int index)
         {
@@ -216,6 +307,16 @@ namespace Autodesk.Revit.DB
         public override IList<XYZ> Tessellate()
         {
             return new List<XYZ> { start, end };
+        }
+
+        public override Curve CreateReversed()
+        {
+            return new Line(end, start, bound);
+        }
+
+        internal override Curve CreateTransformed(Transform transform)
+        {
+            return new Line(transform.OfPoint(start), transform.OfPoint(end), bound);
         }
     }
 
@@ -323,6 +424,16 @@ namespace Autodesk.Revit.DB
             return points;
         }
 
+        public override Curve CreateReversed()
+        {
+            return Create(GetEndPoint(1), GetEndPoint(0), Evaluate(0.5, true));
+        }
+
+        internal override Curve CreateTransformed(Transform transform)
+        {
+            return Create(transform.OfPoint(GetEndPoint(0)), transform.OfPoint(GetEndPoint(1)), transform.OfPoint(Evaluate(0.5, true)));
+        }
+
         private XYZ PointAtAngle(double angle)
         {
             return Center
@@ -332,13 +443,16 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>
-    /// An ordered list of geometry items, as the host's array classes keep them.
+    /// An ordered list of geometry items, as the host's array classes keep them; the add-in enumerates them with LINQ
+    /// (curveArray.ToList()).
     /// </summary>
-    public class GeometryArray<T> : IEnumerable
+    public class GeometryArray<T> : IEnumerable<T>
     {
         private readonly List<T> items = new List<T>();
 
         public int Size => items.Count;
+
+        public bool IsEmpty => items.Count == 0;
 
         [IndexerName("Items")]
         public T this[int index] => items[index];
@@ -353,32 +467,19 @@ namespace Autodesk.Revit.DB
             items.Add(item);
         }
 
-        public IEnumerator GetEnumerator()
+        public IEnumerator<T> GetEnumerator()
         {
             return items.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
     }
 
     public class CurveArray : GeometryArray<Curve>
     {
-    }
-
-    /// <summary>
-    /// An edge of a face, holding its curve.
-    /// </summary>
-    public class Edge : GeometryObject
-    {
-        private readonly Curve curve;
-
-        public Edge(Curve curve)
-        {
-            this.curve = curve ?? throw new ArgumentNullException(nameof(curve));
-        }
-
-        public IList<XYZ> Tessellate()
-        {
-            return curve.Tessellate();
-        }
     }
 
     /// <summary>
@@ -393,18 +494,5 @@ namespace Autodesk.Revit.DB
     /// </summary>
     public class EdgeArrayArray : GeometryArray<EdgeArray>
     {
-    }
-
-    /// <summary>
-    /// A face bounded by edge loops.
-    /// </summary>
-    public class Face : GeometryObject
-    {
-        public Face(EdgeArrayArray edgeLoops)
-        {
-            EdgeLoops = edgeLoops ?? new EdgeArrayArray();
-        }
-
-        public EdgeArrayArray EdgeLoops { get; }
     }
 }

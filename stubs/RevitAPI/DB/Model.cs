@@ -17,6 +17,8 @@ namespace Autodesk.Revit.DB
     public class Parameter
     {
         private object _value;
+        private readonly Func<Element, object> _get;
+        private readonly Action<Element, object> _set;
 
         internal Parameter(Element element, string name, StorageType storageType, BuiltInParameter builtIn)
         {
@@ -26,31 +28,65 @@ namespace Autodesk.Revit.DB
             BuiltInParameter = builtIn;
         }
 
+        /// <summary>A parameter whose value the element computes; without a setter it is read-only.</summary>
+        internal Parameter(Element element, string name, StorageType storageType, BuiltInParameter builtIn,
+                           Func<Element, object> get, Action<Element, object> set)
+            : this(element, name, storageType, builtIn)
+        {
+            _get = get;
+            _set = set;
+            IsReadOnly = set == null;
+        }
+
         public Element Element { get; }
         public Definition Definition { get; }
         public StorageType StorageType { get; }
         public BuiltInParameter BuiltInParameter { get; }
         public bool IsReadOnly { get; set; }
-        public bool HasValue => _value != null;
+        public bool HasValue => Value != null;
 
-        public string AsString() => StorageType == StorageType.String ? (string)_value : null;
-        public int AsInteger() => StorageType == StorageType.Integer && _value != null ? (int)_value : 0;
-        public double AsDouble() => StorageType == StorageType.Double && _value != null ? (double)_value : 0.0;
-        public ElementId AsElementId() => StorageType == StorageType.ElementId ? (ElementId)_value ?? ElementId.InvalidElementId : null;
+        private object Value => _get != null ? _get(Element) : _value;
+
+        public string AsString() => StorageType == StorageType.String ? (string)Value : null;
+        public int AsInteger() => StorageType == StorageType.Integer && Value != null ? (int)Value : 0;
+        public double AsDouble() => StorageType == StorageType.Double && Value != null ? (double)Value : 0.0;
+        public ElementId AsElementId() => StorageType == StorageType.ElementId ? (ElementId)Value ?? ElementId.InvalidElementId : null;
 
         public bool Set(string value) => Assign(StorageType.String, value);
         public bool Set(int value) => Assign(StorageType.Integer, value);
         public bool Set(double value) => Assign(StorageType.Double, value);
         public bool Set(ElementId value) => Assign(StorageType.ElementId, value);
 
+        /// <summary>Sets the value without a transaction, as the host does while it builds an element.</summary>
+        internal void Store(object value)
+        {
+            if (value is double && StorageType == StorageType.Integer)
+                value = (int)Math.Round((double)value);
+            else if (value is int && StorageType == StorageType.Double)
+                value = (double)(int)value;
+            if (_set != null)
+                _set(Element, value);
+            else
+                _value = value;
+        }
+
+        internal Parameter CopyTo(Element element)
+        {
+            var copy = _get != null ? new Parameter(element, Definition.Name, StorageType, BuiltInParameter, _get, _set)
+                                    : new Parameter(element, Definition.Name, StorageType, BuiltInParameter);
+            copy._value = _value;
+            copy.IsReadOnly = IsReadOnly;
+            return copy;
+        }
+
         private bool Assign(StorageType type, object value)
         {
             if (IsReadOnly)
-                throw new InvalidOperationException("The parameter is read-only.");
+                throw new Exceptions.InvalidOperationException("The parameter is read-only.");
             if (type != StorageType)
-                throw new ArgumentException("The value does not match the parameter's storage type.");
+                throw new Exceptions.InvalidOperationException("The value does not match the parameter's storage type.");
             Element.Document?.CheckModifiable();
-            _value = value;
+            Store(value);
             return true;
         }
     }
@@ -87,7 +123,24 @@ namespace Autodesk.Revit.DB
         {
             foreach (BuiltInCategory bic in Enum.GetValues(typeof(BuiltInCategory)))
                 if (bic != BuiltInCategory.INVALID)
-                    _items[bic] = new Category(bic, bic.ToString().Substring(4).Replace("Struct", "Structural "));
+                    _items[bic] = new Category(bic, NameOf(bic));
+        }
+
+        /// <summary>The category's name as the host shows it, made from the enum name: OST_StructuralFraming gives
+        /// "Structural Framing", OST_StructConnections "Structural Connections".</summary>
+        private static string NameOf(BuiltInCategory category)
+        {
+            string name = category.ToString().Substring(4);
+            if (name.StartsWith("Struct") && !name.StartsWith("Structural"))
+                name = "Structural" + name.Substring(6);
+            var text = new System.Text.StringBuilder();
+            for (int i = 0; i < name.Length; i++)
+            {
+                if (i > 0 && char.IsUpper(name[i]) && !char.IsUpper(name[i - 1]))
+                    text.Append(' ');
+                text.Append(name[i]);
+            }
+            return text.ToString();
         }
 
         public Category get_Item(BuiltInCategory categoryId)
@@ -143,6 +196,8 @@ namespace Autodesk.Revit.DB
     public class Options
     {
         public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Medium;
+        public bool ComputeReferences { get; set; }
+        public bool IncludeNonVisibleObjects { get; set; }
     }
 
     public class GeometryElement : IEnumerable<GeometryObject>
@@ -153,14 +208,6 @@ namespace Autodesk.Revit.DB
 
         public IEnumerator<GeometryObject> GetEnumerator() => _objects.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-
-    /// <summary>A closed volume; the stand-in keeps its volume, it has no geometry kernel.</summary>
-    public class Solid : GeometryObject
-    {
-        public Solid(double volume) { Volume = volume; }
-
-        public double Volume { get; }
     }
 
     public abstract class ElementFilter
@@ -217,61 +264,6 @@ namespace Autodesk.Revit.DB
 
         public IEnumerator<Element> GetEnumerator() => _doc.Elements.Where(e => _filters.All(f => f.PassesFilter(e))).ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-
-    public class Family : Element
-    {
-        private readonly List<ElementId> _symbolIds = new List<ElementId>();
-
-        public ISet<ElementId> GetFamilySymbolIds() => new HashSet<ElementId>(_symbolIds);
-    }
-
-    public class FamilySymbol : ElementType
-    {
-        public FamilySymbol(Family family)
-        {
-            Family = family;
-            Category = family.Category;
-        }
-
-        public Family Family { get; }
-    }
-
-    public class FamilyInstance : Element
-    {
-        public FamilyInstance(FamilySymbol symbol)
-        {
-            Symbol = symbol;
-            Category = symbol.Category;
-            TypeId = symbol.Id;
-        }
-
-        public FamilySymbol Symbol { get; }
-        public Structure.AnalyticalModel AnalyticalModel { get; set; }
-        public SweptProfile SweptProfile { get; set; }
-
-        public Structure.AnalyticalModel GetAnalyticalModel() => AnalyticalModel;
-        public bool HasSweptProfile() => SweptProfile != null;
-        public SweptProfile GetSweptProfile() => SweptProfile;
-    }
-
-    public class SweptProfile
-    {
-        private readonly Profile _profile;
-
-        public SweptProfile(Profile profile) { _profile = profile; }
-
-        public Profile GetSweptProfile() => _profile;
-    }
-
-    public class Profile
-    {
-        public CurveArray Curves { get; set; } = new CurveArray();
-    }
-
-    public class Grid : Element
-    {
-        public Curve Curve { get; protected set; }
     }
 
     public class DefinitionFile

@@ -22,8 +22,11 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             GUID = builder.Guid;
             SchemaName = builder.Name;
             VendorId = builder.VendorId;
-            Fields = new Dictionary<string, Type>(builder.Fields);
+            Fields = builder.Fields.ToDictionary(f => f.Name, f => f.ValueType);
+            _fields = builder.Fields.Select(f => new Field(this, f.Name, f.ValueType, f.UnitType)).ToList();
         }
+
+        private readonly List<Field> _fields;
 
         public Guid GUID { get; }
         public string SchemaName { get; }
@@ -32,14 +35,56 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public static IList<Schema> ListSchemas() => _schemas.ToList();
 
+        public IList<Field> ListFields() => _fields.ToList();
+
+        /// <summary>The field of the name; null when the schema has none.</summary>
+        public Field GetField(string fieldName) => _fields.FirstOrDefault(f => f.FieldName == fieldName);
+
         public static Schema Lookup(Guid guid) => _schemas.FirstOrDefault(s => s.GUID == guid);
 
         internal static void Add(Schema schema) => _schemas.Add(schema);
     }
 
+    /// <summary>A field of a schema: its name, value type (a container type for array and map fields) and unit type.</summary>
+    public class Field
+    {
+        internal Field(Schema schema, string name, Type valueType, UnitType unitType)
+        {
+            Schema = schema;
+            FieldName = name;
+            ValueType = valueType;
+            UnitType = unitType;
+        }
+
+        public Schema Schema { get; }
+        public string FieldName { get; }
+        public Type ValueType { get; }
+        public UnitType UnitType { get; }
+    }
+
+    public class FieldBuilder
+    {
+        internal FieldBuilder(string name, Type valueType)
+        {
+            Name = name;
+            ValueType = valueType;
+        }
+
+        internal string Name { get; }
+        internal Type ValueType { get; }
+        internal UnitType UnitType { get; private set; } = UnitType.UT_Undefined;
+
+        /// <summary>Values of a field with a unit type are kept in internal units.</summary>
+        public FieldBuilder SetUnitType(UnitType unitType)
+        {
+            UnitType = unitType;
+            return this;
+        }
+    }
+
     public class SchemaBuilder
     {
-        internal readonly Dictionary<string, Type> Fields = new Dictionary<string, Type>();
+        internal readonly List<FieldBuilder> Fields = new List<FieldBuilder>();
 
         public SchemaBuilder(Guid guid)
         {
@@ -59,9 +104,9 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public SchemaBuilder SetReadAccessLevel(AccessLevel level) { ReadAccess = level; return this; }
         public SchemaBuilder SetWriteAccessLevel(AccessLevel level) { WriteAccess = level; return this; }
 
-        public void AddSimpleField(string name, Type type) => AddField(name, type);
-        public void AddArrayField(string name, Type type) => AddField(name, typeof(IList<>).MakeGenericType(type));
-        public void AddMapField(string name, Type keyType, Type valueType) => AddField(name, typeof(IDictionary<,>).MakeGenericType(keyType, valueType));
+        public FieldBuilder AddSimpleField(string name, Type type) => AddField(name, type);
+        public FieldBuilder AddArrayField(string name, Type type) => AddField(name, typeof(IList<>).MakeGenericType(type));
+        public FieldBuilder AddMapField(string name, Type keyType, Type valueType) => AddField(name, typeof(IDictionary<,>).MakeGenericType(keyType, valueType));
 
         public Schema Finish()
         {
@@ -72,11 +117,13 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             return schema;
         }
 
-        private void AddField(string name, Type type)
+        private FieldBuilder AddField(string name, Type type)
         {
-            if (Fields.ContainsKey(name))
+            if (Fields.Any(f => f.Name == name))
                 throw new ArgumentException("The field already exists: " + name);
-            Fields[name] = type;
+            var field = new FieldBuilder(name, type);
+            Fields.Add(field);
+            return field;
         }
     }
 
@@ -123,6 +170,35 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IList<>))
                 stored = Activator.CreateInstance(typeof(List<>).MakeGenericType(type.GetGenericArguments()), value);
             _values[fieldName] = stored;
+        }
+
+        public T Get<T>(Field field) => Get<T>(field.FieldName);
+
+        /// <summary>The value converted from internal units to the display unit (for fields with a unit type).</summary>
+        public T Get<T>(Field field, DisplayUnitType unitTypeId) => (T)Convert(Get<T>(field.FieldName), v => UnitUtils.ConvertFromInternalUnits(v, unitTypeId));
+
+        public void Set<T>(Field field, T value) => Set(field.FieldName, value);
+
+        /// <summary>Keeps the value converted from the display unit to internal units (for fields with a unit type).</summary>
+        public void Set<T>(Field field, T value, DisplayUnitType unitTypeId)
+        {
+            if (field.UnitType == UnitType.UT_Undefined)
+                throw new ArgumentException("The field " + field.FieldName + " has no unit type.");
+            Set(field.FieldName, (T)Convert(value, v => UnitUtils.ConvertToInternalUnits(v, unitTypeId)));
+        }
+
+        /// <summary>Converts a double, an XYZ or a list of them.</summary>
+        private static object Convert(object value, Func<double, double> convert)
+        {
+            if (value is double number)
+                return convert(number);
+            if (value is XYZ point)
+                return new XYZ(convert(point.X), convert(point.Y), convert(point.Z));
+            if (value is IList<double> numbers)
+                return numbers.Select(convert).ToList();
+            if (value is IList<XYZ> points)
+                return points.Select(p => (XYZ)Convert(p, convert)).ToList();
+            return value;
         }
 
         private Type FieldType(string fieldName, Type requested)

@@ -19,6 +19,26 @@ namespace Autodesk.AdvanceSteel.Geometry
             SetToIdentity();
         }
 
+        public Matrix3d(Matrix3d source)
+        {
+            CopyFrom(source.m);
+        }
+
+        /// <summary>
+        /// A new identity matrix on every call.
+        /// </summary>
+        public static Matrix3d kIdentity => new Matrix3d();
+
+        /// <summary>
+        /// A new matrix that moves points by the vector.
+        /// </summary>
+        public static Matrix3d GetTranslation(Vector3d vector)
+        {
+            var result = new Matrix3d();
+            result.SetColumn(3, vector.x, vector.y, vector.z);
+            return result;
+        }
+
         /// <summary>
         /// Makes this the transform from the given coordinate system to world coordinates.
         /// </summary>
@@ -29,6 +49,115 @@ namespace Autodesk.AdvanceSteel.Geometry
             SetColumn(1, yAxis.x, yAxis.y, yAxis.z);
             SetColumn(2, zAxis.x, zAxis.y, zAxis.z);
             SetColumn(3, origin.x, origin.y, origin.z);
+            return this;
+        }
+
+        /// <summary>
+        /// Reads back the origin and the (not normalized) axes of the coordinate system.
+        /// </summary>
+        public void GetCoordSystem(out Point3d origin, out Vector3d xAxis, out Vector3d yAxis, out Vector3d zAxis)
+        {
+            origin = GetOrigin();
+            xAxis = GetX();
+            yAxis = GetY();
+            zAxis = GetZ();
+        }
+
+        public Point3d GetOrigin()
+        {
+            return new Point3d(m[0, 3], m[1, 3], m[2, 3]);
+        }
+
+        public Vector3d GetX()
+        {
+            return new Vector3d(m[0, 0], m[1, 0], m[2, 0]);
+        }
+
+        public Vector3d GetY()
+        {
+            return new Vector3d(m[0, 1], m[1, 1], m[2, 1]);
+        }
+
+        public Vector3d GetZ()
+        {
+            return new Vector3d(m[0, 2], m[1, 2], m[2, 2]);
+        }
+
+        /// <summary>
+        /// Applies the other matrix after this one, in place: this = matrix * this.
+        /// </summary>
+        public Matrix3d TransformBy(Matrix3d matrix)
+        {
+            CopyFrom(Multiply(matrix.m, m));
+            return this;
+        }
+
+        /// <summary>
+        /// In place: this = matrix * this.
+        /// </summary>
+        public Matrix3d PreMultBy(Matrix3d matrix)
+        {
+            return TransformBy(matrix);
+        }
+
+        /// <summary>
+        /// The transform from world coordinates into this coordinate system (the inverse).
+        /// </summary>
+        public Matrix3d WCS2This()
+        {
+            return GetInverse();
+        }
+
+        public static Matrix3d operator *(Matrix3d a, Matrix3d b)
+        {
+            var result = new Matrix3d();
+            result.CopyFrom(Multiply(a.m, b.m));
+            return result;
+        }
+
+        /// <summary>
+        /// Makes this a translation by the vector.
+        /// </summary>
+        public Matrix3d SetToTranslation(Vector3d vector)
+        {
+            SetToIdentity();
+            SetColumn(3, vector.x, vector.y, vector.z);
+            return this;
+        }
+
+        /// <summary>
+        /// Makes this a rotation by the angle (radians, counter-clockwise) about the axis through the origin.
+        /// </summary>
+        public Matrix3d SetToRotation(double angle, Vector3d axis)
+        {
+            SetToIdentity();
+            Vector3d[] columns = { Vector3d.kXAxis, Vector3d.kYAxis, Vector3d.kZAxis };
+            for (int i = 0; i < 3; i++)
+            {
+                Vector3d rotated = columns[i].RotateBy(angle, axis);
+                SetColumn(i, rotated.x, rotated.y, rotated.z);
+            }
+            return this;
+        }
+
+        /// <summary>
+        /// Makes this the transform that takes the first coordinate system onto the second.
+        /// </summary>
+        public Matrix3d SetToAlignCoordSys(Point3d fromOrigin, Vector3d fromXAxis, Vector3d fromYAxis, Vector3d fromZAxis,
+            Point3d toOrigin, Vector3d toXAxis, Vector3d toYAxis, Vector3d toZAxis)
+        {
+            Matrix3d from = new Matrix3d().SetCoordSystem(fromOrigin, fromXAxis, fromYAxis, fromZAxis);
+            Matrix3d to = new Matrix3d().SetCoordSystem(toOrigin, toXAxis, toYAxis, toZAxis);
+            CopyFrom(Multiply(to.m, from.GetInverse().m));
+            return this;
+        }
+
+        /// <summary>
+        /// Inverts this matrix in place.
+        /// </summary>
+        public Matrix3d Invert()
+        {
+            CopyFrom(GetInverse().m);
             return this;
         }
 

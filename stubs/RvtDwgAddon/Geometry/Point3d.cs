@@ -5,6 +5,7 @@ namespace Autodesk.AdvanceSteel.Geometry
 {
     /// <summary>
     /// Mutable 3D point. Methods that modify it work in place and return this.
+    /// Points compare equal (== and Equals) when they are within 1e-9 of each other.
     /// </summary>
     public class Point3d
     {
@@ -33,6 +34,11 @@ namespace Autodesk.AdvanceSteel.Geometry
         }
 
         /// <summary>
+        /// A new point at the origin on every call.
+        /// </summary>
+        public static Point3d kOrigin => new Point3d();
+
+        /// <summary>
         /// Moves this point by the vector.
         /// </summary>
         public Point3d Add(Vector3d vector)
@@ -57,10 +63,76 @@ namespace Autodesk.AdvanceSteel.Geometry
             return this;
         }
 
+        /// <summary>
+        /// A new point: this one moved along the direction onto the plane.
+        /// </summary>
+        public Point3d Project(Plane plane, Vector3d direction)
+        {
+            return Curve3d.ProjectPoint(this, plane, direction);
+        }
+
+        /// <summary>
+        /// A new point: the foot of this one on the plane.
+        /// </summary>
+        public Point3d OrthoProject(Plane plane)
+        {
+            return plane.GetClosestPointTo(this);
+        }
+
         public double DistanceTo(Point3d other)
         {
             return Subtract(other).GetLength();
         }
 
+        /// <summary>
+        /// Within 1e-9 of the other point.
+        /// </summary>
+        public bool IsEqualTo(Point3d other)
+        {
+            return Equals(other);
+        }
+
+        public override bool Equals(object obj)
+        {
+            var other = obj as Point3d;
+            return !ReferenceEquals(other, null) && DistanceTo(other) <= EqualPointTolerance;
+        }
+
+        /// <summary>
+        /// Constant, because equality is within a tolerance.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return 0;
+        }
+
+        public static bool operator ==(Point3d a, Point3d b)
+        {
+            if (ReferenceEquals(a, null))
+            {
+                return ReferenceEquals(b, null);
+            }
+            return a.Equals(b);
+        }
+
+        public static bool operator !=(Point3d a, Point3d b)
+        {
+            return !(a == b);
+        }
+
+        public static Point3d operator +(Point3d point, Vector3d vector)
+        {
+            return new Point3d(point.x + vector.x, point.y + vector.y, point.z + vector.z);
+        }
+
+        public static Point3d operator -(Point3d point, Vector3d vector)
+        {
+            return new Point3d(point.x - vector.x, point.y - vector.y, point.z - vector.z);
+        }
+
+        public static Vector3d operator -(Point3d a, Point3d b)
+        {
+            return a.Subtract(b);
+        }
     }
 }

@@ -38,6 +38,11 @@ namespace Autodesk.AdvanceSteel.Geometry
 
         public static Vector3d kZAxis => new Vector3d(0.0, 0.0, 1.0);
 
+        /// <summary>
+        /// The Z axis of the identity coordinate system, used as a default direction.
+        /// </summary>
+        public static Vector3d kIdentity => kZAxis;
+
         public double GetLength()
         {
             return Math.Sqrt(x * x + y * y + z * z);
@@ -160,6 +165,85 @@ namespace Autodesk.AdvanceSteel.Geometry
                 return true;
             }
             return CrossProduct(other).GetLength() / lengths <= ParallelTolerance;
+        }
+
+        public bool IsZeroLength()
+        {
+            return GetLength() <= ParallelTolerance;
+        }
+
+        /// <summary>
+        /// Parallel or opposite within tolerance.EqualVector (sine of the angle); a zero vector is
+        /// parallel to any vector.
+        /// </summary>
+        public bool IsParallelTo(Vector3d other, Tol tolerance)
+        {
+            double lengths = GetLength() * other.GetLength();
+            if (lengths == 0.0)
+            {
+                return true;
+            }
+            return CrossProduct(other).GetLength() / lengths <= tolerance.EqualVector;
+        }
+
+        public bool IsPerpendicularTo(Vector3d other)
+        {
+            return IsPerpendicularTo(other, new Tol(ParallelTolerance, ParallelTolerance));
+        }
+
+        /// <summary>
+        /// The cosine of the angle is within tolerance.EqualVector of zero; false for a zero vector.
+        /// </summary>
+        public bool IsPerpendicularTo(Vector3d other, Tol tolerance)
+        {
+            double lengths = GetLength() * other.GetLength();
+            if (lengths == 0.0)
+            {
+                return false;
+            }
+            return Math.Abs(DotProduct(other)) / lengths <= tolerance.EqualVector;
+        }
+
+        /// <summary>
+        /// Parallel and pointing the same way.
+        /// </summary>
+        public bool IsCodirectionalTo(Vector3d other)
+        {
+            return IsCodirectionalTo(other, new Tol(ParallelTolerance, ParallelTolerance));
+        }
+
+        public bool IsCodirectionalTo(Vector3d other, Tol tolerance)
+        {
+            return IsParallelTo(other, tolerance) && DotProduct(other) > 0.0;
+        }
+
+        /// <summary>
+        /// Transforms this vector in place; the translation of the matrix is ignored.
+        /// </summary>
+        public Vector3d TransformBy(Matrix3d matrix)
+        {
+            matrix.Apply(ref x, ref y, ref z, false);
+            return this;
+        }
+
+        public static Vector3d operator -(Vector3d vector)
+        {
+            return new Vector3d(-vector.x, -vector.y, -vector.z);
+        }
+
+        public static Vector3d operator +(Vector3d a, Vector3d b)
+        {
+            return new Vector3d(a.x + b.x, a.y + b.y, a.z + b.z);
+        }
+
+        public static Vector3d operator -(Vector3d a, Vector3d b)
+        {
+            return new Vector3d(a.x - b.x, a.y - b.y, a.z - b.z);
+        }
+
+        public static Vector3d operator /(Vector3d vector, double value)
+        {
+            return new Vector3d(vector.x / value, vector.y / value, vector.z / value);
         }
 
         public static Vector3d operator *(Vector3d vector, double value)

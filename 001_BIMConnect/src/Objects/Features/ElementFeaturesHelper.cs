@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.AdvanceSteel.Geometry;
 using Autodesk.Revit.DB;
 using BIMConnect.Utils;
+using Plane = Autodesk.AdvanceSteel.Geometry.Plane;
 
 namespace BIMConnect.Objects.Features
 {
@@ -176,7 +177,7 @@ namespace BIMConnect.Objects.Features
             }
             return face;
         }
-        public static List<Polyline3d> GetFaceContours(Face face)
+        public static List<Polyline3d> GetFaceContours(this Face face)
         {
             List<Polyline3d> contours = new List<Polyline3d>();
             if (face == null)

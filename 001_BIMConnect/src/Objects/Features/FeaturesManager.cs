@@ -161,7 +161,7 @@ namespace BIMConnect.Objects.Features
                     RevitFeatureBase f = null;
                     switch (hole.Type)
                     {
-                        case eHoleType.HT_ROUND:
+                        case eHoleType.kRoundHole:
                             {
                                 f = new RevitRoundHole();
                                 break;

@@ -12,7 +12,6 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.UI;
-using BIMConnect.Objects.Structural;
 using BIMConnect.Utils;
 using RevitAPI = Autodesk.Revit.DB;
 

@@ -59,7 +59,7 @@ namespace BIMConnect.Objects.Features
         /// </summary>
         public override SyncObjectType SyncType
         {
-            get { return SyncObjectType.FEATURE_CONNECTIONHOLE; }
+            get { return SyncObjectType.Hole; }
         }
 
         /// <summary>

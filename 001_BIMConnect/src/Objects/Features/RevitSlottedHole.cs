@@ -28,7 +28,7 @@ namespace BIMConnect.Objects.Features
         {
             // Slotted holes are tagged as slab holes, which replaces the bolt clearance default
             // set in the base constructor.
-            HoleType = eHoleType.EXT_SLAB_HOLE;
+            HoleType = eHoleType.HT_SLOTTED;
             Length = 1;
         }
 
