@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -16,6 +17,14 @@ namespace BIMConnect.Tests
     {
         public const string LibraryPath = "/data/Content/Libraries/US Metric";
         private static bool _started;
+
+        static TestHost()
+        {
+            // The user's application data (the mapping choices and the family index) start empty for each run.
+            string data = Path.Combine(Path.GetTempPath(), "BIMConnectTests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+        }
 
         public static UIApplication Start(LanguageType language = LanguageType.English_USA, bool clearSettings = true)
         {

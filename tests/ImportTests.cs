@@ -16,12 +16,6 @@ namespace BIMConnect.Tests
         private static readonly string TestDir = Path.GetDirectoryName(new Uri(typeof(ImportTests).Assembly.CodeBase).LocalPath);
         private static readonly string ContentDir = Path.Combine(TestDir, "..", "..", "..", "..", "stubs", "Host", "Content", "Libraries", "US Metric");
 
-        static ImportTests()
-        {
-            // The mapping dialog stores the user's choices for later runs: each run starts without them.
-            File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Autodesk", "FamilyMapping", "UserSectionMappings.xml"));
-        }
-
         public static string Data(string name) => Path.Combine(TestDir, "Data", name);
 
         /// <summary>
@@ -66,15 +60,18 @@ namespace BIMConnect.Tests
             return app;
         }
 
-        private static void Map(BIMConnectImportMappingDlg dlg, string section, string family, string type)
+        /// <summary>Picks the family type for the section's row; a section mapped by an earlier test has no row.</summary>
+        public static void Map(BIMConnectImportMappingDlg dlg, string section, string family, string type)
         {
             var grid = (DataGridView)dlg.Controls.Find("m_dataGridView", true).Single();
-            var row = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[1].Value == section);
-            row.Cells[3].Value = family;
-            row.Cells[4].Value = type;
+            foreach (var row in grid.Rows.Cast<DataGridViewRow>().Where(r => (string)r.Cells[1].Value == section))
+            {
+                row.Cells[3].Value = family;
+                row.Cells[4].Value = type;
+            }
         }
 
-        private static string Describe(FamilyInstance instance)
+        public static string Describe(FamilyInstance instance)
         {
             var curve = ((LocationCurve)instance.Location).Curve;
             return string.Join(" ", instance.Symbol.FamilyName, instance.Symbol.Name, instance.Document.GetElement(instance.LevelId)?.Name,
@@ -85,14 +82,17 @@ namespace BIMConnect.Tests
         public void SdnfImportMapsTheUnknownSectionsAndCreatesTheMembers()
         {
             var app = StartWithFamilies();
+            bool shown = false;
             var doc = Import(app, ImportExportFormat.kSDNF, Data("frame.sdnf"), dlg =>
             {
+                shown = true;
                 Map(dlg, "W310X60", "M_W-Wide Flange", "W310X60");
                 Map(dlg, "UB305X165X40", "M_W-Wide Flange", "W410X46.1");
                 Map(dlg, "W250X73", "M_W-Wide Flange-Column", "W250X73");
                 dlg.Controls.Find("buttonOK", true).OfType<Button>().Single().PerformClick();
             });
 
+            Assert.True(shown);
             // The file names no levels: the beams make one at their height, the columns one at their base.
             Assert.Equal(new[]
             {
@@ -104,6 +104,143 @@ namespace BIMConnect.Tests
             string report = File.ReadAllText(Path.Combine(Path.GetTempPath(), "ASAC_Import_log "));
             Assert.Contains("Beam : 2", report);
             Assert.Contains("Column : 2", report);
+        }
+    }
+
+    public class ImportFormatTests
+    {
+        [Fact]
+        public void SmlxImportAddsTheGridLinesAndTheMembersOnTheFileLevels()
+        {
+            var app = ImportTests.StartWithFamilies();
+            var doc = ImportTests.Import(app, ImportExportFormat.kSMLX, ImportTests.Data("frame.smlx"), dlg =>
+            {
+                ImportTests.Map(dlg, "W310X60", "M_W-Wide Flange", "W310X60");
+                ImportTests.Map(dlg, "W250X73", "M_W-Wide Flange-Column", "W250X73");
+                dlg.Controls.Find("buttonOK", true).OfType<Button>().Single().PerformClick();
+            });
+            Assert.Equal(new[] { "1", "A", "B" }, new FilteredElementCollector(doc).OfClass(typeof(Grid)).Select(g => g.Name).OrderBy(n => n));
+            Assert.Equal(new[]
+            {
+                "M_W-Wide Flange W310X60 Level 2 (0,0,3) (6,0,3)",
+                "M_W-Wide Flange-Column W250X73 Level 1 (0,0,0) (0,0,3)"
+            }, new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Select(ImportTests.Describe));
+        }
+    }
+
+    public class ImportRuleTests
+    {
+        private static UIApplication StartWithFamilyW()
+        {
+            var app = TestHost.Start(clearSettings: false);
+            var doc = app.ActiveUIDocument.Document;
+            using (var t = new Transaction(doc, "Load"))
+            {
+                t.Start();
+                doc.LoadFamily(ImportTests.Data("W.rfa"), out Family family);
+                t.Commit();
+            }
+            return app;
+        }
+
+        private static string[] Instances(Document doc) =>
+            new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Select(ImportTests.Describe).ToArray();
+
+        [Fact]
+        public void SdnfLengthsReachTheModelInMetresWhateverTheFileUnitAndVersion()
+        {
+            GREXModel feet = new GREXModelClass(), mm = new GREXModelClass();
+            Assert.True(new ExchangeFormatsManager(ImportExportFormat.kSDNF, false).Execute(ref feet, ImportTests.Data("frame-feet.sdnf")));
+            Assert.Equal("2.0", GREXFileReaders.LastSDNFVersion);
+            Assert.True(new ExchangeFormatsManager(ImportExportFormat.kSDNF, false).Execute(ref mm, ImportTests.Data("frame.sdnf")));
+            Assert.Equal("3.0", GREXFileReaders.LastSDNFVersion);
+
+            var inFeet = ((IGREXModel)feet).Objects.OfType<GREXBeam>().Single();
+            var inMM = ((IGREXModel)mm).Objects.OfType<GREXBeam>().First();
+            Assert.Equal(6.096, inFeet.CADEnd.x, 6);
+            Assert.Equal(3.048, inFeet.CADEnd.z, 6);
+            Assert.Equal(6.0, inMM.CADEnd.x, 6);
+            Assert.Equal(3.0, inMM.CADEnd.z, 6);
+        }
+
+        [Fact]
+        public void Cis2AndUnreadableFilesLeaveTheModelEmpty()
+        {
+            GREXModel model = new GREXModelClass();
+            Assert.False(new ExchangeFormatsManager(ImportExportFormat.kCIS2, false).Execute(ref model, ImportTests.Data("frame.sdnf")));
+            Assert.False(new ExchangeFormatsManager(ImportExportFormat.kSMLX, false).Execute(ref model, ImportTests.Data("frame.sdnf")));
+            Assert.Empty(((IGREXModel)model).Objects);
+        }
+
+        [Fact]
+        public void QueueGivesLowestRankFirstAndEqualRanksInArrivalOrder()
+        {
+            var queue = new PriorityQueue<double, IGREXObject>();
+            var evaluator = new GREXObjectEvaluator();
+            IGREXObject joint = new GREXJointClass(), bolt = new GREXBoltPatternClass(), beam = new GREXBeamClass(), column = new GREXColumnClass(),
+                footing = new GREXFootingCClass(), wall = new GREXWall(), grid = new GREXGridClass();
+            foreach (var obj in new[] { joint, bolt, beam, footing, column, wall, grid })
+                queue.Enqueue(obj, evaluator);
+            var order = new System.Collections.Generic.List<IGREXObject>();
+            while (queue.HasItems)
+                order.Add(queue.Dequeue());
+            Assert.Equal(new[] { grid, wall, beam, column, footing, bolt, joint }, order);
+            Assert.Null(queue.Dequeue());
+            Assert.All(order, o => Assert.InRange(evaluator.GetPriority(o), -0.5, 99.5));
+        }
+
+        [Fact]
+        public void LevelForAHeightIsTheHighestAtOrBelowItOrANewOne()
+        {
+            var app = TestHost.Start(clearSettings: false);
+            var doc = app.ActiveUIDocument.Document;
+            using (var t = new Transaction(doc, "Levels"))
+            {
+                t.Start();
+                Level ground = Level.Create(doc, 0), first = Level.Create(doc, 10);
+                Assert.Same(ground, RevitLevels.GetRevitLevel(app, 5));
+                Assert.Same(first, RevitLevels.GetRevitLevel(app, 10.00001));
+                Assert.Same(first, RevitLevels.GetRevitLevel(app, 8, 12));
+                Assert.Same(ground, RevitLevels.GetRevitLevel(app, 5, 0));
+                Level below = RevitLevels.GetRevitLevel(app, -3);
+                Assert.Equal(-3, below.Elevation, 6);
+                Assert.Equal(3, new FilteredElementCollector(doc).OfClass(typeof(Level)).Count());
+                t.Commit();
+            }
+        }
+
+        [Fact]
+        public void SectionsResolveByFamilyTypeAndTheOthersGoToTheDialog()
+        {
+            var app = StartWithFamilyW();
+            var doc = app.ActiveUIDocument.Document;
+            var known = new Autodesk.FamilyMapping.FamilyDescriptor("W200X46", "W", "AISC", Autodesk.FamilyMapping.SyncObjectType.Column, false, false);
+            var unknown = new Autodesk.FamilyMapping.FamilyDescriptor("HEA200", "HEA", "EURO", Autodesk.FamilyMapping.SyncObjectType.Column, false, false);
+            var asBeam = new Autodesk.FamilyMapping.FamilyDescriptor("W200X46", "W", "AISC", Autodesk.FamilyMapping.SyncObjectType.Beam, false, false);
+            var unresolved = Autodesk.FamilyMapping.FamilyMappingUtils.Instance.ResolveDescriptors(
+                new Autodesk.IndexingService.Service(RevitLinkUtils.GetOrCreateUserApplicationPath()), new ProfileDataProvider(), doc,
+                new Autodesk.FamilyMapping.FamilyDescriptorArray { known, unknown, asBeam });
+            Assert.Equal(new[] { unknown, asBeam }, unresolved);
+            Assert.NotEqual(ElementId.InvalidElementId, Autodesk.FamilyMapping.FamilyMappingUtils.Instance.GetSymbolId("AISC", "W200X46", Autodesk.FamilyMapping.SyncObjectType.Column));
+        }
+
+        [Fact]
+        public void AnObjectItsWrapperRefusesIsLeftOutAndTheRestComesIn()
+        {
+            var app = StartWithFamilyW();
+            var doc = ImportTests.Import(app, ImportExportFormat.kSMLX, ImportTests.Data("refused.smlx"));
+            Assert.Equal(new[] { "W W200X46 Level 1 (0,0,0) (0,0,3)" }, Instances(doc));
+        }
+
+        [Fact]
+        public void AnEmptyFileOrACancelledMappingCreatesNothing()
+        {
+            var app = ImportTests.StartWithFamilies();
+            var doc = ImportTests.Import(app, ImportExportFormat.kSMLX, ImportTests.Data("empty.smlx"));
+            Assert.Empty(Instances(doc));
+            doc = ImportTests.Import(app, ImportExportFormat.kSMLX, ImportTests.Data("unknown.smlx"),
+                                     dlg => dlg.Controls.Find("buttonCancel", true).OfType<Button>().Single().PerformClick());
+            Assert.Empty(Instances(doc));
         }
     }
 
