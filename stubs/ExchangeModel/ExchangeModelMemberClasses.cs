@@ -355,6 +355,12 @@ namespace ADVANCEEXCHANGEMODELLib16
         public string PostIt { get; set; } = string.Empty;
         public GREXMaterial Material { get; set; }
         public GREXLevel Level { get; set; }
+        public GREXGeometryPoint CADStart { get; set; } = new GREXGeometryPointClass();
+        public GREXGeometryPoint CADEnd { get; set; } = new GREXGeometryPointClass();
+        public IGREXSection SectionStart { get; set; }
+
+        /// <summary>The wall the footing carries; none when not given.</summary>
+        public GREXWall Wall { get; set; }
     }
 
     /// <summary>An isolated footing: a block of the given width, length and height placed at its origin.</summary>

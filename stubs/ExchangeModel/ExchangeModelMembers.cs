@@ -216,8 +216,14 @@ namespace ADVANCEEXCHANGEMODELLib16
     {
     }
 
+    /// <summary>A continuous footing: a member along the line of the wall it carries, with a rectangular section
+    /// ("WebWidth" its width, "WebHeight" its thickness).</summary>
     public interface GREXFootingC : IGREXMember
     {
+        GREXGeometryPoint CADStart { get; set; }
+        GREXGeometryPoint CADEnd { get; set; }
+        IGREXSection SectionStart { get; set; }
+        GREXWall Wall { get; set; }
     }
 
     public interface IGREXFootingI : IGREXMember

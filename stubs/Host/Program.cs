@@ -1,12 +1,19 @@
 // Host example: a stand-in for the host application's start. It reads the add-in manifest, creates the
 // application with one document, starts the add-in's application class, runs the commands named on the command
-// line in order (their dialogs are real windows), raises Idling after each, and prints the document's elements.
+// line in order (their dialogs are real windows), raises Idling after each, and prints the document's elements with
+// the steel objects tied to them.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
+using Autodesk.AdvanceSteel.CADAccess;
+using Autodesk.AdvanceSteel.Connection;
+using Autodesk.AdvanceSteel.ConstructionTypes;
+using Autodesk.AdvanceSteel.Geometry;
+using Autodesk.AdvanceSteel.Modelling;
+using Autodesk.AdvanceSteel.Runtime;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -87,6 +94,22 @@ namespace Host
             return Activator.CreateInstance(assembly.GetType((string)addin.Element("FullClassName"), true));
         }
 
+        /// <summary>The steel object the steel add-on ties to the element, with its thickness and features.</summary>
+        private static void PrintSteel(Document doc, Element element)
+        {
+            var steel = doc.GetFilerObject(new Reference(element)) as AtomicElement;
+            if (steel == null)
+                return;
+            string thickness = steel is PlateBase plate ? " " + plate.Thickness + " mm" : "";
+            if (steel is Plate flat)
+                thickness += ", outline" + string.Concat(flat.GetOuterContour(new Matrix3d(), false, false, Autodesk.AdvanceSteel.Modeler.BodyContext.eBodyContext.kNormal).Vertices.Select(v => " " + Text(v)));
+            var features = steel.GetFeatures(true).Select(DatabaseManager.Open).Where(f => f != null)
+                                .Select(f => f is ConnectionHoleFeature hole ? "hole " + hole.Hole.Diameter + " mm at " + Text(hole.CS.GetOrigin()) : f.GetType().Name);
+            Console.WriteLine("    steel " + steel.GetType().Name + thickness + string.Concat(features.Select(f => "; " + f)));
+        }
+
+        private static string Text(Point3d p) => string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0.#},{1:0.#},{2:0.#})", p.x, p.y, p.z);
+
         private static void Print(Document doc)
         {
             Console.WriteLine("Elements of " + doc.Title + ":");
@@ -99,6 +122,7 @@ namespace Host
                                 : element.Location is LocationCurve curve ? curve.Curve.GetEndPoint(0) + " - " + curve.Curve.GetEndPoint(1) : "";
                 Console.WriteLine(string.Join(" | ", element.Id, element.Category?.Name ?? "", family, type?.Name ?? "", level, location,
                                               element.GetType().Name, element.Name));
+                PrintSteel(doc, element);
             }
             foreach (var failure in doc.Failures)
                 Console.WriteLine("Warning: " + failure.GetDescriptionText());

@@ -1,5 +1,6 @@
 // Stand-in for the host application's application services (Autodesk.Revit.ApplicationServices): a plain stand-in
 // of a host program.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using Autodesk.Revit.DB;
@@ -55,6 +56,11 @@ namespace Autodesk.Revit.ApplicationServices
         }
 
         public Creation.Application Create { get; }
+
+        /// <summary>The session's active document (a UIDocument) and Idling handlers, which every UIApplication of this
+        /// application shares.</summary>
+        internal object ActiveUIDocument { get; set; }
+        internal List<Delegate> Idling { get; } = new List<Delegate>();
         public string SharedParametersFilename { get; set; } = string.Empty;
 
         /// <summary>The folder of the family templates; the host example sets it.</summary>

@@ -206,7 +206,7 @@ namespace Autodesk.Revit.Creation
                     break;
                 default:
                     instance.AddBuiltIn(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM, StorageType.Double,
-                        (location as LocationPoint)?.Point.Z - level?.ProjectElevation ?? 0.0);
+                        ((location as LocationPoint)?.Point.Z ?? 0.0) - (level?.ProjectElevation ?? 0.0));
                     if (structuralType == StructuralType.Footing)
                         instance.Analytical = new AnalyticalModel(instance);
                     break;

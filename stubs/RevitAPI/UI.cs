@@ -2,6 +2,7 @@
 // a plain stand-in of a host program.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 
@@ -21,17 +22,32 @@ namespace Autodesk.Revit.UI
         public Document Document { get; }
     }
 
+    /// <summary>The host's session as the add-in sees it; every UIApplication of the same Application shares the active
+    /// document and the Idling event, as in the host.</summary>
     public class UIApplication
     {
         public UIApplication(Application application) { Application = application; }
 
         public Application Application { get; }
-        public UIDocument ActiveUIDocument { get; set; }
 
-        public event EventHandler<Events.IdlingEventArgs> Idling;
+        public UIDocument ActiveUIDocument
+        {
+            get { return Application.ActiveUIDocument as UIDocument; }
+            set { Application.ActiveUIDocument = value; }
+        }
+
+        public event EventHandler<Events.IdlingEventArgs> Idling
+        {
+            add { Application.Idling.Add(value); }
+            remove { Application.Idling.Remove(value); }
+        }
 
         /// <summary>Called by the host when it has nothing else to do.</summary>
-        public void RaiseIdling() => Idling?.Invoke(this, new Events.IdlingEventArgs());
+        public void RaiseIdling()
+        {
+            foreach (var handler in Application.Idling.OfType<EventHandler<Events.IdlingEventArgs>>().ToList())
+                handler(this, new Events.IdlingEventArgs());
+        }
     }
 
     public class UIControlledApplication

@@ -141,8 +141,10 @@ namespace BIMConnect.Objects
 										}
 										// The join is centred on the start point and spans the
 										// full edge length, e.g. a 400 mm edge gives start and end
-										// 200 mm either side; if no edge qualified, direction is
-										// still null here.
+										// 200 mm either side; a relation for which no edge
+										// qualified cannot be placed and is left out.
+										if (direction == null)
+											continue;
 										Point3d start = relationsInFold.StartPoint - (direction * length / 2);
 										Point3d end = relationsInFold.StartPoint + (direction * length / 2);
 										foldedPlate.ExtendBy(drivenFold, nPlateFold, start, end);

@@ -49,6 +49,30 @@ namespace BIMConnect.Objects
       _bulge = new Vector3d();
     }
 
+    /// <summary>
+    /// Reads the exchange footing, converting metres to feet: its line, the width ("WebWidth") and thickness
+    /// ("WebHeight") of its rectangular section, and the id of the wall it carries, by which CreateToRevit finds
+    /// that wall. A footing linked to no wall is refused.
+    /// </summary>
+    public override bool SetFromGTC(IGREXObject grexObject)
+    {
+      base.SetFromGTC(grexObject);
+      GREXFootingC footing = (GREXFootingC)grexObject;
+      Name = footing.Name;
+      Role = footing.Role;
+      StartPoint = footing.CADStart.ToPoint3d().MeterToFeet();
+      EndPoint = footing.CADEnd.ToPoint3d().MeterToFeet();
+      IGREXSection section = footing.SectionStart;
+      if (section != null)
+      {
+        Standard = section.Standard;
+        Width = section.get_DoubleParameter("WebWidth").MeterToFeet();
+        Thickness = section.get_DoubleParameter("WebHeight").MeterToFeet();
+      }
+      _aldenorWallId = footing.Wall != null ? footing.Wall.ID : 0;
+      return _aldenorWallId != 0;
+    }
+
     public override bool SetFromRevit(Document doc, Reference reference)
     {
       base.SetFromRevit(doc, reference);

@@ -244,9 +244,8 @@ namespace BIMConnect.Objects
         {
             double rotationAngle = 0.0;
             if (element.FacingOrientation.IsAlmostEqualTo(XYZ.BasisY)) rotationAngle = Math.PI / 2.0;
-            // This doubles the angle, so a facing along +Y gives a rotation of π rather than π/2,
-            // and any other facing gives zero and no rotation.
-            rotationAngle = rotationAngle + rotationAngle;
+            // The footing's own angle is added to that turn.
+            rotationAngle = rotationAngle + this.Angle;
 
             LocationPoint location = (LocationPoint)element.Location;
             if (location != null && !RevitLinkUtils.ISEQUAL(rotationAngle, 0))

@@ -116,6 +116,7 @@ namespace BIMConnect.Objects
             Contour = gtcSlab.ToPolyline().MeterToFeet();
             Thickness = gtcSlab.Thickness.MeterToFeet();
             Name = gtcSlab.Name;
+            Role = gtcSlab.Role;
             Offset = gtcSlab.Offset.MeterToFeet();
             Number = gtcSlab.Number;
             _featManager.SetAdapter(new SlabAdapter(gtcSlab));

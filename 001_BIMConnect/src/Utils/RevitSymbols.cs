@@ -525,7 +525,9 @@ namespace BIMConnect.Utils
 					defaultSymbol = elm as FamilySymbol;
 			}
 
-			FamilySymbol type = IsolatedFootingCreator.Create(doc, defaultSymbol, typeName, isoFooting.Width, isoFooting.Length, isoFooting.Height);
+			// The type's width takes the footing's length and its length the width, as IsolatedFootingComparer and
+			// SetFromRevit read them; otherwise a non-square type is never found again.
+			FamilySymbol type = IsolatedFootingCreator.Create(doc, defaultSymbol, typeName, isoFooting.Length, isoFooting.Width, isoFooting.Height);
 			AddNewType(type);
 			return type;
 		}

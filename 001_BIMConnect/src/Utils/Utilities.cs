@@ -37,11 +37,12 @@ namespace BIMConnect.Utils
 
             const double _foot_to_mm = 0.0032808399 * 304.8;
             // get_Parameter returns null when a type lacks the parameter, so AsDouble would throw
-            // here. WALL_STRUCTURAL_SIGNIFICANT is the value compared with the target thickness.
-            double base_offset = wallType.get_Parameter(BuiltInParameter.WALL_STRUCTURAL_SIGNIFICANT).AsDouble() * _foot_to_mm;
-            double param_height = wallType.get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM).AsDouble() * _foot_to_mm;
-            double param_d1 = wallType.get_Parameter(BuiltInParameter.WALL_ATTR_D1_PARAM).AsDouble() * _foot_to_mm;
-            // The compared width is the width parameter plus D1, for example 600 + 150 = 750.
+            // here. The parameters are those WallFoundationTypeCreator writes: the foundation
+            // thickness, and the two side widths A and A_2.
+            double base_offset = wallType.get_Parameter(BuiltInParameter.STRUCTURAL_FOUNDATION_THICKNESS).AsDouble() * _foot_to_mm;
+            double param_height = wallType.get_Parameter(BuiltInParameter.WALL_FOUNDATION_A).AsDouble() * _foot_to_mm;
+            double param_d1 = wallType.get_Parameter(BuiltInParameter.WALL_FOUNDATION_A_2).AsDouble() * _foot_to_mm;
+            // The compared width is the sum of the two sides, for example 300 + 300 = 600.
             dThickness = param_height + param_d1;
 
             var refereceId = wallType.ParameterValue<ElementId>(BuiltInParameter.STRUCTURAL_MATERIAL_PARAM);

@@ -19,7 +19,7 @@ namespace BIMConnect.Utils
         // Parameters are set on the duplicate, never on defaultType. The type created so far is
         // returned even if a setter throws.
         wffType = (WallFoundationType)defaultType.Duplicate(name);
-        Parameter para = wffType.get_Parameter(BuiltInParameter.WALL_FOUNDATION_WIDTH);
+        Parameter para = wffType.get_Parameter(BuiltInParameter.STRUCTURAL_FOUNDATION_THICKNESS);
         ParameterUtils.SetParameterValue(ref para, thickness);
 
         para = wffType.get_Parameter(BuiltInParameter.WALL_FOUNDATION_A);

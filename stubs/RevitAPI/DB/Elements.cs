@@ -184,12 +184,12 @@ namespace Autodesk.Revit.DB
     {
         public WallFoundationType()
         {
-            foreach (var bip in new[] { BuiltInParameter.WALL_FOUNDATION_WIDTH, BuiltInParameter.WALL_FOUNDATION_A, BuiltInParameter.WALL_FOUNDATION_A_2,
-                                        BuiltInParameter.STRUCTURAL_FOUNDATION_THICKNESS, BuiltInParameter.WALL_STRUCTURAL_SIGNIFICANT,
-                                        BuiltInParameter.WALL_ATTR_WIDTH_PARAM, BuiltInParameter.WALL_ATTR_D1_PARAM })
+            foreach (var bip in new[] { BuiltInParameter.WALL_FOUNDATION_A, BuiltInParameter.WALL_FOUNDATION_A_2, BuiltInParameter.STRUCTURAL_FOUNDATION_THICKNESS })
                 AddBuiltIn(bip, StorageType.Double, 0.0);
             AddBuiltIn(BuiltInParameter.WALL_FOUNDATION_MATERIAL_ID, StorageType.ElementId, ElementId.InvalidElementId);
-            AddBuiltIn(BuiltInParameter.STRUCTURAL_MATERIAL_PARAM, StorageType.ElementId, ElementId.InvalidElementId);
+            // The type's structural material is the foundation's material.
+            AddBuiltIn(BuiltInParameter.STRUCTURAL_MATERIAL_PARAM, StorageType.ElementId,
+                e => e.get_Parameter(BuiltInParameter.WALL_FOUNDATION_MATERIAL_ID).AsElementId());
         }
     }
 
@@ -229,8 +229,8 @@ namespace Autodesk.Revit.DB
 
         internal bool StructuralUsage { get; set; }
 
-        /// <summary>A wall along the curve on the level, of the document's first basic wall type, up to the level
-        /// above or 10 feet high.</summary>
+        /// <summary>A wall along the curve on the level, of the document's first basic wall type; it is 10 feet high
+        /// until a top level is set (WALL_HEIGHT_TYPE).</summary>
         public static Wall Create(Document document, Curve curve, ElementId levelId, bool structural)
         {
             if (curve == null || !curve.IsBound)
@@ -659,7 +659,8 @@ namespace Autodesk.Revit.DB
             }
             var foundationType = new WallFoundationType { Category = Category.GetCategory(doc, BuiltInCategory.OST_StructuralFoundation) };
             foundationType.SetNameUnchecked("Bearing Footing - 900 x 300");
-            foundationType.get_Parameter(BuiltInParameter.WALL_FOUNDATION_WIDTH).Store(0.9 / 0.3048);
+            foundationType.get_Parameter(BuiltInParameter.WALL_FOUNDATION_A).Store(0.45 / 0.3048);
+            foundationType.get_Parameter(BuiltInParameter.WALL_FOUNDATION_A_2).Store(0.45 / 0.3048);
             foundationType.get_Parameter(BuiltInParameter.STRUCTURAL_FOUNDATION_THICKNESS).Store(0.3 / 0.3048);
             yield return foundationType;
             var view3DType = new ViewFamilyType { ViewFamily = ViewFamily.ThreeDimensional };

@@ -474,6 +474,14 @@ namespace Autodesk.Revit.DB
                                 symbol.AddParameter(pair.Key, isNumber ? StorageType.Double : StorageType.String, builtIn);
                 parameter.Store(parameter.StorageType == StorageType.String ? (object)pair.Value : number);
             }
+            // An isolated footing type gives its width and length as the foundation's width and length too.
+            foreach (var size in new[] { new[] { BuiltInParameter.STRUCTURAL_FOUNDATION_WIDTH, BuiltInParameter.STRUCTURAL_ISOLATED_FOUNDATION_WIDTH },
+                                         new[] { BuiltInParameter.STRUCTURAL_FOUNDATION_LENGTH, BuiltInParameter.STRUCTURAL_ISOLATED_FOUNDATION_LENGTH } })
+            {
+                var isolated = size[1];
+                if (symbol.get_Parameter(isolated) != null && symbol.get_Parameter(size[0]) == null)
+                    symbol.AddBuiltIn(size[0], StorageType.Double, e => e.get_Parameter(isolated).AsDouble());
+            }
             return symbol;
         }
 

@@ -34,7 +34,8 @@ namespace RvtDwgAddon
 
         /// <summary>
         /// Adds an element of the matching steel connection category to the document (which must
-        /// be modifiable) and links it to the steel object.
+        /// be modifiable) and links it to the steel object. A plate's element has a structural
+        /// material, not yet set.
         /// </summary>
         internal static Element CreateHostElement(Document doc, FilerObject filerObject)
         {
@@ -43,6 +44,10 @@ namespace RvtDwgAddon
                 : filerObject is WeldPattern ? CategoryWelds
                 : CategoryPlates;
             var element = doc.AddElement(new Element { Category = doc.Settings.Categories.get_Item((BuiltInCategory)category) });
+            if (category == CategoryPlates)
+            {
+                element.AddParameter(BuiltInParameter.STRUCTURAL_MATERIAL_PARAM.ToString(), StorageType.ElementId, BuiltInParameter.STRUCTURAL_MATERIAL_PARAM);
+            }
             SteelElementProperties.AddToElement(element, filerObject.GetUniqueId(), true);
             return element;
         }

@@ -257,18 +257,22 @@ namespace BIMConnect.Objects.Features
                 Element baseE = doc.GetElement(reference);
                 foreach (var f in _features)
                 {
-                    // Cuttings planes and copes have no fallback here and are dropped.
+                    // Cuttings planes and copes have no fallback here and are dropped, and so is a
+                    // cut-out or hole that could not be created.
+                    Element featureElement = null;
                     switch (f.FeatType)
                     {
                         case RevitFeatureBase.FeatureType.CutOut:
                             var cutFeat = f as RevitCutOut;
-                            new Reference(cutFeat.CreateToRevit(uiApplication, baseE)).Insert(f.Id);
+                            featureElement = cutFeat.CreateToRevit(uiApplication, baseE);
                             break;
                         case RevitFeatureBase.FeatureType.Hole:
                             var holeFeat = f as RevitHole;
-                            new Reference(holeFeat.CreateToRevit(uiApplication, baseE)).Insert(f.Id);
+                            featureElement = holeFeat.CreateToRevit(uiApplication, baseE);
                             break;
                     }
+                    if (featureElement != null)
+                        new Reference(featureElement).Insert(f.Id);
                 }
             }
         }
