@@ -1,0 +1,81 @@
+using System.Linq;
+using Autodesk.AdvanceSteel.CADAccess;
+using Autodesk.AdvanceSteel.Connection;
+using Autodesk.AdvanceSteel.Geometry;
+using Autodesk.AdvanceSteel.Modelling;
+using Autodesk.AdvanceSteel.Runtime;
+using Autodesk.Revit.DB;
+using BIMConnect.Objects;
+using Xunit;
+
+namespace BIMConnect.Tests
+{
+    /// <summary>Plates, slabs, walls and footings with their features, as the import brings them in.</summary>
+    public class PartsTests
+    {
+        private static string Mm(Point3d p) => string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0.#},{1:0.#},{2:0.#})", p.x, p.y, p.z);
+
+        private static string M(XYZ p) => string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0.###},{1:0.###},{2:0.###})", p.X * 0.3048, p.Y * 0.3048, p.Z * 0.3048);
+
+        private static string Outline(Plate plate) =>
+            string.Join(" ", plate.GetOuterContour(new Matrix3d(), false, false, Autodesk.AdvanceSteel.Modeler.BodyContext.eBodyContext.kNormal).Vertices.Select(Mm));
+
+        private static T[] Of<T>(Document doc) where T : Element => new FilteredElementCollector(doc).OfClass(typeof(T)).Cast<T>().ToArray();
+
+        private static Document ImportParts() => ImportTests.Import(TestHost.Start(clearSettings: false), ImportExportFormat.kSMLX, ImportTests.Data("parts.smlx"));
+
+        [Fact]
+        public void PlatesSlabsWallsAndFootingsComeInWithTheirFeatures()
+        {
+            var doc = ImportParts();
+
+            var steel = new FilteredElementCollector(doc).Select(e => doc.GetFilerObject(new Reference(e))).OfType<Plate>().ToArray();
+            var plate = steel.Single(p => !(p is FoldedPlate));
+            Assert.Equal(20, plate.Thickness);
+            // The outline lies at the file's offset, half the thickness below the points.
+            Assert.Equal("(0,0,-10) (1000,0,-10) (1000,500,-10) (0,500,-10)", Outline(plate));
+            var hole = plate.GetFeatures(true).Select(DatabaseManager.Open).OfType<ConnectionHoleFeature>().Single();
+            Assert.Equal(22, hole.Hole.Diameter);
+            Assert.Equal("(250,250,-10)", Mm(hole.CS.GetOrigin()));
+
+            var folds = steel.OfType<FoldedPlate>().Single().GetAllFolds();
+            Assert.Equal(new[] { "(0,2000,0) (1000,2000,0) (1000,2500,0) (0,2500,0)", "(0,2500,0) (1000,2500,0) (1000,2500,300) (0,2500,300)" },
+                         folds.Select(Outline));
+
+            var floor = Of<Floor>(doc).Single();
+            Assert.Equal("ASAC - 0.82 C30/37", floor.Name);
+            var opening = Of<Opening>(doc).Single();
+            Assert.Same(floor, opening.Host);
+            Assert.Equal(new[] { "(2,1,3)", "(3,1,3)", "(3,2,3)", "(2,2,3)" }, opening.BoundaryCurves.Cast<Curve>().Select(c => M(c.GetEndPoint(0))));
+
+            var walls = Of<Wall>(doc);
+            var straight = ((LocationCurve)walls[0].Location).Curve;
+            Assert.Equal("(0,6,0) (5,6,0)", M(straight.GetEndPoint(0)) + " " + M(straight.GetEndPoint(1)));
+            var arc = (Arc)((LocationCurve)walls[1].Location).Curve;
+            Assert.Equal(3, arc.Radius * 0.3048, 6);
+            Assert.Equal("(10,3,0)", M(arc.Center));
+
+            var footing = Of<FamilyInstance>(doc).Single();
+            Assert.Equal("(8,8,-0.5)", M(((LocationPoint)footing.Location).Point));
+            Assert.Equal(walls[0].Id, Of<WallFoundation>(doc).Single().WallId);
+        }
+
+        [Fact]
+        public void FootingsFindTheirWallAndWhatCannotComeInIsLeftOut()
+        {
+            // The wall comes after its footings in the file: walls are made first. The footing with no wall and the
+            // special part, which makes no element, are left out.
+            var doc = ImportTests.Import(TestHost.Start(clearSettings: false), ImportExportFormat.kSMLX, ImportTests.Data("footing.smlx"));
+            var wall = Of<Wall>(doc).Single();
+            var footing = Of<WallFoundation>(doc).Single();
+            Assert.Equal(wall.Id, footing.WallId);
+            // The wall's cut-out is placed by its coordinate system: an opening in the wall between its corners.
+            var opening = Of<Opening>(doc).Single();
+            Assert.Same(wall, opening.Host);
+            Assert.Equal(new[] { "(1,6,0.5)", "(2,6,1.5)" }, opening.BoundaryRect.Select(M));
+            string report = System.IO.File.ReadAllText(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ASAC_Import_log "));
+            Assert.Contains("Continuous footing : 1", report);
+            Assert.Contains("GTC ID : 12 ", report);
+        }
+    }
+}
