@@ -101,6 +101,8 @@ namespace Host
             if (steel == null)
                 return;
             string thickness = steel is PlateBase plate ? " " + plate.Thickness + " mm" : "";
+            if (steel is FoldedPlate folded)
+                thickness += ", " + folded.GetAllFolds().Length + " folds";
             if (steel is Plate flat)
                 thickness += ", outline" + string.Concat(flat.GetOuterContour(new Matrix3d(), false, false, Autodesk.AdvanceSteel.Modeler.BodyContext.eBodyContext.kNormal).Vertices.Select(v => " " + Text(v)));
             var features = steel.GetFeatures(true).Select(DatabaseManager.Open).Where(f => f != null)
@@ -119,7 +121,10 @@ namespace Host
                 var family = (type as FamilySymbol)?.Family?.Name ?? "";
                 var level = doc.GetElement(element.LevelId)?.Name ?? "";
                 string location = element.Location is LocationPoint point ? point.Point.ToString()
-                                : element.Location is LocationCurve curve ? curve.Curve.GetEndPoint(0) + " - " + curve.Curve.GetEndPoint(1) : "";
+                                : element.Location is LocationCurve curve ? curve.Curve.GetEndPoint(0) + " - " + curve.Curve.GetEndPoint(1)
+                                : element is Opening opening ? "in " + opening.Host?.Id + ": " + string.Join(" - ", opening.IsRectBoundary
+                                      ? opening.BoundaryRect : opening.BoundaryCurves.Cast<Curve>().Select(c => c.GetEndPoint(0)))
+                                : "";
                 Console.WriteLine(string.Join(" | ", element.Id, element.Category?.Name ?? "", family, type?.Name ?? "", level, location,
                                               element.GetType().Name, element.Name));
                 PrintSteel(doc, element);
