@@ -99,8 +99,8 @@ namespace Autodesk.Revit.DB.Structure
     public class PointLoad : LoadBase
     {
         public XYZ Point => (Location as LocationPoint)?.Point;
-        public XYZ ForceVector { get; set; }
-        public XYZ MomentVector { get; set; }
+        public XYZ ForceVector { get; private set; }
+        public XYZ MomentVector { get; private set; }
 
         public static PointLoad Create(Document document, XYZ point, XYZ forceVector, XYZ momentVector, PointLoadType symbol, SketchPlane plane)
         {
@@ -120,8 +120,8 @@ namespace Autodesk.Revit.DB.Structure
 
         public XYZ StartPoint => (Location as LocationCurve)?.Curve.GetEndPoint(0);
         public XYZ EndPoint => (Location as LocationCurve)?.Curve.GetEndPoint(1);
-        public XYZ ForceVector1 { get; set; }
-        public XYZ MomentVector1 { get; set; }
+        public XYZ ForceVector1 { get; private set; }
+        public XYZ MomentVector1 { get; private set; }
 
         public XYZ ForceVector2
         {

@@ -37,6 +37,8 @@ namespace BIMConnect.Objects.Loads
 
         private static void SetTorsor(GREXGeometryTorsor torsor, XYZ force, XYZ moment)
         {
+            // An area load carries no moments: its torsors get zero ones.
+            moment = moment ?? XYZ.Zero;
             torsor.Fx = force.X;
             torsor.Fy = force.Y;
             torsor.Fz = force.Z;
