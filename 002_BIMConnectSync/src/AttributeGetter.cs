@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.FamilyMapping.FamilyProfile;
 using Autodesk.FamilyMapping;
+using Autodesk.FamilyMapping.Mapping;
 
 namespace BIMConnectSync
 {
@@ -218,15 +219,13 @@ namespace BIMConnectSync
 
 				var material = RevitLinkUtils.TryCatch(() => beam.Material);
 
-				// The steel flag is false whenever Material could not be read.
-				var info = new FamilyInfoImpl( material != null && material.MaterialType == eMaterialType.eMaterial_Steel, 
-					SyncObjectType.syncBeam, 
+				var info = new FamilyInfoImpl( SyncObjectType.Beam, 
 					sectionName, 
 					beam.SectionStart.Name, 
 					beam.SectionStart.Class, 
 					true, 
 					beam.SectionStart is IGREXSectionType );
-				aldenorData = new ALDENORBeamProfileData( beam, info );
+				aldenorData = new GTCBeamProfileData( beam, info );
 			}
 			else if ( obj is GREXColumn )
 			{
@@ -236,14 +235,13 @@ namespace BIMConnectSync
 
 				var material = RevitLinkUtils.TryCatch(() => column.Material);
 
-				var info = new FamilyInfoImpl( material != null && material.MaterialType == eMaterialType.eMaterial_Steel, 
-					SyncObjectType.syncColumn,
+				var info = new FamilyInfoImpl( SyncObjectType.Column,
 					sectionName,
 					column.SectionStart.Name,
 					column.SectionStart.Class,
 					true,
 					column.SectionStart is IGREXSectionType );
-				aldenorData = new ALDENORColumnProfileData( column, info );
+				aldenorData = new GTCColumnProfileData( column, info );
 			}
 
 			// Only beams and columns produce an angle. Every other type returns null.

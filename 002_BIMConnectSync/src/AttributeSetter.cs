@@ -11,12 +11,9 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using BIMConnect;
-using BIMConnect.CEOLink;
 using BIMConnect.ExtensibleStorage;
 using BIMConnect.Objects;
-using BIMConnect.Original;
 using BIMConnect.Utils;
-using MasterMapping;
 using RvtDwgAddon;
 using RVT = Autodesk.Revit.DB;
 using System;
@@ -506,9 +503,7 @@ namespace BIMConnectSync
                     // An empty profile standard falls back to the section class.
                     string profileStandard = string.IsNullOrEmpty(beam.SectionStart.Standard) ? beam.SectionStart.Class : beam.SectionStart.Standard;
                     GREXMaterial mat = RevitLinkUtils.TryCatch<GREXMaterial>(() => beam.Material);
-                    // The first argument marks the profile as concrete only when a material exists
-                    // and its type is concrete.
-                    FamilyInfoImpl profileInfo = new FamilyInfoImpl((mat != null && mat.MaterialType == eMaterialType.kMaterialTypeConcrete), SyncObjectType.Beam,
+                    FamilyInfoImpl profileInfo = new FamilyInfoImpl(SyncObjectType.Beam,
                         profileStandard, beam.SectionStart.Name, beam.SectionStart.Class, true, beam.SectionStart is IGREXSectionType);
                     IFamilyProfileDataProvider profileData = new GTCBeamProfileData(beam, profileInfo);
                     FamilyInstance beamElement = element as FamilyInstance;
@@ -641,7 +636,7 @@ namespace BIMConnectSync
                 {
                     string profileStandard = string.IsNullOrEmpty(beam.SectionStart.Standard) ? beam.SectionStart.Class : beam.SectionStart.Standard;
                     GREXMaterial mat = RevitLinkUtils.TryCatch<GREXMaterial>(() => beam.Material);
-                    FamilyInfoImpl profileInfo = new FamilyInfoImpl((mat != null && mat.MaterialType == eMaterialType.kMaterialTypeConcrete), SyncObjectType.Beam,
+                    FamilyInfoImpl profileInfo = new FamilyInfoImpl(SyncObjectType.Beam,
                         profileStandard, beam.SectionStart.Name, beam.SectionStart.Class, true, beam.SectionStart is IGREXSectionType);
                     IFamilyProfileDataProvider profileData = new GTCBeamProfileData(beam, profileInfo);
                     FamilyInstance beamElement = element as FamilyInstance;
@@ -656,7 +651,7 @@ namespace BIMConnectSync
                 {
                     string profileStandard = string.IsNullOrEmpty(column.SectionStart.Standard) ? column.SectionStart.Class : column.SectionStart.Standard;
                     GREXMaterial mat = RevitLinkUtils.TryCatch<GREXMaterial>(() => column.Material);
-                    FamilyInfoImpl profileInfo = new FamilyInfoImpl(mat != null && mat.MaterialType == eMaterialType.kMaterialTypeConcrete, SyncObjectType.Column,
+                    FamilyInfoImpl profileInfo = new FamilyInfoImpl(SyncObjectType.Column,
                         profileStandard, column.SectionStart.Name, column.SectionStart.Class, true, column.SectionStart is IGREXSectionType);
                     IFamilyProfileDataProvider profileData = new GTCColumnProfileData(column, profileInfo);
                     FamilyInstance columnElement = element as FamilyInstance;

@@ -237,7 +237,7 @@ namespace BIMConnectSync
       }
       else if (varValue is IGREXMaterial || varValue is IGREXSection)
       {
-        strValue = PropertyUtils.GetPropertyValue<string>(varValue, "Name");
+        strValue = varValue.GetPropertyValue<string>("Name");
       }
       else if (varValue is string)
       {
@@ -1122,11 +1122,11 @@ namespace BIMConnectSync
           var material = RevitLinkUtils.TryCatch(() => member.Material);
           // A material that is missing by name is imported and mapped before the element is
           // imported, so the importer can look the element's material up through that mapping.
-          if (RevitMaterials.GetMaterialByName(material.Name) == null)
+          if (material != null && RevitMaterials.GetMaterialByName(material.Name) == null)
           {
             // the material does not exists so create a new one
             var tmp = RevitMaterials.ImportMaterial(material, App);
-            RevitMaterials.AddMaterialMap(material, tmp);
+            RevitMaterials.AddMaterialMap(material, tmp as Material);
           }
         }
 
@@ -1240,7 +1240,7 @@ namespace BIMConnectSync
 
         // Replaces the ignore list that isValid consults; until a model is set, the list from the
         // constructor is empty and every object counts as valid.
-        _ignoreIds = RevitLinkUtils.GetIgnoreIds(((object[])model.Objects).Cast<IGREXObject>());
+        _ignoreIds = RevitLinkUtils.GetIgnoreIds(((object[])model.Objects).Cast<IGREXObject>(), out _);
       }
     }
 

@@ -75,19 +75,19 @@ namespace BIMConnectSync
                 _syncManager.setLanguage(1033);
                 _syncManager.setHostAppLink(_hostAppLink);
 
-                // Without a main window handle nothing is subscribed and the dialog is not opened,
-                // yet the command still reports success.
+                // Closing the session when another document becomes active keeps it from acting on
+                // a document it was not built for.
+                DocumentEvents.Subscribe(OnDocumentChanged);
+                // Without a main window handle (under Mono there is none) the dialog is not opened;
+                // the session is set up all the same and its requests are applied from Idling.
                 if (MainProcessHandle != IntPtr.Zero)
                 {
-                    // Closing the dialog on any document change keeps the session from acting on a
-                    // document it was not built for.
-                    DocumentEvents.Subscribe(OnDocumentChanged);
                     _syncManager.initSynchronisation((long)MainProcessHandle);
-                    // Queued requests are applied only from Idling, where model changes are
-                    // allowed.
-                    uiApp.Idling += new EventHandler<IdlingEventArgs>(OnIdling);
                     IsDialogOpen = true;
                 }
+                // Queued requests are applied only from Idling, where model changes are
+                // allowed.
+                uiApp.Idling += new EventHandler<IdlingEventArgs>(OnIdling);
             }
             catch (Exception ex)
             {
@@ -101,6 +101,8 @@ namespace BIMConnectSync
         {
             if(null != _syncManager)
                 _syncManager.Close();
+            // Requests still queued were made for the document the session was built for.
+            _hostAppLink = null;
         }
 
         private IntPtr MainProcessHandle

@@ -38,7 +38,7 @@ namespace BIMConnectSync
 			return _isLock ? null : base.Dequeue();
 		}
 
-		public void Push(RequestId id, object hostObject, object fileObject, object attributes)
+		public void Push(RequestId id, object hostObject = null, object fileObject = null, object attributes = null)
 		{
 			SyncArguments args = new SyncArguments
 			{

@@ -415,11 +415,15 @@ namespace ADVANCEEXCHANGEMODELLib16
         public void LinkExternalReference(string tokenKey) => _externalReference = tokenKey ?? string.Empty;
     }
 
-    /// <summary>A joint: the members it links and its named parameters (e.g. "CreatedObjects", a comma-separated list of ids).</summary>
+    /// <summary>
+    /// A joint: the members it links and its named parameters (strings, numbers or whole numbers, in the order first
+    /// given), e.g. "CreatedObjects", a comma-separated list of the ids of the objects the joint made.
+    /// </summary>
     public class GREXJointClass : GREXJoint
     {
         private readonly List<object> _links = new List<object>();
-        private readonly Dictionary<string, string> _stringParameters = new Dictionary<string, string>();
+        private readonly List<string> _parameterNames = new List<string>();
+        private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
 
         public int ID { get; set; }
         public string InternalName { get; set; } = string.Empty;
@@ -427,10 +431,26 @@ namespace ADVANCEEXCHANGEMODELLib16
         public int NbOfLinks => _links.Count;
         public void AddLink(IGREXObject link) { if (link != null) _links.Add(link); }
         public object get_Link(int index) => _links[index];
-        public void put_StringParameter(string name, string value) => _stringParameters[name] = value;
+        public void put_StringParameter(string name, string value) => Put(name, value ?? string.Empty);
+        public void put_DoubleParameter(string name, double value) => Put(name, value);
+        public void put_IntParameter(string name, int value) => Put(name, value);
 
-        /// <summary>An unknown parameter reads as an empty string.</summary>
-        public string get_StringParameter(string name) => _stringParameters.TryGetValue(name, out var value) ? value : string.Empty;
+        /// <summary>A parameter as text (numbers in invariant form); an unknown parameter reads as an empty string.</summary>
+        public string get_StringParameter(string name) =>
+            _parameters.TryGetValue(name, out var value) ? System.Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture) : string.Empty;
+
+        public int NbOfParameters => _parameterNames.Count;
+        public string get_ParameterName(int index) => _parameterNames[index];
+
+        /// <summary>The parameter's value as it was given (string, double or int); null for an unknown one.</summary>
+        public object get_Parameter(string name) => _parameters.TryGetValue(name, out var value) ? value : null;
+
+        private void Put(string name, object value)
+        {
+            if (!_parameters.ContainsKey(name))
+                _parameterNames.Add(name);
+            _parameters[name] = value;
+        }
     }
 
     public class GREXGridLineClass : GREXGridLine

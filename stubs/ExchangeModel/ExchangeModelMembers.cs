@@ -242,6 +242,7 @@ namespace ADVANCEEXCHANGEMODELLib16
     {
     }
 
+    /// <summary>A joint: the rule it is made by (InternalName), the objects it links and its named parameters.</summary>
     public interface IGREXJoint : IGREXObject
     {
         string InternalName { get; set; }
@@ -249,7 +250,12 @@ namespace ADVANCEEXCHANGEMODELLib16
         void AddLink(IGREXObject link);
         object get_Link(int index);
         void put_StringParameter(string name, string value);
+        void put_DoubleParameter(string name, double value);
+        void put_IntParameter(string name, int value);
         string get_StringParameter(string name);
+        int NbOfParameters { get; }
+        string get_ParameterName(int index);
+        object get_Parameter(string name);
     }
 
     public interface IGREXJoint2 : IGREXJoint

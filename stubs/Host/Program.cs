@@ -1,7 +1,7 @@
 // Host example: a stand-in for the host application's start. It reads the add-in manifest, creates the
 // application with one document, starts the add-in's application class, runs the commands named on the command
 // line in order (their dialogs are real windows), raises Idling after each, and prints the document's elements with
-// the steel objects tied to them.
+// the steel objects tied to them, the elements each pattern joins and each connection links.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,6 +9,7 @@ using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using Autodesk.AdvanceSteel.CADAccess;
+using Autodesk.AdvanceSteel.CADLink.Database;
 using Autodesk.AdvanceSteel.Connection;
 using Autodesk.AdvanceSteel.ConstructionTypes;
 using Autodesk.AdvanceSteel.Geometry;
@@ -16,6 +17,8 @@ using Autodesk.AdvanceSteel.Modelling;
 using Autodesk.AdvanceSteel.Runtime;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Steel;
+using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 
 namespace Host
@@ -107,7 +110,25 @@ namespace Host
                 thickness += ", outline" + string.Concat(flat.GetOuterContour(new Matrix3d(), false, false, Autodesk.AdvanceSteel.Modeler.BodyContext.eBodyContext.kNormal).Vertices.Select(v => " " + Text(v)));
             var features = steel.GetFeatures(true).Select(DatabaseManager.Open).Where(f => f != null)
                                 .Select(f => f is ConnectionHoleFeature hole ? "hole " + hole.Hole.Diameter + " mm at " + Text(hole.CS.GetOrigin()) : f.GetType().Name);
-            Console.WriteLine("    steel " + steel.GetType().Name + thickness + string.Concat(features.Select(f => "; " + f)));
+            Console.WriteLine("    steel " + steel.GetType().Name + thickness + string.Concat(features.Select(f => "; " + f)) + Joined(doc, steel));
+        }
+
+        /// <summary>The elements a bolt, anchor or weld pattern joins, by the steel objects it is connected to.</summary>
+        private static string Joined(Document doc, AtomicElement steel)
+        {
+            var joined = new List<ObjectId>();
+            foreach (AtomicElement.eAssemblyLocation location in Enum.GetValues(typeof(AtomicElement.eAssemblyLocation)))
+            {
+                IEnumerable<ObjectId> ids = null;
+                if (steel is ScrewBoltPattern bolts)
+                    bolts.GetConnectedObjects(out ids, location);
+                else if (steel is WeldPattern weld)
+                    weld.GetConnectedObjects(out ids, location);
+                joined.AddRange(ids ?? Enumerable.Empty<ObjectId>());
+            }
+            var elements = joined.Select(DatabaseManager.Open).Where(o => o != null)
+                                 .Select(o => SteelElementProperties.GetReference(doc, o.GetUniqueId())?.ElementId.ToString() ?? "?");
+            return joined.Count == 0 ? "" : "; joins " + string.Join(", ", elements);
         }
 
         private static string Text(Point3d p) => string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0.#},{1:0.#},{2:0.#})", p.x, p.y, p.z);
@@ -127,6 +148,11 @@ namespace Host
                                 : "";
                 Console.WriteLine(string.Join(" | ", element.Id, element.Category?.Name ?? "", family, type?.Name ?? "", level, location,
                                               element.GetType().Name, element.Name));
+                if (element is StructuralConnectionHandler connection)
+                    Console.WriteLine("    links " + string.Join(", ", connection.GetConnectedElementIds()));
+                if (element is LoadBase load)
+                    Console.WriteLine("    load " + load.LoadCaseName + " (" + load.LoadNatureName + "): " + (load is PointLoad p ? "force " + p.ForceVector + ", moment " + p.MomentVector
+                        : load is LineLoad l ? "forces " + l.ForceVector1 + " - " + l.ForceVector2 : load is AreaLoad a ? "force " + a.ForceVector1 : ""));
                 PrintSteel(doc, element);
             }
             foreach (var failure in doc.Failures)

@@ -202,7 +202,7 @@ namespace Autodesk.Revit.Creation
                     break;
                 case StructuralType.Column:
                     AddColumnParameters(doc, instance, level);
-                    instance.Analytical = new AnalyticalModel(instance, AnalyticalModel.ColumnParameters);
+                    instance.Analytical = new AnalyticalModelColumn(instance, AnalyticalModel.ColumnParameters);
                     break;
                 default:
                     instance.AddBuiltIn(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM, StorageType.Double,

@@ -17,9 +17,32 @@ namespace Autodesk.Revit.UI
 
     public class UIDocument
     {
-        public UIDocument(Document document) { Document = document; }
+        public UIDocument(Document document) { Document = document; Selection = new Selection(); }
 
         public Document Document { get; }
+
+        /// <summary>The elements the user has selected in the document.</summary>
+        public Selection Selection { get; }
+
+        /// <summary>Brings the elements into view; the stand-in draws nothing, it only checks they are the document's.</summary>
+        public void ShowElements(ICollection<ElementId> elementIds)
+        {
+            if (elementIds == null || elementIds.Count == 0 || elementIds.Any(id => Document.GetElement(id) == null))
+                throw new Exceptions.ArgumentException("The elements to show must be elements of the document.");
+        }
+    }
+
+    public class Selection
+    {
+        private readonly List<ElementId> _elementIds = new List<ElementId>();
+
+        public ICollection<ElementId> GetElementIds() => _elementIds.ToList();
+
+        public void SetElementIds(ICollection<ElementId> elementIds)
+        {
+            _elementIds.Clear();
+            _elementIds.AddRange(elementIds ?? throw new Exceptions.ArgumentNullException("elementIds"));
+        }
     }
 
     /// <summary>The host's session as the add-in sees it; every UIApplication of the same Application shares the active

@@ -12,6 +12,15 @@ namespace Autodesk.Revit.DB.Steel
         private static readonly SteelModelManager _instance = new SteelModelManager();
         private IModelCallback _modelCallback;
 
+        /// <summary>
+        /// The manager starts with the add-on, which loads its settings library (the add-in reads the add-on's
+        /// settings, e.g. its data folder, from the loaded library).
+        /// </summary>
+        private SteelModelManager()
+        {
+            System.Reflection.Assembly.Load("ASSettings");
+        }
+
         public static SteelModelManager GetInstance() => _instance;
 
         /// <summary>The same manager, for the add-on's own use.</summary>

@@ -73,6 +73,27 @@ namespace BIMConnect.Objects
       return _aldenorWallId != 0;
     }
 
+    /// <summary>
+    /// The exchange footing from what SetFromRevit read, in metres: its line, its rectangular section and the
+    /// wall it carries, found in the model by the wall's stored id; added to the model.
+    /// </summary>
+    public override IGREXObject GetGTCObject(GREXModel model)
+    {
+      GREXFootingC footing = new GREXFootingCClass();
+      SetInfo(footing);
+      footing.Name = Name;
+      footing.Role = Role;
+      RevitLevels.LevelsTable.TryGetValue(LevelId ?? string.Empty, out LevelStructure level);
+      string levelName = level?.GTCLevel != null ? level.GTCLevel.Name : BIMConnectResManager.GetString("R210");
+      footing.Folder = BIMConnectResManager.GetString("R139") + "/" + levelName + "/" + model.ProjectName;
+      footing.CADStart = StartPoint.FeetToMeter().ToGeometryPoint();
+      footing.CADEnd = EndPoint.FeetToMeter().ToGeometryPoint();
+      footing.SectionStart = RevitSections.GetSectionFromRevitNames(Standard, Name, SyncType)?.Section;
+      footing.Wall = ((object[])model.Objects).OfType<GREXWall>().FirstOrDefault(w => w.ID == _aldenorWallId && _aldenorWallId != 0);
+      model.AddObject(footing);
+      return footing;
+    }
+
     public override bool SetFromRevit(Document doc, Reference reference)
     {
       base.SetFromRevit(doc, reference);

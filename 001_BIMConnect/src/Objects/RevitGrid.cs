@@ -72,6 +72,44 @@ namespace BIMConnect.Objects
         }
 
         /// <summary>
+        /// Adds the referenced host grid as a grid line, in metres; each call adds one, so one object collects the
+        /// grids of the document.
+        /// </summary>
+        public override bool SetFromRevit(Document doc, Reference reference)
+        {
+            Grid grid = doc?.GetElement(reference) as Grid;
+            if (grid?.Curve == null)
+                return false;
+            GREXGridLine line = new GREXGridLineClass();
+            line.Name = grid.Name;
+            line.Start = grid.Curve.GetEndPoint(0).FeetToMeter().ToGeometryPoint();
+            line.End = grid.Curve.GetEndPoint(1).FeetToMeter().ToGeometryPoint();
+            _lines.Add(line);
+            return true;
+        }
+
+        /// <summary>
+        /// The collected lines as one exchange grid, added to the model: a line that runs more along y than along x
+        /// stands at an x position and is an x line, the others are y lines. Null without lines.
+        /// </summary>
+        public override IGREXObject GetGTCObject(GREXModel model)
+        {
+            if (model == null || _lines.Count == 0)
+                return null;
+            GREXGrid grid = new GREXGridClass();
+            foreach (IGREXGridLine line in _lines)
+            {
+                XYZ direction = line.End.ToXYZ() - line.Start.ToXYZ();
+                if (Math.Abs(direction.Y) >= Math.Abs(direction.X))
+                    grid.AddGridLineX(line);
+                else
+                    grid.AddGridLineY(line);
+            }
+            model.AddObject(grid);
+            return grid;
+        }
+
+        /// <summary>
         /// Creates a host grid for each line that can be one, in the order of the lines, and keeps each with the
         /// exchange grid's id; gives the first grid.
         /// </summary>

@@ -92,6 +92,48 @@ namespace BIMConnect.Objects
             return string.Join(",", objectIds);
         }
 
+        /// <summary>
+        /// Reads the joint's rule name, parameters and approval status, the references of the objects it links and
+        /// of the objects it created (those already imported), and the point taken on its created objects. The
+        /// "CreatedObjects" parameter lists the created objects and is not one of the rule's parameters.
+        /// </summary>
+        public override bool SetFromGTC(ADVANCEEXCHANGEMODELLib16.IGREXObject grexObject)
+        {
+            base.SetFromGTC(grexObject);
+
+            var joint = grexObject as ADVANCEEXCHANGEMODELLib16.IGREXJoint2;
+            if (joint == null)
+            {
+                return false;
+            }
+            InternalName = joint.InternalName ?? string.Empty;
+            ApprovalStatus = joint.ApprovalStatus;
+            for (int i = 0; i < joint.NbOfParameters; i++)
+            {
+                string name = joint.get_ParameterName(i);
+                if (name != CreatedObjectsParameter)
+                {
+                    Parameters[name] = joint.get_Parameter(name);
+                }
+            }
+
+            List<int> linkIds = new List<int>();
+            for (int i = 0; i < joint.NbOfLinks; i++)
+            {
+                var link = joint.get_Link(i) as ADVANCEEXCHANGEMODELLib16.IGREXObject;
+                if (link != null)
+                {
+                    linkIds.Add(link.ID);
+                }
+            }
+            ConnectedElementIds = GetReferences(string.Join(",", linkIds));
+            CreatedObjectsRefs = GetReferences(joint.get_StringParameter(CreatedObjectsParameter));
+            CheckPointFromCreatedObjects(grexObject);
+            return true;
+        }
+
+        private const string CreatedObjectsParameter = "CreatedObjects";
+
         public override bool SetFromRevit(Document doc, Reference reference)
         {
 

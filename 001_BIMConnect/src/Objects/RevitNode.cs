@@ -81,8 +81,8 @@ namespace BIMConnect.Objects
 
 
                 int loadCaseNumber = 0;
-                // Each tuple holds the load case name at index 0. Odd indices 1 to 11 give Fx, Fy,
-                // Fz, Mx, My, Mz for one end, and even indices 2 to 12 give them for the other.
+                // Each tuple holds the load case name at index 0. Odd indices 1 to 11 give Mx, My,
+                // Mz, Fx, Fy, Fz for one end, and even indices 2 to 12 give them for the other.
                 foreach (var tuple in item.Value)
                 {
                     GREXEffort effort = new GREXEffortClass();
@@ -95,24 +95,24 @@ namespace BIMConnect.Objects
                     var torsor = new GREXGeometryTorsorClass();
                     if (direction)
                     {
-                        torsor.Fx += (double)tuple[1];
-                        torsor.Fy += (double)tuple[3];
-                        torsor.Fz += (double)tuple[5];
-                        torsor.Mx += (double)tuple[7];
-                        torsor.My += (double)tuple[9];
-                        torsor.Mz += (double)tuple[11];
+                        torsor.Fx += (double)tuple[7];
+                        torsor.Fy += (double)tuple[9];
+                        torsor.Fz += (double)tuple[11];
+                        torsor.Mx += (double)tuple[1];
+                        torsor.My += (double)tuple[3];
+                        torsor.Mz += (double)tuple[5];
                         // A relation is added once per load case, not once per link, so a member
                         // with three cases adds three relations.
                         node.AddNodeRelation(eNodeRelation.eNR_LinkFrom);
                     }
                     else
                     {
-                        torsor.Fx += (double)tuple[2];
-                        torsor.Fy += (double)tuple[4];
-                        torsor.Fz += (double)tuple[6];
-                        torsor.Mx += (double)tuple[8];
-                        torsor.My += (double)tuple[10];
-                        torsor.Mz += (double)tuple[12];
+                        torsor.Fx += (double)tuple[8];
+                        torsor.Fy += (double)tuple[10];
+                        torsor.Fz += (double)tuple[12];
+                        torsor.Mx += (double)tuple[2];
+                        torsor.My += (double)tuple[4];
+                        torsor.Mz += (double)tuple[6];
                         node.AddNodeRelation(eNodeRelation.eNR_LinkTo);
                     }
                     effort.Torsor = torsor;

@@ -55,6 +55,21 @@ namespace BIMConnect.Objects
             return true;
         }
 
+        /// <summary>
+        /// The exchange special part, linked to its solid file when the solid was written.
+        /// </summary>
+        public override IGREXObject GetGTCObject(GREXModel model)
+        {
+            GREXSpecialPart part = new GREXSpecialPartClass();
+            SetInfo(part);
+            part.Name = Name;
+            part.Role = Role;
+            if (_wasExported)
+                RevitLinkUtils.LinkWithExternalReference(part, model, System.IO.Path.Combine(AcisExporter.Instance.SavePath, _filePath));
+            model.AddObject(part);
+            return part;
+        }
+
         public override Element CreateToRevit(UIApplication app, Element element)
         {
             return null;

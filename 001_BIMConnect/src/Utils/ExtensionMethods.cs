@@ -305,6 +305,14 @@ namespace BIMConnect.Utils
             return element == null ? string.Empty : element.UniqueId;
         }
 
+        /// <summary>The category of the referenced element or subelement; null when it is not in the document.</summary>
+        public static Category GetCateogry(this Reference reference, Document doc)
+        {
+            if (reference == null || doc == null)
+                return null;
+            return reference.IsSubelement() ? doc.GetSubelement(reference)?.Category : doc.GetElement(reference)?.Category;
+        }
+
         /// <summary>A beam whose axis runs along z.</summary>
         public static bool IsVertical(this IGREXBeam beam)
         {
@@ -376,6 +384,82 @@ namespace BIMConnect.Utils
         public static Curve GetAnalyticalCurve(this Element element)
         {
             return element.GetAnalyticalModel()?.GetCurve();
+        }
+
+        /// <summary>Starts a command: see RevitLinkUtils.InitApplication.</summary>
+        public static Autodesk.Revit.UI.Result InitApplication(this Autodesk.Revit.UI.UIApplication app, bool ignoreTasksInProgress)
+        {
+            return RevitLinkUtils.InitApplication(app, ignoreTasksInProgress);
+        }
+
+        /// <summary>True while the steel add-on runs tasks on the document; false for no document.</summary>
+        public static bool IsAnyTaskInProgress(this Document doc)
+        {
+            return TransactionManager.IsAnyTaskInProgress(doc);
+        }
+
+        /// <summary>The document's type for the object, found or created: see RevitSymbols.GetOrCreateSymbol.</summary>
+        public static T GetOrCreateSymbol<T>(this Autodesk.Revit.UI.UIApplication app, Objects.RevitObject obj) where T : class
+        {
+            return RevitSymbols.GetOrCreateSymbol<T>(app, obj);
+        }
+
+        /// <summary>Every element of class T in the active document.</summary>
+        public static List<T> GetElementsFromModel<T>(this Autodesk.Revit.UI.UIApplication app) where T : Element
+        {
+            return Autodesk.FamilyMapping.Utils.Utilities.GetElementsFromModel<T>(app);
+        }
+
+        /// <summary>
+        /// The parameter holding the element's material: its structural material, else the first parameter whose
+        /// value is a material of the document; null when it has none.
+        /// </summary>
+        public static Parameter GetMaterialParameter(this Element element)
+        {
+            if (element == null)
+                return null;
+            return element.get_Parameter(BuiltInParameter.STRUCTURAL_MATERIAL_PARAM)
+                   ?? element.Parameters.FirstOrDefault(p => p.StorageType == StorageType.ElementId && element.Document?.GetElement(p.AsElementId()) is Material);
+        }
+
+        /// <summary>The symbols shown after a value in a display unit; units not listed show the number alone.</summary>
+        private static readonly Dictionary<DisplayUnitType, string> UnitSymbols = new Dictionary<DisplayUnitType, string>
+        {
+            { DisplayUnitType.DUT_METERS, " m" },
+            { DisplayUnitType.DUT_CENTIMETERS, " cm" },
+            { DisplayUnitType.DUT_MILLIMETERS, " mm" },
+            { DisplayUnitType.DUT_DECIMAL_FEET, "'" },
+            { DisplayUnitType.DUT_DECIMAL_INCHES, "\"" },
+            { DisplayUnitType.DUT_DECIMAL_DEGREES, "\u00B0" }
+        };
+
+        /// <summary>A length of the exchange model (meters) as text in the document's length unit, to two decimals.</summary>
+        public static string FormatLength(this double value, Document doc)
+        {
+            return Format(value.MeterToFeet(), UnitType.UT_Length, doc);
+        }
+
+        /// <summary>An angle in radians as text in the document's angle unit, to two decimals.</summary>
+        public static string FormatAngle(this double value, Document doc)
+        {
+            return Format(value, UnitType.UT_Angle, doc);
+        }
+
+        /// <summary>The x and y of a point of the exchange model (meters) as lengths of the document, with the separator between.</summary>
+        public static string Format2D(this XYZ point, Document doc, string separator)
+        {
+            return point.X.FormatLength(doc) + separator + point.Y.FormatLength(doc);
+        }
+
+        /// <summary>A value in the host's internal units as text in the unit the document shows values of that type in.</summary>
+        private static string Format(double internalValue, UnitType unitType, Document doc)
+        {
+            DisplayUnitType unit = doc.GetUnits().GetFormatOptions(unitType).DisplayUnits;
+            double value = Math.Round(UnitUtils.ConvertFromInternalUnits(internalValue, unit), 2);
+            string symbol;
+            UnitSymbols.TryGetValue(unit, out symbol);
+            // Rounding may leave a negative zero, which would print as "-0".
+            return (value == 0.0 ? 0.0 : value).ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + symbol;
         }
     }
 }

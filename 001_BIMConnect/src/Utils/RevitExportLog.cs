@@ -5,6 +5,7 @@ namespace BIMConnect.Utils
   using System.IO;
   using System.Threading.Tasks;
   using Autodesk.Revit.DB;
+  using BIMConnect.Addin.Utils;
 
   /// <summary>
   /// Entries sort by category name first, then by element name. The cast throws for any object that

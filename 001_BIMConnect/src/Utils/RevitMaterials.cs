@@ -24,6 +24,8 @@ namespace BIMConnect.Utils
     {
         private static readonly Dictionary<string, MaterialStructure> _materials = new Dictionary<string, MaterialStructure>();
 
+        public static IEnumerable<MaterialStructure> MaterialsTable => _materials.Values;
+
         public static void Clear()
         {
             _materials.Clear();

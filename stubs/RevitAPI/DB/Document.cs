@@ -728,5 +728,15 @@ namespace Autodesk.Revit.DB
 
         public FailureDefinitionId FailureDefinitionId { get; }
         public string GetDescriptionText() => FailureDefinition.Find(FailureDefinitionId).Description;
+
+        /// <summary>The elements the failure is about.</summary>
+        internal List<ElementId> FailingElements { get; } = new List<ElementId>();
+
+        public FailureMessage SetFailingElements(ICollection<ElementId> idsToReport)
+        {
+            FailingElements.Clear();
+            FailingElements.AddRange(idsToReport ?? new List<ElementId>());
+            return this;
+        }
     }
 }

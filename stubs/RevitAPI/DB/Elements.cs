@@ -265,7 +265,15 @@ namespace Autodesk.Revit.DB
 
     public class Floor : HostObject
     {
-        public FloorType FloorType => Document?.GetElement(TypeId) as FloorType;
+        public FloorType FloorType
+        {
+            get { return Document?.GetElement(TypeId) as FloorType; }
+            set
+            {
+                Document?.CheckModifiable();
+                TypeId = (value ?? throw new Exceptions.ArgumentNullException("value")).Id;
+            }
+        }
 
         public override string Name
         {
@@ -433,6 +441,9 @@ namespace Autodesk.Revit.DB
     {
         public ViewType ViewType { get; internal set; }
         public ViewDiscipline Discipline { get; set; } = ViewDiscipline.Architectural;
+
+        /// <summary>Whether the view shows the element; a view shows every model element unless it says otherwise.</summary>
+        internal virtual bool Shows(Element element) => true;
     }
 
     public enum ViewFamily
@@ -453,6 +464,8 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The elements the view shows alone; empty when it shows all.</summary>
         internal List<ElementId> Isolated { get; } = new List<ElementId>();
+
+        internal override bool Shows(Element element) => Isolated.Count == 0 || Isolated.Contains(element.Id);
 
         public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId)
         {
@@ -556,6 +569,13 @@ namespace Autodesk.Revit.DB
 
         /// <summary>A grid shows in plan views.</summary>
         public bool CanBeVisibleInView(View view) => view is ViewPlan;
+
+        /// <summary>How the end is drawn in the view: as set there, else with the grid's own extent (Model).</summary>
+        public DatumExtentType GetDatumExtentTypeInView(DatumEnds datumEnd, View view)
+        {
+            DatumExtentType[] extents;
+            return _extents.TryGetValue(view.Id, out extents) ? extents[(int)datumEnd] : DatumExtentType.Model;
+        }
 
         public void SetDatumExtentType(DatumEnds datumEnd, View view, DatumExtentType extentType)
         {

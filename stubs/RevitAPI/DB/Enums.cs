@@ -17,7 +17,10 @@ namespace Autodesk.Revit.DB
         OST_Roofs = -2000035,
         OST_Stairs = -2000120,
         OST_StairsRailing = -2000126,
+        OST_StructConnectionAnchors = -2009039,
+        OST_StructConnectionBolts = -2009041,
         OST_StructConnectionPlates = -2009038,
+        OST_StructConnectionWelds = -2009046,
         OST_StructConnections = -2009030,
         OST_StructuralColumns = -2001330,
         OST_StructuralFoundation = -2001300,
@@ -163,6 +166,7 @@ namespace Autodesk.Revit.DB
         STRUCTURAL_SECTION_IWELDED_TOPFLANGETHICKNESS = -1010123,
         STRUCTURAL_SECTION_IWELDED_TOPFLANGEWIDTH = -1010124,
         STRUCTURAL_SECTION_PIPESTANDARD_WALLNOMINALTHICKNESS = -1010125,
+        STRUCTURAL_SECTION_SHAPE = -1010143,
         WALL_ATTR_WIDTH_PARAM = -1010127,
         WALL_BASE_CONSTRAINT = -1010128,
         WALL_BASE_OFFSET = -1010129,
@@ -207,7 +211,8 @@ namespace Autodesk.Revit.DB
     public enum UnitType
     {
         UT_Undefined = -2,
-        UT_Length = 0
+        UT_Length = 0,
+        UT_Angle = 1
     }
 
     public enum DisplayUnitType

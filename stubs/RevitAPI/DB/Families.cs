@@ -101,14 +101,26 @@ namespace Autodesk.Revit.DB
     {
         private bool _facingFlipped;
 
+        private FamilySymbol _symbol;
+
         public FamilyInstance(FamilySymbol symbol)
         {
-            Symbol = symbol;
+            _symbol = symbol;
             Category = symbol.Category;
             TypeId = symbol.Id;
         }
 
-        public FamilySymbol Symbol { get; }
+        /// <summary>The instance's type; setting it changes the type of the instance.</summary>
+        public FamilySymbol Symbol
+        {
+            get { return _symbol; }
+            set
+            {
+                Document?.CheckModifiable();
+                _symbol = value ?? throw new Exceptions.ArgumentNullException("value");
+                TypeId = value.Id;
+            }
+        }
         public Element Host { get; internal set; }
 
         /// <summary>An instance is named after its type.</summary>

@@ -180,7 +180,8 @@ namespace Autodesk.Revit.DB
     {
         private readonly Dictionary<UnitType, FormatOptions> _options = new Dictionary<UnitType, FormatOptions>
         {
-            { UnitType.UT_Length, new FormatOptions(DisplayUnitType.DUT_MILLIMETERS) }
+            { UnitType.UT_Length, new FormatOptions(DisplayUnitType.DUT_MILLIMETERS) },
+            { UnitType.UT_Angle, new FormatOptions(DisplayUnitType.DUT_DECIMAL_DEGREES) }
         };
 
         public FormatOptions GetFormatOptions(UnitType unitType) => _options[unitType];
@@ -252,6 +253,24 @@ namespace Autodesk.Revit.DB
             _doc = document ?? throw new ArgumentNullException("document");
         }
 
+        /// <summary>The elements the view shows: elements (no types, no views) that it does not leave out.</summary>
+        public FilteredElementCollector(Document document, ElementId viewId)
+            : this(document)
+        {
+            var view = document.GetElement(viewId) as View ?? throw new Exceptions.ArgumentException("The id is not a view: " + viewId);
+            _filters.Add(new ViewFilter(view));
+        }
+
+        private class ViewFilter : ElementFilter
+        {
+            private readonly View _view;
+
+            public ViewFilter(View view) { _view = view; }
+
+            public override bool PassesFilter(Element element) =>
+                !(element is ElementType) && !(element is View) && _view.Shows(element);
+        }
+
         public FilteredElementCollector OfClass(Type type) => WherePasses(new ElementClassFilter(type));
 
         public FilteredElementCollector OfCategory(BuiltInCategory category) => WherePasses(new ElementCategoryFilter(category));
@@ -261,6 +280,8 @@ namespace Autodesk.Revit.DB
             _filters.Add(filter);
             return this;
         }
+
+        public ICollection<ElementId> ToElementIds() => this.Select(e => e.Id).ToList();
 
         public IEnumerator<Element> GetEnumerator() => _doc.Elements.Where(e => _filters.All(f => f.PassesFilter(e))).ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

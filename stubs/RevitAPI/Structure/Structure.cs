@@ -19,7 +19,8 @@ namespace Autodesk.Revit.DB.Structure
     public enum StructuralMaterialType
     {
         Undefined = 0,
-        Concrete = 1
+        Concrete = 1,
+        Steel = 2
     }
 
     /// <summary>Values of the end-condition parameters of a column's analytical model (SLAB_ROD_END_CONDITION_TOP/BOTTOM).</summary>
@@ -114,6 +115,9 @@ namespace Autodesk.Revit.DB.Structure
 
         internal Element Owner { get; }
 
+        /// <summary>The id of the element the analytical model represents.</summary>
+        public ElementId GetElementId() => Owner.Id;
+
         /// <summary>The active and the raw curves are the element's location curve (the stand-in does not adjust
         /// analytical models); there are no rigid links.</summary>
         public IList<Curve> GetCurves(AnalyticalCurveType curveType)
@@ -192,6 +196,15 @@ namespace Autodesk.Revit.DB.Structure
             type.Name = name;
             return type;
         }
+
+        /// <summary>A type in the structural connections category.</summary>
+        public static StructuralConnectionHandlerType Create(Document doc, string name, Guid guid, string familyName)
+        {
+            return Create(doc, name, guid, familyName, new ElementId(BuiltInCategory.OST_StructConnections));
+        }
+
+        /// <summary>A type without a catalogue guid.</summary>
+        public bool IsCustom() => ConnectionGuid == Guid.Empty;
     }
 
     /// <summary>A structural connection between elements; it keeps the elements, its type and its approval.</summary>
@@ -224,6 +237,15 @@ namespace Autodesk.Revit.DB.Structure
         internal string DetailUniqueId { get; private set; } = string.Empty;
 
         public IList<ElementId> GetConnectedElementIds() => _connected.ToList();
+
+        /// <summary>Gives the connection another connection type of the document.</summary>
+        public void ChangeTypeId(ElementId typeId)
+        {
+            Document?.CheckModifiable();
+            if (!(Document?.GetElement(typeId) is StructuralConnectionHandlerType))
+                throw new Exceptions.ArgumentException("The connection type does not exist.");
+            TypeId = typeId;
+        }
 
         /// <summary>A connection of a type without a catalogue guid.</summary>
         public bool IsCustom() => (Document?.GetElement(TypeId) as StructuralConnectionHandlerType)?.ConnectionGuid == Guid.Empty;
@@ -283,13 +305,5 @@ namespace Autodesk.Revit.DB.Structure
         public BoundaryConditionsType GetBoundaryConditionsType() => _type;
 
         public IList<CurveLoop> GetLoops() => _loops.ToList();
-    }
-
-    /// <summary>A node of the analytical model.</summary>
-    public class Hub : Element
-    {
-        private XYZ _origin;
-
-        public XYZ GetOrigin() => _origin;
     }
 }
