@@ -23,7 +23,7 @@ namespace BIMConnect.Utils
 
                 // phase
                 Parameter p = element.get_Parameter(BuiltInParameter.PHASE_CREATED);
-                Element phase = RevitLinkUtils.GetRevitPhase(gxMember.Phase, app);
+                Element phase = Utilities.GetElementsFromModel<Phase>(app).Find(x => x.Name == gxMember.Phase);
                 // When no matching phase is found, the element keeps its current phase rather than
                 // being cleared.
                 if (phase != null)

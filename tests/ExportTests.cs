@@ -1,0 +1,83 @@
+using System.Linq;
+using ADVANCEEXCHANGEMODELLib16;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using BIMConnect.ExtensibleStorage;
+using BIMConnect.Objects;
+using BIMConnectSync;
+using Xunit;
+
+namespace BIMConnect.Tests
+{
+    /// <summary>The document exported into the exchange model, as Synchronize builds its host model.</summary>
+    public class ExportTests
+    {
+        private static UIApplication ImportExportFile(bool exportGrids = true)
+        {
+            var app = ImportTests.StartWithFamilies();
+            var doc = app.ActiveUIDocument.Document;
+            using (var t = new Transaction(doc, "Load"))
+            {
+                t.Start();
+                doc.LoadFamily(ImportTests.Data("W.rfa"), out Family family);
+                t.Commit();
+            }
+            ImportTests.Import(app, ImportExportFormat.kSMLX, ImportTests.Data("export.smlx"));
+            BIMConnectSettings.ExportGrids = exportGrids;
+            BIMConnectSettings.ViewBasedExport = false;
+            return app;
+        }
+
+        private static IGREXObject[] HostModel(UIApplication app)
+        {
+            var link = new BIMConnectHostApplicationLink(app);
+            link.BuildAppHostModel();
+            return ((IGREXModel)link.getHostAppModel()).Objects.Cast<IGREXObject>().ToArray();
+        }
+
+        [Fact]
+        public void TheImportedDocumentComesBackWithTheFileIdsAndValues()
+        {
+            var objects = HostModel(ImportExportFile());
+
+            var column = objects.OfType<GREXColumn>().Single();
+            Assert.Equal(20, column.ID);
+            Assert.Equal("W200X46", column.SectionStart.Name);
+            Assert.Equal("S355", column.Material.Name);
+            Assert.Equal("Level 1", column.Level.Name);
+            Assert.Equal(3.0, column.CADEnd.z, 6);
+            var plate = objects.OfType<GREXPlate>().Single();
+            Assert.Equal(30, plate.ID);
+            Assert.Equal(0.02, plate.Thickness, 6);
+            Assert.Equal(1, plate.NbOfHoles);
+            Assert.Equal(40, objects.OfType<GREXLoad>().Single().ID);
+            var grid = objects.OfType<GREXGrid>().Single();
+            Assert.Equal(2, grid.NbOfXGridLines + grid.NbOfYGridLines);
+        }
+
+        [Fact]
+        public void AnElementAddedAfterTheImportGetsANewIdThatIsStored()
+        {
+            var app = ImportExportFile(exportGrids: false);
+            var doc = app.ActiveUIDocument.Document;
+            FamilyInstance added;
+            using (var t = new Transaction(doc, "Add"))
+            {
+                t.Start();
+                var symbol = new FilteredElementCollector(doc).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>().First(s => s.Name == "W310X60");
+                symbol.Activate();
+                var level = new FilteredElementCollector(doc).OfClass(typeof(Level)).Cast<Level>().First();
+                added = doc.Create.NewFamilyInstance(Line.CreateBound(new XYZ(0, 0, 10), new XYZ(10, 0, 10)), symbol, level, Autodesk.Revit.DB.Structure.StructuralType.Beam);
+                t.Commit();
+            }
+            var first = HostModel(app);
+            // The grids setting is off: no grid leaves the document.
+            Assert.Empty(first.OfType<GREXGrid>());
+            int newId = first.OfType<GREXBeam>().Single().ID;
+            Assert.True(newId > 100);
+            Assert.Equal(newId, StorageTableUtils.GetValue(added.UniqueId));
+            Assert.Equal(newId, HostModel(app).OfType<GREXBeam>().Single().ID);
+            Assert.Equal(20, first.OfType<GREXColumn>().Single().ID);
+        }
+    }
+}
