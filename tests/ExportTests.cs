@@ -79,5 +79,34 @@ namespace BIMConnect.Tests
             Assert.Equal(newId, HostModel(app).OfType<GREXBeam>().Single().ID);
             Assert.Equal(20, first.OfType<GREXColumn>().Single().ID);
         }
+
+        [Fact]
+        public void WithTheViewSettingOnlyWhatTheActiveViewShowsComesOut()
+        {
+            var app = ImportExportFile();
+            var doc = app.ActiveUIDocument.Document;
+            var column = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Single();
+            using (var t = new Transaction(doc, "View"))
+            {
+                t.Start();
+                var type = new FilteredElementCollector(doc).OfClass(typeof(ViewFamilyType)).First();
+                var view = View3D.CreateIsometric(doc, type.Id);
+                view.IsolateElementTemporary(column.Id);
+                view.ConvertTemporaryHideIsolateToPermanent();
+                t.Commit();
+            }
+            BIMConnectSettings.ViewBasedExport = true;
+            try
+            {
+                var objects = HostModel(app);
+                Assert.Equal(20, objects.OfType<GREXColumn>().Single().ID);
+                Assert.Empty(objects.OfType<GREXPlate>());
+                Assert.Empty(objects.OfType<GREXLoad>());
+            }
+            finally
+            {
+                BIMConnectSettings.ViewBasedExport = false;
+            }
+        }
     }
 }
