@@ -130,7 +130,7 @@ namespace BIMConnect.Tests
 
     public class ImportRuleTests
     {
-        private static UIApplication StartWithFamilyW()
+        internal static UIApplication StartWithFamilyW()
         {
             var app = TestHost.Start(clearSettings: false);
             var doc = app.ActiveUIDocument.Document;

@@ -47,8 +47,8 @@ namespace BIMConnect.Objects
             {
                 //Add point
                 grex.AddPoint(Points[i].FeetToMeter().ToGeometryPoint());
-                //Add bulge
-                grex.AddBulge(Bulges[i].FeetToMeter());
+                // A bulge is a ratio and a full circle's slot already holds its radius in metres: neither converts.
+                grex.AddBulge(Bulges[i]);
             }
             // The release torsor is exported as filled in by SetFromRevit, or the default torsor
             // from the constructor when nothing was read.
@@ -142,6 +142,12 @@ namespace BIMConnect.Objects
                 // lists.
                 Points.AddRange((XYZ[])pts.ToArray(typeof(XYZ)));
                 Bulges.AddRange((double[])bulges.ToArray(typeof(double)));
+                // The helper gives a contour one point per curve; an open line support also keeps its last end.
+                if (bcType == BoundaryConditionsType.Line)
+                {
+                    Points.Add(RevitLinkUtils.GetCurveEndPoint(curveArray.get_Item(curveArray.Size - 1), 1));
+                    Bulges.Add(0.0);
+                }
             }
 
             // Read for every support type, including those that yield no points.

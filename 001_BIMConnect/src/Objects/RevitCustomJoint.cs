@@ -34,7 +34,11 @@ namespace BIMConnect.Objects
             ADVANCEEXCHANGEMODELLib16.IGREXObject grx = null;
             foreach (var c in Components)
             {
-                // Every component is exported, but only the last non-null result is returned, or
+                // A component the model already holds under its stored id (exported as an element of its own) is
+                // not exported twice.
+                if (model.GetObjectFromId(StorageTableUtils.GetValue(c.Value)) != null)
+                    continue;
+                // Every other component is exported, but only the last non-null result is returned, or
                 // the last result when none succeeds.
                 grx = c.Key.GetGTCObject(model);
                 // Components that fail to export get no stored id link.
@@ -43,6 +47,19 @@ namespace BIMConnect.Objects
             }
 
             return grx;
+        }
+
+        /// <summary>
+        /// The components are the objects the connection's joint created, each with the reference of its element,
+        /// read and ranked as a joint reads its created objects.
+        /// </summary>
+        public override bool SetFromRevit(Document doc, Reference reference)
+        {
+            var joint = new RevitJoint();
+            if (!joint.SetFromRevit(doc, reference))
+                return false;
+            Components = joint.Components;
+            return true;
         }
 
         public override bool SetFromGTC(ADVANCEEXCHANGEMODELLib16.IGREXObject grexObject)

@@ -81,7 +81,9 @@ namespace BIMConnect.Objects
             List<int> objectIds = new List<int>();
             foreach (KeyValuePair<RevitObject, Reference> keyVal in Components)
             {
-                ADVANCEEXCHANGEMODELLib16.IGREXObject grexObject = keyVal.Key.GetGTCObject(model);
+                // A component the model already holds under its stored id (exported as an element of its own) is
+                // listed, not exported twice.
+                ADVANCEEXCHANGEMODELLib16.IGREXObject grexObject = model.GetObjectFromId(StorageTableUtils.GetValue(keyVal.Value)) as ADVANCEEXCHANGEMODELLib16.IGREXObject ?? keyVal.Key.GetGTCObject(model);
                 if (grexObject != null)
                 {
                     StorageTableUtils.SetGTCId(keyVal.Value, grexObject, model);
@@ -133,6 +135,35 @@ namespace BIMConnect.Objects
         }
 
         private const string CreatedObjectsParameter = "CreatedObjects";
+
+        /// <summary>
+        /// The joint with its rule name, approval status and parameters (integers and doubles as such, anything else
+        /// as text), linked to the exchange objects of the elements it joins, which the model must already hold. Its
+        /// created objects are exported with it, in the order SetFromRevit ranked them, and their ids are listed in
+        /// the "CreatedObjects" parameter, as SetFromGTC reads them back.
+        /// </summary>
+        public override ADVANCEEXCHANGEMODELLib16.IGREXObject GetGTCObject(ADVANCEEXCHANGEMODELLib16.GREXModel model)
+        {
+            var joint = new ADVANCEEXCHANGEMODELLib16.GREXJointClass();
+            joint.InternalName = InternalName;
+            joint.ApprovalStatus = ApprovalStatus;
+            foreach (KeyValuePair<string, object> parameter in Parameters)
+            {
+                if (parameter.Value is int)
+                    joint.put_IntParameter(parameter.Key, (int)parameter.Value);
+                else if (parameter.Value is double)
+                    joint.put_DoubleParameter(parameter.Key, (double)parameter.Value);
+                else
+                    joint.put_StringParameter(parameter.Key, Convert.ToString(parameter.Value, System.Globalization.CultureInfo.InvariantCulture));
+            }
+            foreach (ADVANCEEXCHANGEMODELLib16.IGREXMember link in ConnectedElementIds.GetConnectedMembers(model))
+            {
+                joint.AddLink(link);
+            }
+            joint.put_StringParameter(CreatedObjectsParameter, GetCreatedObjects(model));
+            model.AddObject(joint);
+            return joint;
+        }
 
         public override bool SetFromRevit(Document doc, Reference reference)
         {
