@@ -1,6 +1,8 @@
 /* Plain stand-in for the native libraries the add-in calls: the profile library AdvanceGTCProfiles16_64
-   (a database of profile shapes, not rebuilt here). It knows no profile: each call answers "not found" (0)
-   and leaves the outputs at zero. BIMConnect.dll.config maps the library's name onto this file. */
+   (a database of profile shapes, not rebuilt here), the synchronisation dialog's resource library
+   BIMConnectSyncRes and USER32's SetForegroundWindow. The profile library knows no profile: each call answers
+   "not found" (0) and leaves the outputs at zero. BIMConnect.dll.config and BIMConnectSync.dll.config map the
+   libraries' names onto this file. */
 
 int GetProfileInformation(const void *profile, double *deltaX, double *deltaY, double *height, double *width)
 {
