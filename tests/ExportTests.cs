@@ -4,6 +4,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BIMConnect.ExtensibleStorage;
 using BIMConnect.Objects;
+using Autodesk.Revit.DB.ResultsBuilder;
+using Autodesk.Revit.DB.Structure;
 using BIMConnectSync;
 using Xunit;
 
@@ -78,6 +80,51 @@ namespace BIMConnect.Tests
             Assert.Equal(newId, StorageTableUtils.GetValue(added.UniqueId));
             Assert.Equal(newId, HostModel(app).OfType<GREXBeam>().Single().ID);
             Assert.Equal(20, first.OfType<GREXColumn>().Single().ID);
+        }
+
+        [Fact]
+        public void AHubGivesANodeWithEachMembersForcesAndMomentsPerCombinationAtTheEndThatMeetsIt()
+        {
+            var app = ImportTests.StartWithFamilies();
+            var doc = ImportTests.Import(app, ImportExportFormat.kSMLX, ImportTests.Data("frame.smlx"), dlg =>
+            {
+                ImportTests.Map(dlg, "W310X60", "M_W-Wide Flange", "W310X60");
+                ImportTests.Map(dlg, "W250X73", "M_W-Wide Flange-Column", "W250X73");
+                dlg.Controls.Find("buttonOK", true).OfType<System.Windows.Forms.Button>().Single().PerformClick();
+            });
+            var members = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToArray();
+            var beam = members.Single(m => m.Symbol.Name == "W310X60");
+            var column = members.Single(m => m.Symbol.Name == "W250X73");
+            using (var t = new Transaction(doc, "Results"))
+            {
+                t.Start();
+                // The beam starts and the column ends at the hub, 3 m up.
+                Hub.Create(doc, new XYZ(0, 0, 3 / 0.3048), new[] { beam.Id, column.Id });
+                var package = ResultsAccess.CreateResultsAccess(doc).CreateResultsPackage("Analysis results");
+                var types = new[] { LinearResultType.Fx, LinearResultType.Fy, LinearResultType.Fz, LinearResultType.Mx, LinearResultType.My, LinearResultType.Mz };
+                int combination = 0;
+                foreach (var name in new[] { "ULS1", "ULS2" })
+                {
+                    var load = LoadCombination.Create(doc, name).Id;
+                    combination++;
+                    foreach (var member in members)
+                        for (int i = 0; i < types.Length; i++)
+                            // At the start 10*combination + i + 1, at the end 100 more.
+                            package.SetLineGraph(member.Id, load, types[i], new[] { 0.0, 1.0 }, new[] { 10.0 * combination + i + 1, 10.0 * combination + i + 101 });
+                }
+                t.Commit();
+            }
+
+            var node = HostModel(app).OfType<GREXNode>().Single();
+            var efforts = ((System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, GREXEffort>>)node.GetType()
+                .GetField("_efforts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(node)).Select(e => e.Value);
+            string Torsor(GREXEffort e) => string.Join(",", e.Torsor.Fx, e.Torsor.Fy, e.Torsor.Fz, e.Torsor.Mx, e.Torsor.My, e.Torsor.Mz);
+            // The beam's start values, with the analysis reader's signs for a beam: Fy and Mx turned.
+            Assert.Equal(new[] { "ULS1 11,-12,13,-14,15,16", "ULS2 21,-22,23,-24,25,26" },
+                         efforts.Where(e => e.Link is GREXBeam).Select(e => e.LoadCase + " " + Torsor(e)));
+            // The column's end values, with the signs for a column: Fz and My turned.
+            Assert.Equal(new[] { "ULS1 111,112,-113,114,-115,116", "ULS2 121,122,-123,124,-125,126" },
+                         efforts.Where(e => e.Link is GREXColumn).Select(e => e.LoadCase + " " + Torsor(e)));
         }
 
         [Fact]
