@@ -128,6 +128,25 @@ namespace BIMConnect.Tests
         }
 
         [Fact]
+        public void WallsAndSlabsComeBackWithTheirOutlinesAndWhatTheFactoryDoesNotTakeStaysOut()
+        {
+            var app = TestHost.Start(clearSettings: false);
+            ImportTests.Import(app, ImportExportFormat.kSMLX, ImportTests.Data("parts.smlx"));
+            BIMConnectSettings.ViewBasedExport = false;
+            var objects = HostModel(app);
+            string Outline(IGREXSurface surface) => string.Join(" ", Enumerable.Range(0, surface.NbOfPoints).Select(i => surface.get_Point(i))
+                .Select(p => string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0.###},{1:0.###},{2:0.###})", p.x, p.y, p.z)));
+            var wall = objects.OfType<GREXWall>().Single(w => w.ID == 40);
+            Assert.Equal("(0,6,0) (5,6,0) (5,6,3) (0,6,3)", Outline(wall));
+            Assert.Equal(0.2, wall.Thickness, 6);
+            var slab = objects.OfType<GREXSlab>().Single();
+            Assert.Equal("(0,0,3) (6,0,3) (6,4,3) (0,4,3)", Outline(slab));
+            Assert.Equal(1, slab.NbOfCutOuts);
+            // The slab's opening and sketch are no objects of their own.
+            Assert.Equal(new[] { 10, 20, 30, 40, 50, 60, 70 }, objects.OfType<IGREXMember>().Where(o => !(o is GREXPlateFold)).Select(o => o.ID).OrderBy(i => i));
+        }
+
+        [Fact]
         public void WithTheViewSettingOnlyWhatTheActiveViewShowsComesOut()
         {
             var app = ImportExportFile();

@@ -87,7 +87,7 @@ namespace BIMConnect.Tests
             {
                 shown = true;
                 Map(dlg, "W310X60", "M_W-Wide Flange", "W310X60");
-                Map(dlg, "UB305X165X40", "M_W-Wide Flange", "W410X46.1");
+                Map(dlg, "UB254X146X31", "M_W-Wide Flange", "W410X46.1");
                 Map(dlg, "W250X73", "M_W-Wide Flange-Column", "W250X73");
                 dlg.Controls.Find("buttonOK", true).OfType<Button>().Single().PerformClick();
             });

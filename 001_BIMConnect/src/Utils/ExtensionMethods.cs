@@ -369,12 +369,13 @@ namespace BIMConnect.Utils
             return planar == null ? null : new Autodesk.AdvanceSteel.Geometry.Plane(planar.Origin.ToPoint3d(), planar.FaceNormal.ToVector3d());
         }
 
-        /// <summary>The face a host's openings are cut in: a wall's exterior side, else the top of its solid.</summary>
+        /// <summary>The face a host's openings are cut in: a wall's exterior side, a floor's bottom, else the top of its solid.</summary>
         public static Face GetHostFace(this HostObject host)
         {
-            if (host is Wall)
+            if (host is Wall || host is Floor)
             {
-                Reference side = HostObjectUtils.GetSideFaces(host, ShellLayerType.Exterior).FirstOrDefault();
+                Reference side = host is Wall ? HostObjectUtils.GetSideFaces(host, ShellLayerType.Exterior).FirstOrDefault()
+                                              : HostObjectUtils.GetBottomFaces(host).FirstOrDefault();
                 return side == null ? null : host.GetGeometryObjectFromReference(side) as Face;
             }
             return host.GetSolids(new Options(), false).Select(s => s.GetPlanarFace(XYZ.BasisZ, 0.01)).FirstOrDefault(f => f != null);

@@ -56,10 +56,22 @@ namespace Autodesk.Revit.DB
     /// <summary>An element that hosts others and has a layered structure (walls, floors).</summary>
     public class HostObject : Element
     {
-        /// <summary>The host's side faces by layer side, where the stand-in was given faces.</summary>
-        internal Dictionary<ShellLayerType, List<Face>> SideFaces { get; } = new Dictionary<ShellLayerType, List<Face>>();
-        internal List<Face> BottomFaces { get; } = new List<Face>();
+        /// <summary>The host's side faces by layer side, made from its present shape; none for a host without sides.</summary>
+        internal virtual Dictionary<ShellLayerType, List<Face>> SideFaces => new Dictionary<ShellLayerType, List<Face>>();
 
+        /// <summary>The host's bottom faces, made from its present shape; none for a host without one.</summary>
+        internal virtual List<Face> BottomFaces => new List<Face>();
+
+        /// <summary>One loop of edges along the curves, each starting where the one before ends.</summary>
+        internal static EdgeArrayArray Loop(params Curve[] curves)
+        {
+            var loop = new EdgeArray();
+            foreach (var curve in curves)
+                loop.Append(new Edge(curve));
+            var loops = new EdgeArrayArray();
+            loops.Append(loop);
+            return loops;
+        }
     }
 
     public class HostObjAttributes : ElementType
@@ -254,6 +266,61 @@ namespace Autodesk.Revit.DB
             return wall;
         }
 
+        /// <summary>
+        /// The two sides of the wall, half the type's width off the location line, from base to top: the exterior one
+        /// on the right of the line (direction x Z), the interior one on its left. A straight wall has planar sides,
+        /// an arc wall cylindrical ones about a vertical axis through the arc's centre. Each side's loop runs
+        /// counter-clockwise about the face's outward normal.
+        /// </summary>
+        internal override Dictionary<ShellLayerType, List<Face>> SideFaces
+        {
+            get
+            {
+                var faces = new Dictionary<ShellLayerType, List<Face>>();
+                var curve = (Location as LocationCurve)?.Curve;
+                double width = WallType?.StructureWidth ?? 0.0;
+                if (curve == null || width <= 0.0)
+                    return faces;
+                double bottom, top;
+                GetHeights(out bottom, out top);
+                faces[ShellLayerType.Exterior] = new List<Face> { SideFace(curve, width / 2, bottom, top) };
+                faces[ShellLayerType.Interior] = new List<Face> { SideFace(curve, -width / 2, bottom, top) };
+                return faces;
+            }
+        }
+
+        /// <summary>The side at the distance to the right of the curve (left when negative).</summary>
+        private static Face SideFace(Curve curve, double distance, double bottom, double top)
+        {
+            Func<XYZ, double, XYZ> at = (p, z) => new XYZ(p.X, p.Y, z);
+            XYZ a = curve.GetEndPoint(0), b = curve.GetEndPoint(1);
+            if (curve is Arc arc)
+            {
+                XYZ mid = curve.Evaluate(0.5, true);
+                // Right of the direction of travel is towards the centre when the arc turns clockwise in plan.
+                double radius = arc.Radius + (arc.Normal.Z < 0 ? -distance : distance);
+                Func<XYZ, double, XYZ> off = (p, z) =>
+                {
+                    XYZ radial = new XYZ(p.X - arc.Center.X, p.Y - arc.Center.Y, 0).Normalize();
+                    return new XYZ(arc.Center.X + radial.X * radius, arc.Center.Y + radial.Y * radius, z);
+                };
+                XYZ a0 = off(a, bottom), b0 = off(b, bottom), a1 = off(a, top), b1 = off(b, top);
+                var loops = distance > 0
+                    ? Loop(Arc.Create(a0, b0, off(mid, bottom)), Line.CreateBound(b0, b1), Arc.Create(b1, a1, off(mid, top)), Line.CreateBound(a1, a0))
+                    : Loop(Line.CreateBound(a0, a1), Arc.Create(a1, b1, off(mid, top)), Line.CreateBound(b1, b0), Arc.Create(b0, a0, off(mid, bottom)));
+                XYZ radius0 = new XYZ(mid.X - arc.Center.X, mid.Y - arc.Center.Y, 0).Normalize().Multiply(radius);
+                return new CylindricalFace(at(arc.Center, bottom), XYZ.BasisZ, radius0, XYZ.BasisZ.CrossProduct(radius0), loops);
+            }
+            XYZ direction = at(b, 0).Subtract(at(a, 0)).Normalize();
+            XYZ normal = direction.CrossProduct(XYZ.BasisZ).Multiply(Math.Sign(distance));
+            XYZ shift = normal.Multiply(Math.Abs(distance));
+            XYZ p0 = at(a, bottom).Add(shift), p1 = at(b, bottom).Add(shift), p2 = at(b, top).Add(shift), p3 = at(a, top).Add(shift);
+            var sides = distance > 0
+                ? Loop(Line.CreateBound(p0, p1), Line.CreateBound(p1, p2), Line.CreateBound(p2, p3), Line.CreateBound(p3, p0))
+                : Loop(Line.CreateBound(p0, p3), Line.CreateBound(p3, p2), Line.CreateBound(p2, p1), Line.CreateBound(p1, p0));
+            return new PlanarFace(p0, direction, normal, sides);
+        }
+
         /// <summary>Bottom and top of the wall: base level and offset, top level and offset (10 feet high without one).</summary>
         internal void GetHeights(out double bottom, out double top)
         {
@@ -311,6 +378,36 @@ namespace Autodesk.Revit.DB
             document.AddElement(sketch);
             floor.Analytical = new Structure.AnalyticalModelSurface(floor);
             return floor;
+        }
+
+        /// <summary>
+        /// The underside: the boundary brought to the floor's bottom (its level, the height above it, less the type's
+        /// thickness), its loop running clockwise in plan, i.e. counter-clockwise about the downward normal.
+        /// </summary>
+        internal override List<Face> BottomFaces
+        {
+            get
+            {
+                var faces = new List<Face>();
+                if (Boundary == null || Boundary.Size == 0)
+                    return faces;
+                double top = ((Document?.GetElement(LevelId) as Level)?.ProjectElevation ?? 0.0)
+                             + (get_Parameter(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM)?.AsDouble() ?? 0.0);
+                double bottom = top - (FloorType?.StructureWidth ?? 0.0);
+                var curves = Boundary.Cast<Curve>().ToList();
+                var move = Transform.CreateTranslation(new XYZ(0, 0, bottom - curves[0].GetEndPoint(0).Z));
+                var moved = curves.Select(c => c.CreateTransformed(move)).ToList();
+                // Newell's normal of the boundary tells its turn; an upward one is reversed.
+                XYZ turn = XYZ.Zero;
+                foreach (var c in moved)
+                    turn = turn.Add(c.GetEndPoint(0).CrossProduct(c.GetEndPoint(1)));
+                if (turn.Z > 0)
+                    moved = moved.Select(c => c.CreateReversed()).Reverse().ToList();
+                XYZ origin = moved[0].GetEndPoint(0);
+                XYZ xVector = moved[0].GetEndPoint(1).Subtract(origin);
+                faces.Add(new PlanarFace(origin, xVector, XYZ.BasisZ.Negate(), Loop(moved.ToArray())));
+                return faces;
+            }
         }
 
         internal override IEnumerable<XYZ> BoundingPoints()
