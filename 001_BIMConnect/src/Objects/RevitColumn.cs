@@ -316,11 +316,12 @@ namespace BIMConnect.Objects
             // Centre alignment keeps the analytical line on the exported axis.
             ParameterUtils.SetParameterValue<int>(ref param, (int)Autodesk.Revit.DB.Structure.StructuralAlignment.ProjectionPlane.Center);
 
-            var location = (LocationCurve)column.Location;
+            var location = column.Location as LocationCurve;
             var line = Line.CreateBound(profileData.StartPoint, profileData.EndPoint);
             // The location line is replaced so the column follows the exact start and end points
-            // rather than its level-based height.
-            if (line != null)
+            // rather than its level-based height; a column placed at a point has no line, and
+            // SetOptions gives it its height from the end points' levels.
+            if (line != null && location != null)
                 location.Curve = line;
 
             ColumnUtils.SetReleases(column, ReleaseStart, ReleaseEnd);
