@@ -77,5 +77,16 @@ namespace BIMConnect.Tests
             Assert.Contains("Continuous footing : 1", report);
             Assert.Contains("GTC ID : 12 ", report);
         }
+
+        [Fact]
+        public void EachFoldIsJoinedToTheFoldThatDrivesIt()
+        {
+            // The main fold drives two folds; the second of them, not the first, drives the last.
+            var doc = ImportTests.Import(TestHost.Start(clearSettings: false), ImportExportFormat.kSMLX, ImportTests.Data("folds.smlx"));
+            var plate = new FilteredElementCollector(doc).Select(e => doc.GetFilerObject(new Reference(e))).OfType<FoldedPlate>().Single();
+            var folds = plate.GetAllFolds();
+            Assert.Equal(new[] { "0>1", "0>2", "2>3" },
+                         plate.GetAllFoldRelations().Select(r => System.Array.IndexOf(folds, r.DriverPlate) + ">" + System.Array.IndexOf(folds, r.DrivenPlate)));
+        }
     }
 }

@@ -95,10 +95,12 @@ namespace BIMConnect.Objects
 						pLoopObject.DelFromDb();
 					}
 				}
+				// The main fold's relations are driven by the plate's own main fold.
+				nativeFolds[main.Id] = foldedPlate.MainFold;
 
-				// Relations are grouped by driver, and the group index is passed to ExtendBy as
-				// the fold index, so group order follows the first appearance of each driver in
-				// Relations.
+				// Relations are grouped by driver, and the driver's fold index in the plate is
+				// passed to ExtendBy, so a driver must be joined to the plate before the folds it
+				// drives.
 				List<IGrouping<int, RevitPlateFoldRelation>> groupedRevitPlateFolds = Relations.GroupBy(x => x.DriverId).ToList();
 
 				for (int nPlateFold = 0; nPlateFold < groupedRevitPlateFolds.Count(); nPlateFold++)
@@ -147,7 +149,7 @@ namespace BIMConnect.Objects
 											continue;
 										Point3d start = relationsInFold.StartPoint - (direction * length / 2);
 										Point3d end = relationsInFold.StartPoint + (direction * length / 2);
-										foldedPlate.ExtendBy(drivenFold, nPlateFold, start, end);
+										foldedPlate.ExtendBy(drivenFold, driver.Id, start, end);
 									}
 								}
 							}
