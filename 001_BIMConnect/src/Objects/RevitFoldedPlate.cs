@@ -276,7 +276,7 @@ namespace BIMConnect.Objects
 				}
 			}
 
-			return true;
+			return res;
 		}
 
 		/// <summary>
