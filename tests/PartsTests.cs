@@ -88,5 +88,13 @@ namespace BIMConnect.Tests
             Assert.Equal(new[] { "0>1", "0>2", "2>3" },
                          plate.GetAllFoldRelations().Select(r => System.Array.IndexOf(folds, r.DriverPlate) + ">" + System.Array.IndexOf(folds, r.DrivenPlate)));
         }
+
+        [Fact]
+        public void AFoldedPlateThatCannotBeReadWholeIsLeftOut()
+        {
+            // The relation names no driven fold: no plate with only its main fold comes in.
+            var doc = ImportTests.Import(TestHost.Start(clearSettings: false), ImportExportFormat.kSMLX, ImportTests.Data("fold-unlinked.smlx"));
+            Assert.Empty(new FilteredElementCollector(doc).Select(e => doc.GetFilerObject(new Reference(e))).OfType<Plate>());
+        }
     }
 }

@@ -224,8 +224,8 @@ namespace BIMConnect.Objects
         }
 
         /// <summary>
-        /// With createOnly set, the wrapper is returned empty, without SetFromGTC. Exceptions are
-        /// swallowed and return whatever wrapper was built so far.
+        /// With createOnly set, the wrapper is returned empty, without SetFromGTC. A wrapper whose
+        /// SetFromGTC throws is not returned.
         /// </summary>
         public static RevitObject GetObject(IGREXObject grexObject, bool createOnly = false)
         {
@@ -290,8 +290,9 @@ namespace BIMConnect.Objects
                 if (bRet == false)
                     return null;
             }
-            catch (Exception ex2)
+            catch (Exception)
             {
+                return null;
             }
             return revitObj;
         }
