@@ -233,6 +233,22 @@ namespace BIMConnect.Tests
         }
 
         [Fact]
+        public void APolyBeamComesInAsOneBeamPerSegmentWithoutJoins()
+        {
+            var app = ImportTests.StartWithFamilies();
+            var doc = ImportTests.Import(app, ImportExportFormat.kSMLX, ImportTests.Data("polybeam.smlx"), dlg =>
+            {
+                ImportTests.Map(dlg, "W310X60", "M_W-Wide Flange", "W310X60");
+                dlg.Controls.Find("buttonOK", true).OfType<Button>().Single().PerformClick();
+            });
+            var beams = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToArray();
+            Assert.Equal(new[] { "M_W-Wide Flange W310X60 Level 1 (0,0,3) (3,0,3)", "M_W-Wide Flange W310X60 Level 1 (3,0,3) (6,2,3)" },
+                         beams.Select(ImportTests.Describe));
+            Assert.All(beams, b => Assert.False(Autodesk.Revit.DB.Structure.StructuralFramingUtils.IsJoinAllowedAtEnd(b, 0) ||
+                                                Autodesk.Revit.DB.Structure.StructuralFramingUtils.IsJoinAllowedAtEnd(b, 1)));
+        }
+
+        [Fact]
         public void AnEmptyFileOrACancelledMappingCreatesNothing()
         {
             var app = ImportTests.StartWithFamilies();

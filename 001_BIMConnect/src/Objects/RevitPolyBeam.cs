@@ -165,7 +165,7 @@ namespace BIMConnect.Objects
             bool disableJoin =BIMConnectSettings.DisableJoin;
             // Joining is turned off for the whole loop and the previous setting is restored
             // afterwards; an exception in the loop would skip the restore.
-            BIMConnectSettings.DisableJoin = false;
+            BIMConnectSettings.DisableJoin = true;
             foreach (GREXBeam beam in _GTCSegments)
             {
                 RevitObject obj = RevitFactoryObject.GetObject(beam, false);

@@ -171,7 +171,7 @@ namespace Autodesk.Revit.DB.Structure
 
     public static class StructuralFramingUtils
     {
-        private static readonly HashSet<Tuple<ElementId, int>> _disallowed = new HashSet<Tuple<ElementId, int>>();
+        private static readonly HashSet<Tuple<FamilyInstance, int>> _disallowed = new HashSet<Tuple<FamilyInstance, int>>();
 
         public static void DisallowJoinAtEnd(FamilyInstance familyInstance, int end)
         {
@@ -180,8 +180,10 @@ namespace Autodesk.Revit.DB.Structure
                 throw new Exceptions.ArgumentException("The instance is not structural framing.");
             if (end != 0 && end != 1)
                 throw new Exceptions.ArgumentOutOfRangeException("end", "The end must be 0 or 1.");
-            _disallowed.Add(Tuple.Create(familyInstance.Id, end));
+            _disallowed.Add(Tuple.Create(familyInstance, end));
         }
+
+        public static bool IsJoinAllowedAtEnd(FamilyInstance familyInstance, int end) => !_disallowed.Contains(Tuple.Create(familyInstance, end));
     }
 
     public class StructuralConnectionHandlerType : ElementType
