@@ -96,5 +96,13 @@ namespace BIMConnect.Tests
             var doc = ImportTests.Import(TestHost.Start(clearSettings: false), ImportExportFormat.kSMLX, ImportTests.Data("fold-unlinked.smlx"));
             Assert.Empty(new FilteredElementCollector(doc).Select(e => doc.GetFilerObject(new Reference(e))).OfType<Plate>());
         }
+
+        [Fact]
+        public void ASlabsAnalyticalSurfaceIsProjectedOntoItsFace()
+        {
+            var floor = Of<Floor>(ImportParts()).Single();
+            // The slab's points are its bottom face: the analytical surface lies at the bottom of the slab.
+            Assert.Equal(-4, floor.GetAnalyticalModel().get_Parameter(BuiltInParameter.STRUCTURAL_ANALYTICAL_PROJECT_FLOOR_PLANE).AsElementId().IntegerValue);
+        }
     }
 }

@@ -43,7 +43,7 @@ namespace BIMConnect.Objects
                 Parameter pParamAnalMethod = pAnalModel.get_Parameter(BuiltInParameter.STRUCTURAL_ANALYTICAL_MODEL_ALIGNMENT);
                 if (pParamAnalMethod != null)
                     pParamAnalMethod.Set(1);
-                Parameter pParamElevMethod = pAnalModel.get_Parameter(BuiltInParameter.STRUCTURAL_ELEVATION_AT_TOP);
+                Parameter pParamElevMethod = pAnalModel.get_Parameter(BuiltInParameter.STRUCTURAL_ANALYTICAL_PROJECT_FLOOR_PLANE);
                 if (pParamElevMethod != null)
                 {
                     // Top altitude: base + offset + thickness; e.g. base 10, offset -0.2,

@@ -146,7 +146,7 @@ namespace Autodesk.Revit.DB.Structure
             : base(owner)
         {
             AddBuiltIn(BuiltInParameter.STRUCTURAL_ANALYTICAL_MODEL_ALIGNMENT, StorageType.Integer, 0);
-            AddBuiltIn(BuiltInParameter.STRUCTURAL_ELEVATION_AT_TOP, StorageType.ElementId, ElementId.InvalidElementId);
+            AddBuiltIn(BuiltInParameter.STRUCTURAL_ANALYTICAL_PROJECT_FLOOR_PLANE, StorageType.ElementId, ElementId.InvalidElementId);
         }
 
         /// <summary>A floor's boundary; a wall's elevation outline from its curve, base and top.</summary>
