@@ -191,10 +191,12 @@ namespace BIMConnect.Objects
             }
             catch (Exception)
             {
-                      
+                // A floor that failed part way is removed, so the failure is reported and nothing
+                // half-made stays.
+                if (createdFloor != null)
+                    activeDoc.Delete(createdFloor.Id);
+                return null;
             }
-            // Any exception is swallowed, so the floor may be returned partly configured, or null
-            // if it failed before creation.
             return createdFloor;
         }
 
