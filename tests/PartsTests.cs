@@ -61,6 +61,21 @@ namespace BIMConnect.Tests
         }
 
         [Fact]
+        public void ASlabTypeIsCopiedFromTheOnlyFloorTypeOfTheDocument()
+        {
+            var app = TestHost.Start(clearSettings: false);
+            var doc = app.ActiveUIDocument.Document;
+            using (var t = new Transaction(doc, "Delete"))
+            {
+                t.Start();
+                doc.Delete(Of<FloorType>(doc).First().Id);
+                t.Commit();
+            }
+            ImportTests.Import(app, ImportExportFormat.kSMLX, ImportTests.Data("parts.smlx"));
+            Assert.Equal("ASAC - 0.82 C30/37", Of<Floor>(doc).Single().Name);
+        }
+
+        [Fact]
         public void FootingsFindTheirWallAndWhatCannotComeInIsLeftOut()
         {
             // The wall comes after its footings in the file: walls are made first. The footing with no wall and the

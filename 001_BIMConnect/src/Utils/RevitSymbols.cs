@@ -460,9 +460,9 @@ namespace BIMConnect.Utils
 
             string name = FLOOR_TYPE_PREFIX + slab.Thickness.ToString("0.###") + " " + slab.MaterialId;
             var floorTypes = GenericTypes.GetValue<List<FloorType>>(typeof(FloorType));
-            // Always copies the second cached floor type, so the document must contain at least
-            // two floor types or ElementAt throws.
-            FloorType floorType = floorTypes.ElementAt(1);
+            // Copies the second cached floor type, or the first when the document has only one. It
+            // is null when the document has none.
+            FloorType floorType = floorTypes.ElementAtOrDefault(1) ?? floorTypes.FirstOrDefault();
             FloorType type = FloorTypeCreator.Create(doc, floorType, name, slab.Thickness, mat.Id);
             AddNewType(type);
             return type;
