@@ -76,6 +76,14 @@ namespace BIMConnect.Tests
         }
 
         [Fact]
+        public void ASlabWhoseTypeCannotBeMadeIsLeftOutWithNoHalfMadeType()
+        {
+            var doc = ImportTests.Import(TestHost.Start(clearSettings: false), ImportExportFormat.kSMLX, ImportTests.Data("slab-negative.smlx"));
+            Assert.Empty(Of<Floor>(doc));
+            Assert.DoesNotContain(Of<FloorType>(doc), t => t.Name.StartsWith("ASAC"));
+        }
+
+        [Fact]
         public void FootingsFindTheirWallAndWhatCannotComeInIsLeftOut()
         {
             // The wall comes after its footings in the file: walls are made first. The footing with no wall and the

@@ -15,8 +15,8 @@ namespace BIMConnect.Utils
       FloorType floorType = null;
       try
       {
-        // The copy of defaultType already exists here. If a later step throws, it is returned
-        // without the single-layer structure.
+        // The copy of defaultType already exists here. If a later step throws, it is deleted and
+        // null is returned.
         floorType = (FloorType)defaultType.Duplicate(name);
         CompoundStructure structure = CompoundStructure.CreateSingleLayerCompoundStructure(MaterialFunctionAssignment.Structure, thickness, materialId);
         structure.EndCap = EndCapCondition.EndCapCylinder;
@@ -24,6 +24,9 @@ namespace BIMConnect.Utils
       }
       catch (Exception e)
       {
+        if (floorType != null)
+          doc.Delete(floorType.Id);
+        return null;
       }
 
       return floorType;
