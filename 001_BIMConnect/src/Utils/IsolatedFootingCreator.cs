@@ -34,6 +34,9 @@ namespace BIMConnect.Utils
       }
       catch (Exception e)
       {
+        if (ifSymbol != null)
+          doc.Delete(ifSymbol.Id);
+        return null;
       }
       return ifSymbol;
     }
