@@ -16,8 +16,8 @@ namespace BIMConnect.Utils
       WallFoundationType wffType = null;
       try
       {
-        // Parameters are set on the duplicate, never on defaultType. The type created so far is
-        // returned even if a setter throws.
+        // Parameters are set on the duplicate, never on defaultType. If a setter throws, the
+        // duplicate is deleted and null is returned.
         wffType = (WallFoundationType)defaultType.Duplicate(name);
         Parameter para = wffType.get_Parameter(BuiltInParameter.STRUCTURAL_FOUNDATION_THICKNESS);
         ParameterUtils.SetParameterValue(ref para, thickness);
@@ -35,6 +35,9 @@ namespace BIMConnect.Utils
       }
       catch (Exception e)
       {
+        if (wffType != null)
+          doc.Delete(wffType.Id);
+        return null;
       }
 
       return wffType;

@@ -15,8 +15,8 @@ namespace BIMConnect.Utils
       WallType wallType = null;
       try
       {
-        // The new type is a copy of defaultType. If a later step throws, the copy is still
-        // returned, without the single-layer structure.
+        // The new type is a copy of defaultType. If a later step throws, the copy is deleted and
+        // null is returned.
         wallType = (WallType)defaultType.Duplicate(name);
         CompoundStructure structure = CompoundStructure.CreateSingleLayerCompoundStructure(MaterialFunctionAssignment.Structure, thickness, materialId);
         structure.EndCap = EndCapCondition.EndCapCylinder;
@@ -24,6 +24,9 @@ namespace BIMConnect.Utils
       }
       catch (Exception e)
       {
+        if (wallType != null)
+          doc.Delete(wallType.Id);
+        return null;
       }
 
       return wallType;
