@@ -684,7 +684,7 @@ namespace BIMConnect.Utils
         /// under the section name, convert exchange lengths from meters to feet (the design
         /// internal unit), and set built-in section parameters. Any exception is swallowed. If
         /// Duplicate throws, for example because the name already exists, the result is null. If a
-        /// later parameter set throws, a partly sized symbol is returned.
+        /// later parameter set throws, the new symbol is deleted and the result is null.
         /// </summary>
         private static FamilySymbol CreateI(Document doc, FamilySymbol defaultSymbol, string name, IGREXSection section)
         {
@@ -721,6 +721,9 @@ namespace BIMConnect.Utils
             }
             catch (System.Exception ex)
             {
+                if (symbol != null)
+                    doc.Delete(symbol.Id);
+                return null;
             }
 
             return symbol;
@@ -755,6 +758,9 @@ namespace BIMConnect.Utils
             }
             catch (System.Exception ex)
             {
+                if (symbol != null)
+                    doc.Delete(symbol.Id);
+                return null;
             }
 
             return symbol;
@@ -795,6 +801,9 @@ namespace BIMConnect.Utils
             }
             catch (System.Exception ex)
             {
+                if (symbol != null)
+                    doc.Delete(symbol.Id);
+                return null;
             }
 
             return symbol;
@@ -825,6 +834,9 @@ namespace BIMConnect.Utils
             }
             catch (System.Exception ex)
             {
+                if (symbol != null)
+                    doc.Delete(symbol.Id);
+                return null;
             }
 
             return symbol;
@@ -857,6 +869,9 @@ namespace BIMConnect.Utils
             }
             catch (System.Exception ex)
             {
+                if (symbol != null)
+                    doc.Delete(symbol.Id);
+                return null;
             }
 
             return symbol;
@@ -879,6 +894,9 @@ namespace BIMConnect.Utils
             }
             catch (System.Exception ex)
             {
+                if (symbol != null)
+                    doc.Delete(symbol.Id);
+                return null;
             }
 
             return symbol;
@@ -907,6 +925,9 @@ namespace BIMConnect.Utils
             }
             catch (System.Exception ex)
             {
+                if (symbol != null)
+                    doc.Delete(symbol.Id);
+                return null;
             }
 
             return symbol;
@@ -948,6 +969,9 @@ namespace BIMConnect.Utils
             }
             catch (System.Exception ex)
             {
+                if (symbol != null)
+                    doc.Delete(symbol.Id);
+                return null;
             }
 
             return symbol;
@@ -981,6 +1005,9 @@ namespace BIMConnect.Utils
             }
             catch (System.Exception ex)
             {
+                if (symbol != null)
+                    doc.Delete(symbol.Id);
+                return null;
             }
 
             return symbol;
@@ -1014,6 +1041,9 @@ namespace BIMConnect.Utils
             }
             catch (System.Exception ex)
             {
+                if (symbol != null)
+                    doc.Delete(symbol.Id);
+                return null;
             }
 
             return symbol;
@@ -1050,6 +1080,9 @@ namespace BIMConnect.Utils
             }
             catch (System.Exception ex)
             {
+                if (symbol != null)
+                    doc.Delete(symbol.Id);
+                return null;
             }
 
             return symbol;
@@ -1072,6 +1105,9 @@ namespace BIMConnect.Utils
             }
             catch (System.Exception ex)
             {
+                if (symbol != null)
+                    doc.Delete(symbol.Id);
+                return null;
             }
 
             return symbol;
@@ -1092,6 +1128,9 @@ namespace BIMConnect.Utils
             }
             catch (System.Exception ex)
             {
+                if (symbol != null)
+                    doc.Delete(symbol.Id);
+                return null;
             }
 
             return symbol;
@@ -1127,6 +1166,9 @@ namespace BIMConnect.Utils
             }
             catch (System.Exception ex)
             {
+                if (symbol != null)
+                    doc.Delete(symbol.Id);
+                return null;
             }
 
             return symbol;
@@ -1160,7 +1202,10 @@ namespace BIMConnect.Utils
             // in millimeters.
             var crossSection = section.ToPolyline().MeterToMM();
             if (crossSection == null || !crossSection.IsValid)
+            {
+                familyDoc.Close(false);
                 return null;
+            }
 
             double thickness = section.Thickness;
             // A Portioning of 0 is treated as 1, which puts the whole thickness on the inner side.
