@@ -159,8 +159,7 @@ namespace BIMConnect.Utils
         }
 
         /// <summary>
-        /// Returns null when the schema is null or creating the entity fails; errors after creation
-        /// leave a partly filled entity.
+        /// Returns null when the schema is null or creating or filling the entity fails.
         /// </summary>
         public Entity SavePlateData(Schema schema, ExensibleStoragePlateData plateData)
         {
@@ -187,7 +186,7 @@ namespace BIMConnect.Utils
                 {
                     string s = ExensibleStoragePlateData.ParamFeatPoints + i.ToString();
                     // Throws if a feature list is shorter than NoOfFeatures; the catch below then
-                    // returns an entity with only some features set.
+                    // returns null.
                     SaveXYZArray(s, schema, plateData.FeaturesPoints[i], ref entityData);
 
                     s = ExensibleStoragePlateData.ParamFeatBulges + i.ToString();
@@ -205,6 +204,7 @@ namespace BIMConnect.Utils
             }
             catch (Exception)
             {
+                entityData = null;
             }
 
             return entityData;

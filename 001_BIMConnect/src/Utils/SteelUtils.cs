@@ -205,6 +205,7 @@ namespace BIMConnect.Utils
             }
             catch (Exception)
             {
+                isSuccessfulTransaction = false;
             }
 
             return isSuccessfulTransaction;
