@@ -83,6 +83,16 @@ namespace BIMConnect.Tests
         }
 
         [Fact]
+        public void TheStoredSeedIsRaisedPastTheLargestStoredIdEvenWhenItEqualsTheSeedThatIdGives()
+        {
+            var app = TestHost.Start(clearSettings: false);
+            var doc = ImportTests.Import(app, ImportExportFormat.kSMLX, ImportTests.Data("seed.smlx"));
+            Assert.Equal(100, StorageTableUtils.Seed);
+            StorageTableUtils.Create(doc, true);
+            Assert.Equal(101, StorageTableUtils.Seed);
+        }
+
+        [Fact]
         public void AHubGivesANodeWithEachMembersForcesAndMomentsPerCombinationAtTheEndThatMeetsIt()
         {
             var app = ImportTests.StartWithFamilies();

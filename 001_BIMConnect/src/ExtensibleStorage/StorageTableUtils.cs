@@ -37,7 +37,7 @@ namespace BIMConnect.ExtensibleStorage
                 // raised here, never lowered.
                 var maxValue = _mappingTable.Table.Values.Max() - 4;
                 var temp = (int)(maxValue * 6.25 / 100);
-                if (_mappingTable.Seed < temp)
+                if (_mappingTable.Seed <= temp)
                 {
                     _mappingTable.Seed = temp + 1;
                 }
