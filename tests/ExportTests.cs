@@ -93,6 +93,35 @@ namespace BIMConnect.Tests
         }
 
         [Fact]
+        public void AColdFormedCWithoutLipsGoesOutAsAUWithItsCentroidAsOffset()
+        {
+            var app = ImportExportFile(exportGrids: false);
+            var doc = app.ActiveUIDocument.Document;
+            bool allowMapping = BIMConnectSettings.AllowFamilyMapping;
+            using (var t = new Transaction(doc, "Add"))
+            {
+                t.Start();
+                doc.LoadFamily(ImportTests.Data("C.rfa"), out Family family);
+                var symbol = (FamilySymbol)doc.GetElement(family.GetFamilySymbolIds().First());
+                symbol.Activate();
+                var level = new FilteredElementCollector(doc).OfClass(typeof(Level)).Cast<Level>().First();
+                doc.Create.NewFamilyInstance(Line.CreateBound(new XYZ(0, 0, 10), new XYZ(10, 0, 10)), symbol, level, StructuralType.Beam);
+                t.Commit();
+            }
+            BIMConnectSettings.AllowFamilyMapping = true;
+            try
+            {
+                var section = (IGREXSectionTypeU)HostModel(app).OfType<GREXBeam>().Single().SectionStart;
+                Assert.Equal(0.2, section.H, 6);
+                Assert.Equal(0.025, section.E, 6);
+            }
+            finally
+            {
+                BIMConnectSettings.AllowFamilyMapping = allowMapping;
+            }
+        }
+
+        [Fact]
         public void AHubGivesANodeWithEachMembersForcesAndMomentsPerCombinationAtTheEndThatMeetsIt()
         {
             var app = ImportTests.StartWithFamilies();

@@ -270,9 +270,7 @@ namespace BIMConnect.Utils
                     // For example, with a 3 mm fillet and a 2 mm wall, H2 is 0.005 m, and it is
                     // stored in H4.
                     revit_H2 = revit_R1 + revit_Tw;
-                    // E is set to half the height, not to the centroid. For a 0.2 m section that
-                    // gives 0.1 m.
-                    revit_H3 = 0.5 * revit_H;
+                    revit_H3 = UnitUtils.ConvertFromInternalUnits(section.CentroidHorizontal, DisplayUnitType.DUT_METERS);
                     revit_H4 = 0.0;
                     revit_w1 = 0.0;
 
