@@ -249,6 +249,18 @@ namespace BIMConnect.Tests
         }
 
         [Fact]
+        public void AChangeThatFailsInsideTheImportTransactionIsRolledBackAndReachesTheCaller()
+        {
+            var doc = TestHost.Start().ActiveUIDocument.Document;
+            Assert.ThrowsAny<Exception>(() => TransactionManager.StartAndCommit(doc, "Import", () =>
+            {
+                Material.Create(doc, "S355");
+                return Material.Create(doc, "S355");
+            }));
+            Assert.Empty(new FilteredElementCollector(doc).OfClass(typeof(Material)));
+        }
+
+        [Fact]
         public void AnEmptyFileOrACancelledMappingCreatesNothing()
         {
             var app = ImportTests.StartWithFamilies();

@@ -28,8 +28,8 @@ namespace BIMConnect.Utils
                     trans.Start();
                 }
 
-                // Any exception from the function is swallowed. The caller then receives
-                // default(T) and cannot tell that failure from a genuine default result.
+                // Any exception from the function or the commit rolls back the transaction
+                // started here and goes on to the caller.
                 result = function();
 
                 if (trans != null)
@@ -44,6 +44,7 @@ namespace BIMConnect.Utils
                     }
 
                     trans.Commit();
+                    trans.Dispose();
                 }
             }
             catch (Exception)
@@ -53,6 +54,7 @@ namespace BIMConnect.Utils
                     trans.RollBack();
                     trans.Dispose();
                 }
+                throw;
             }
 
             return result;
