@@ -261,6 +261,31 @@ namespace BIMConnect.Tests
         }
 
         [Fact]
+        public void AnErrorIsStillShownWhenItsLogFileCannotBeWritten()
+        {
+            TestHost.Start();
+            string log = Path.Combine(RevitLinkUtils.GetOrCreateUserApplicationPath(), "BIMConnectLog.err");
+            var timer = new Timer { Interval = 50 };
+            bool shown = false;
+            timer.Tick += (s, e) =>
+            {
+                var box = Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.Visible && f.Text == BIMConnectResManager.GetString("R176"));
+                if (box == null)
+                    return;
+                shown = true;
+                box.Close();
+            };
+            // Another program holds the log open.
+            using (new FileStream(log, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None))
+            {
+                timer.Start();
+                ExceptionDumper.DumpException(new InvalidOperationException("Failed"));
+                timer.Stop();
+            }
+            Assert.True(shown);
+        }
+
+        [Fact]
         public void AnEmptyFileOrACancelledMappingCreatesNothing()
         {
             var app = ImportTests.StartWithFamilies();

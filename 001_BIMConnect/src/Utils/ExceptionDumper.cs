@@ -178,13 +178,13 @@ namespace BIMConnect.Utils
         /// </summary>
         private static void PrintMessage(string str)
         {
-            if (!CheckedForBigSize())
-            {
-                CheckForBigSize();
-                SetCheckedForBigSize(true);
-            }
             try
             {
+                if (!CheckedForBigSize())
+                {
+                    CheckForBigSize();
+                    SetCheckedForBigSize(true);
+                }
                 // Open the stream and write to it. 
                 System.IO.StreamWriter fOut = new System.IO.StreamWriter(ExceptionDumper.ExceptionDumpFilePath(), true);
                 fOut.Write(str);
