@@ -45,9 +45,8 @@ namespace BIMConnect.Utils
 
         public static SectionStructure GetSectionFromGTCnames(string standard, string name, SyncObjectType type)
         {
-            // This dereferences Section, so it throws if any cached entry has a null Section.
-            // ExportSection(FamilyInstance) can store exactly such an entry.
-            return _sections.FirstOrDefault(x => x.Section.Standard.Equals(standard) && x.Section.Name.Equals(name) && x.SectionType == type);
+            // ExportSection(FamilyInstance) can cache an entry with a null Section; it never matches.
+            return _sections.FirstOrDefault(x => x.Section != null && x.Section.Standard.Equals(standard) && x.Section.Name.Equals(name) && x.SectionType == type);
         }
 
         public static SectionStructure ExportSection(RVT.FamilyInstance famInst, SyncObjectType type, bool isConcrete)
