@@ -3,7 +3,6 @@ namespace BIMConnect.Utils
   using System;
   using System.Collections.Generic;
   using System.IO;
-  using System.Threading.Tasks;
   using Autodesk.Revit.DB;
   using BIMConnect.Addin.Utils;
 
@@ -96,7 +95,7 @@ namespace BIMConnect.Utils
       if (!reference.IsSubelement())
       {
         Element rvtElement = _doc.GetElement(reference);
-        if (rvtElement.Name != null && rvtElement.Name.Length > 0)
+        if (rvtElement != null && rvtElement.Name != null && rvtElement.Name.Length > 0)
           strName = rvtElement.Name;
       }
       _logEntries.Add(new LogElementEntry(strCategory, strName, reference.ElementId));
@@ -115,7 +114,7 @@ namespace BIMConnect.Utils
       header = "Date : ";
       header += System.DateTime.Now.ToString("dd MMMM yyyy ");
       header += "Time : ";
-      header += System.DateTime.Now.ToString("hh:mm");
+      header += System.DateTime.Now.ToString("HH:mm");
       reportGenerator.AddReportLine(header);
 
       string strRevitDoc = "";
@@ -140,10 +139,10 @@ namespace BIMConnect.Utils
         string lineText = String.Format(strFormat, "Category", "Name", "Id");
         reportGenerator.AddReportLine(lineText);
         reportGenerator.AddReportLine("\n");
-        Parallel.ForEach(_logEntries, entry =>
+        foreach (LogElementEntry entry in _logEntries)
         {
           reportGenerator.AddReportLine(string.Format(strFormat, entry.CategoryName, entry.Name, entry.Id.ToString()));
-        });
+        }
       }
       // The report file always goes into the user's temp folder under a fixed name, so each export
       // overwrites the previous report.

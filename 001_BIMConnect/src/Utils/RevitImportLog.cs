@@ -105,7 +105,7 @@ namespace BIMConnect.Utils
             reportName = "Date : ";
             reportName += DateTime.Now.ToString("dd MMMM yyyy ");
             reportName += "Time : ";
-            reportName += DateTime.Now.ToString("hh:mm");
+            reportName += DateTime.Now.ToString("HH:mm");
 
             report.AddReportLine(reportName);
 
