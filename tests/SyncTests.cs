@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using ADVANCEEXCHANGEMODELLib16;
@@ -67,6 +68,39 @@ namespace BIMConnect.Tests
             Assert.Contains(14, rebuilt);
             Assert.DoesNotContain(13, rebuilt);
             link.notifyDlgBarClosed();
+        }
+
+        /// <summary>A session on sync-host.smlx, with sync-changes.smlx as the file's model.</summary>
+        private static BIMConnectHostApplicationLink StartSession(UIApplication app, out Dictionary<int, IGREXObject> host, out Dictionary<int, IGREXObject> file)
+        {
+            ImportTests.Import(app, ImportExportFormat.kSMLX, ImportTests.Data("sync-host.smlx"), dlg =>
+            {
+                ImportTests.Map(dlg, "W310X60", "M_W-Wide Flange", "W310X60");
+                ImportTests.Map(dlg, "UB305X165X40", "M_W-Wide Flange", "W410X46.1");
+                ImportTests.Map(dlg, "W250X73", "M_W-Wide Flange-Column", "W250X73");
+                dlg.Controls.Find("buttonOK", true).OfType<System.Windows.Forms.Button>().Single().PerformClick();
+            });
+            var command = new BIMConnectSyncCommand();
+            string message = "";
+            Assert.Equal(Result.Succeeded, command.Execute(new ExternalCommandData(app), ref message, new ElementSet()));
+            var link = (BIMConnectHostApplicationLink)((GRTCSyncGTCManager)typeof(BIMConnectSyncCommand).GetField("_syncManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(command)).HostAppLink;
+            host = ((IGREXModel)link.getHostAppModel()).Objects.Cast<IGREXObject>().ToDictionary(o => o.ID);
+            GREXModel fileModel = new GREXModelClass();
+            Assert.True(new ExchangeFormatsManager(ImportExportFormat.kSMLX, false).Execute(ref fileModel, ImportTests.Data("sync-changes.smlx")));
+            link.Model = fileModel;
+            file = ((IGREXModel)fileModel).Objects.Cast<IGREXObject>().ToDictionary(o => o.ID);
+            return link;
+        }
+
+        [Fact]
+        public void AModificationThatCannotBeAppliedIsReportedAsFailed()
+        {
+            var app = ImportTests.StartWithFamilies();
+            var link = StartSession(app, out var host, out var file);
+            // No family type is known for beam 10's new section, HEA200.
+            string applied = link.applyObjectModifications(host[10], file[10], new[] { "Type" }, false);
+            link.notifyDlgBarClosed();
+            Assert.Null(applied);
         }
 
         [Fact]

@@ -124,8 +124,7 @@ namespace BIMConnectSync
                     if (filerObj != null)
                     {
                         ((filerObj as Plate) as PlateBase).Thickness = ((fileObject as IGREXPlate).Thickness).MeterToMM();
-                        // In the plate branch result is never set to true, so a successful
-                        // thickness change still returns false.
+                        result = true;
                         baseTransaction.Commit();
                     }
                 }
@@ -509,6 +508,7 @@ namespace BIMConnectSync
                     FamilyInstance beamElement = element as FamilyInstance;
                     BeamUtils.SetJustifications(beamElement, profileData.GetProfileData());
                 }
+                result = true;
             }
             //Column
             else if (fileObject is IGREXColumn)
@@ -541,10 +541,9 @@ namespace BIMConnectSync
                         ((LocationPoint)element.Location).Point = start;
                         ColumnUtils.SetLevels(element as FamilyInstance, app, start, end);
                     }
+                    result = true;
                 }
             }
-            // The beam and column branches never set result, so this method reports true only for
-            // plates.
             return result;
         }
 

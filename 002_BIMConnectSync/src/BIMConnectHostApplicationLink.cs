@@ -1064,7 +1064,7 @@ namespace BIMConnectSync
           return RevitPlateObsolete.ConvertOldPlateToASPlate(doc, fileObject as IGREXPlate, element, App);
         });
 
-        return string.Empty;
+        return success ? string.Empty : null;
       }
       
       // Joint attributes are each committed in a separate transaction, so one attribute that fails
@@ -1093,9 +1093,7 @@ namespace BIMConnectSync
           return result;
         });
       }
-      // The result is an empty string whether or not the transactions succeeded; the success flag
-      // is not passed back to the caller.
-      return string.Empty;
+      return success ? string.Empty : null;
     }
 
     /// <summary>
