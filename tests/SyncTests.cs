@@ -93,6 +93,18 @@ namespace BIMConnect.Tests
         }
 
         [Fact]
+        public void AColumnMovedOntoASlantedAxisIsMadeEndPointDriven()
+        {
+            var app = ImportTests.StartWithFamilies();
+            var link = StartSession(app, out var host, out var file);
+            var column = app.ActiveUIDocument.Document.GetElement(StorageTableUtils.GetReferences(13).Single());
+            string applied = link.applyObjectModifications(host[13], file[13], new[] { "Position" }, false);
+            link.notifyDlgBarClosed();
+            Assert.Equal("", applied);
+            Assert.Equal(2, column.get_Parameter(BuiltInParameter.SLANTED_COLUMN_TYPE_PARAM).AsInteger());
+        }
+
+        [Fact]
         public void AModificationThatCannotBeAppliedIsReportedAsFailed()
         {
             var app = ImportTests.StartWithFamilies();

@@ -520,12 +520,12 @@ namespace BIMConnectSync
                 RVT.Element element = doc.GetElement(reference);
                 if (element.Location != null)
                 {
-                    // For a column axis that is not vertical within 0.0001, the section shape
-                    // parameter is set to 2 before the column is moved.
+                    // For a column axis that is not vertical within 0.0001, the column is made
+                    // end-point driven (slanted column type 2) before it is moved.
                     if(!(start.Subtract(end).IsParallelTo(XYZ.BasisZ, 0.0001)))
                     {
-                        RVT.Parameter profileCutParameter = element.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_SHAPE);
-                        ParameterUtils.SetParameterValue(ref profileCutParameter, 2);
+                        RVT.Parameter slantedTypeParameter = element.get_Parameter(BuiltInParameter.SLANTED_COLUMN_TYPE_PARAM);
+                        ParameterUtils.SetParameterValue(ref slantedTypeParameter, 2);
                     }
                     if (element.Location is LocationCurve)
                     {

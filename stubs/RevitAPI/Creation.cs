@@ -246,6 +246,8 @@ namespace Autodesk.Revit.Creation
                                         BuiltInParameter.SLANTED_COLUMN_BASE_EXTENSION, BuiltInParameter.SLANTED_COLUMN_TOP_EXTENSION })
                 instance.AddBuiltIn(bip, StorageType.Double, 0.0);
             instance.AddBuiltIn(BuiltInParameter.STRUCTURAL_ANALYTICAL_ALIGNMENT, StorageType.Integer, 0);
+            // The column style: 0 vertical, 2 end-point driven (slanted).
+            instance.AddBuiltIn(BuiltInParameter.SLANTED_COLUMN_TYPE_PARAM, StorageType.Integer, instance.IsSlantedColumn ? 2 : 0);
         }
 
         private static Level LevelAbove(DB.Document doc, Level level)
