@@ -116,6 +116,17 @@ namespace BIMConnect.Tests
         }
 
         [Fact]
+        public void TheHostModelRebuiltAfterTheChangesHasTheOpeningOfACreatedSlab()
+        {
+            var app = ImportTests.StartWithFamilies();
+            var link = StartSession(app, out var host, out var file);
+            link.applyAllChanges(new object[] { null }, new object[] { file[31] }, new[] { (int)ChangeType.ctCreation }, new object[] { new string[0] }, out object created, out object results);
+            app.RaiseIdling();
+            link.notifyDlgBarClosed();
+            Assert.Equal(1, ((IGREXModel)link.getHostAppModel()).Objects.OfType<GREXSlab>().Single().NbOfCutOuts);
+        }
+
+        [Fact]
         public void RequestsComeOutStorageFirstThenByObjectAndTheUpdateLastWhileUnlocked()
         {
             var manager = new RequestManager();

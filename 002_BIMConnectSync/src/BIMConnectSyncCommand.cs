@@ -168,13 +168,13 @@ namespace BIMConnectSync
                             StorageTableUtils.Save();
                             break;
                         case RequestId.SyncUpdate:
-                            // Rebuilds the host model and clears the cache after all
-                            // modifications, then refreshes the dialog.
+                            // Clears the cache after all modifications and rebuilds the host
+                            // model, then refreshes the dialog.
                             doc.StartAndCommit<bool>(
                                 BIMConnectResManager.GetString("S125"),
                                 () => {
-                                    _hostAppLink.BuildAppHostModel();
                                     RevitCache.ClearAll();
+                                    _hostAppLink.BuildAppHostModel();
                                     return true;
                                 },
                                 null
