@@ -184,8 +184,9 @@ namespace BIMConnectSync
                             break;
                     }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ExceptionDumper.DumpException(ex);
             }
         }
 
