@@ -89,7 +89,7 @@ namespace BIMConnectSync
 				{
 					// Uppercasing here means the "R" and "C" checks below also match lowercase
 					// section classes.
-					var sectionType = section.Class.ToUpperInvariant();
+					var sectionType = section.Class?.ToUpperInvariant();
 					if ( !string.IsNullOrEmpty( sectionType ) )
 					{
 						// Specific logic for angles to return R307x308x19

@@ -93,7 +93,7 @@ namespace RvtResultsBuilder
     public void GetResultsAccessFromAnalyticalModel(Document doc, AnalyticalModel model, out Dictionary<ElementId, List<object[]>> results)
     {
       results = new Dictionary<ElementId, List<object[]>>();
-      if (doc == null || model == null)
+      if (doc == null || model == null || this.m_ResultPackage == null)
       {
         return;
       }
