@@ -58,5 +58,14 @@ namespace BIMConnect.Tests
             Assert.Equal(new[] { "DL1", "SNOW1" }, new FilteredElementCollector(doc).OfClass(typeof(LoadCase)).Select(c => c.Name).OrderBy(n => n));
             Assert.Equal(new[] { "Dead", "Snow" }, new FilteredElementCollector(doc).OfClass(typeof(LoadNature)).Select(c => c.Name).OrderBy(n => n));
         }
+
+        [Fact]
+        public void ALineLoadWhoseCaseCannotBeSetIsReportedAsFailedAndNotLeftInTheDocument()
+        {
+            var doc = ImportTests.Import(TestHost.Start(clearSettings: false), ImportExportFormat.kSMLX, ImportTests.Data("load-nocase.smlx"));
+            Assert.Empty(new FilteredElementCollector(doc).OfClass(typeof(LineLoad)));
+            string report = System.IO.File.ReadAllText(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ASAC_Import_log "));
+            Assert.Contains("GTC ID : 31 ", report);
+        }
     }
 }

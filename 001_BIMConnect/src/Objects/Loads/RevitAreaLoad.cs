@@ -97,8 +97,10 @@ namespace BIMConnect.Objects.Loads
                 }
                 catch (Exception)
                 {
-                    // Any failure in loop building or creation yields null, so callers cannot tell
-                    // it from invalid input.
+                    // Any failure in loop building, creation or set-up yields null, which the
+                    // import reports as failed; a load already created is removed.
+                    if (loadElement != null)
+                        doc.Delete(loadElement.Id);
                     return null;
                 }
 

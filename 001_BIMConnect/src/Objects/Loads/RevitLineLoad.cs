@@ -71,13 +71,14 @@ namespace BIMConnect.Objects.Loads
                 }
                 catch (Exception)
                 {
-
+                    // A load that could not be set up fully is removed and reported as failed.
+                    if (loadElement != null)
+                        doc.Delete(loadElement.Id);
+                    return null;
                 }
 
             }
 
-            // On an exception after creation this still returns the element, possibly with end
-            // values or case unset; if creation itself throws it is null.
             return loadElement;
         }
 

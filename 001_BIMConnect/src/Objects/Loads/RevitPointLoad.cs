@@ -60,13 +60,15 @@ namespace BIMConnect.Objects.Loads
                 }
                 catch (Exception)
                 {
-
+                    // A load that could not be set up fully is removed and reported as failed.
+                    if (loadElement != null)
+                        doc.Delete(loadElement.Id);
+                    return null;
                 }
 
             }
 
-            // Null when input is empty or creation throws; if a later step throws, the element is
-            // still returned.
+            // Null when input is empty or any step throws.
             return loadElement;
         }
 
