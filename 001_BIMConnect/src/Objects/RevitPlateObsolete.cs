@@ -72,7 +72,7 @@ namespace BIMConnect.Objects
         /// <summary>
         /// Builds the exchange plate from this object and registers it, with its cut-outs and
         /// holes, in the model. With a null model the empty plate is returned without being
-        /// registered.
+        /// registered; a non-adaptive plate without stored data gives null.
         /// </summary>
         public override ADVANCEEXCHANGEMODELLib16.IGREXObject GetGTCObject(ADVANCEEXCHANGEMODELLib16.GREXModel model)
         {
@@ -102,7 +102,9 @@ namespace BIMConnect.Objects
             else
             {
                 // Non-adaptive plates are not read back from Revit geometry. They are rebuilt from
-                // the data stored on the element.
+                // the data stored on the element; without it there is nothing to export.
+                if (_plateData == null)
+                    return null;
                 FillGTCPlateFromExtensibleStorage(ref grexPlate, ref model);
             }
 
@@ -1042,6 +1044,10 @@ namespace BIMConnect.Objects
                         revitElement = revitDoc.Create.NewFamilyInstance(xyz, familySymbol, structuralType);
                     }
                     RevitFamily.DeleteFamilyFile(familyFilePath);
+                }
+                else
+                {
+                    revyFam.Close(false);
                 }
             }
             catch (Exception ex)
