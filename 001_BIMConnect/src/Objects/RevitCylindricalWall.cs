@@ -178,12 +178,18 @@ namespace BIMConnect.Objects
                 doc.Regenerate();
                 var wallType = RevitSymbols.GetOrCreateSymbol<WallType>(app, this);
                 if (wallType == null)
+                {
+                    doc.Delete(wall.Id);
                     return null;
+                }
                 wall.WallType = wallType;
 
                 Autodesk.Revit.DB.Level levelBottom = RevitLevels.GetRevitLevel(app, dfBottom);
                 if (levelBottom == null)
+                {
+                    doc.Delete(wall.Id);
                     return null;
+                }
 
                 Parameter p = null;
                 p = wall.get_Parameter(BuiltInParameter.WALL_HEIGHT_TYPE);
