@@ -194,7 +194,8 @@ namespace BIMConnect.Objects
                     }
                 }
             }
-            catch (Exception) { }
+            // A reader that fails is the node's export failing, not a node without results.
+            catch (Exception) { throw; }
             return results ?? new Dictionary<ElementId, List<object[]>>();
         }
     }
