@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using ADVANCEEXCHANGEMODELLib16;
 using Autodesk.AdvanceSteel.CADAccess;
 using Autodesk.AdvanceSteel.Connection;
 using Autodesk.AdvanceSteel.Geometry;
@@ -6,6 +8,8 @@ using Autodesk.AdvanceSteel.Modelling;
 using Autodesk.AdvanceSteel.Runtime;
 using Autodesk.Revit.DB;
 using BIMConnect.Objects;
+using BIMConnect.Objects.Features;
+using BIMConnect.Utils;
 using Xunit;
 
 namespace BIMConnect.Tests
@@ -126,6 +130,47 @@ namespace BIMConnect.Tests
             var floor = Of<Floor>(ImportParts()).Single();
             // The slab's points are its bottom face: the analytical surface lies at the bottom of the slab.
             Assert.Equal(-4, floor.GetAnalyticalModel().get_Parameter(BuiltInParameter.STRUCTURAL_ANALYTICAL_PROJECT_FLOOR_PLANE).AsElementId().IntegerValue);
+        }
+
+        [Fact]
+        public void AFeatureMadeInTheModelKeepsWhatItWasGiven()
+        {
+            var app = TestHost.Start(clearSettings: false);
+            var doc = ImportTests.Import(app, ImportExportFormat.kSMLX, ImportTests.Data("footing.smlx"));
+            Polyline3d Contour(params double[] xz)
+            {
+                var contour = new Polyline3d();
+                for (int i = 0; i < xz.Length; i += 2)
+                    contour.Append(new Point3d(xz[i], 6, xz[i + 1]).MeterToFeet());
+                contour.IsClosed = true;
+                return contour;
+            }
+            // A rectangle changed into a trapezoid: no wall opening is made between its corners.
+            var cut = new RevitCutOut(Contour(1, 0.5, 2, 0.5, 2, 1.5, 1, 1.5));
+            cut.Contour = Contour(1, 0.5, 2, 0.5, 1.8, 1.5, 1.2, 1.5);
+            // A round hole (its family put beside the add-in's templates) keeps its location relative to its system.
+            string family = Path.Combine(Path.GetDirectoryName(typeof(RevitRoundHole).Assembly.Location), "Family Templates", "AS_EXT_ROUND_HOLE.rfa");
+            File.Copy(ImportTests.Data("AS_EXT_ROUND_HOLE.rfa"), family, true);
+            var hole = new RevitRoundHole { CS = Matrix3d.GetTranslation(new Vector3d(6, 3, 10)) };
+            hole.Locations.Add(new Point3d(1, 1, 0));
+            try
+            {
+                using (var t = new Transaction(doc, "Features"))
+                {
+                    t.Start();
+                    cut.CreateToRevit(app, Of<Wall>(doc).Single());
+                    hole.CreateToRevit(app, Of<Wall>(doc).Single());
+                    t.Commit();
+                }
+            }
+            finally
+            {
+                File.Delete(family);
+            }
+            Assert.Single(Of<Opening>(doc));
+            var placed = Of<FamilyInstance>(doc).Single(i => i.Symbol.FamilyName == "AS_EXT_ROUND_HOLE");
+            Assert.True(((LocationPoint)placed.Location).Point.IsAlmostEqualTo(new XYZ(7, 4, 10.05)));
+            Assert.Equal(0.3048, ((GREXHole)hole.GetGTCObject(new GREXModelClass())).get_Location(0).x, 6);
         }
     }
 }

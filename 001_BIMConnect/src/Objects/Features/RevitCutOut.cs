@@ -126,8 +126,8 @@ namespace BIMConnect.Objects.Features
                 var isArced = _contour.VertexInformation.Any(x => x.Type == VertexInfo.VertexInfoType.ARC_DEFINE);
 
                 // Four straight vertices count as rectangular only when opposite sides are
-                // parallel and adjacent sides perpendicular within 1e-5. A four-vertex contour
-                // that fails this test leaves _featureType unchanged.
+                // parallel and adjacent sides perpendicular within 1e-5; otherwise they are
+                // polygonal.
                 if (vertexCount == 4 && isArced == false)
                 {
                     var p1 = _contour.Vertices[0];
@@ -144,6 +144,10 @@ namespace BIMConnect.Objects.Features
                         line1.IsPerpendicularTo(line3, tol))
                     {
                         _featureType = CutOutShape.Rectangular;
+                    }
+                    else
+                    {
+                        _featureType = CutOutShape.Polygonal;
                     }
                 }
                 else if (vertexCount == 1 && isArced)

@@ -67,12 +67,12 @@ namespace BIMConnect.Objects.Features
                     if (!symbol.IsActive)
                         symbol.Activate();
 
-                    foreach (var locationPoint in this.Locations)
+                    foreach (var location in this.Locations)
                     {
+                        // A copy is placed, so the stored location stays relative to CS.
+                        var locationPoint = new Point3d(location);
                         if (this.CS != null)
                         {
-                            // This transforms the location point in place, so calling the method a
-                            // second time would transform the point again.
                             locationPoint.TransformBy(this.CS);
                             // Moves the point 0.05 ft along Z, matching one of the margins added
                             // to Depth.

@@ -100,10 +100,10 @@ namespace BIMConnect.Objects.Features
                     // method returns only the last instance created.
                     foreach (Point3d location in Locations)
                     {
-                        Point3d locationPoint = location;
+                        Point3d locationPoint = new Point3d(location);
                         if (CS != null)
                         {
-                            // Locations are stored relative to CS, so they are moved into world
+                            // Locations are stored relative to CS, so a copy is moved into world
                             // coordinates before placement.
                             locationPoint.TransformBy(CS); // convert to WCS
                             // Shifts the point 0.05 along the hole axis, matching the 0.05
