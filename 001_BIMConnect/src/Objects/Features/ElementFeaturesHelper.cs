@@ -274,10 +274,11 @@ namespace BIMConnect.Objects.Features
             for (int i = 0; i < doorsAndWindowsGroup.Count(); i++)
             {
                 List<Polyline3d> temp = new List<Polyline3d>();
+                Document famDoc = null;
 
                 try
                 {
-                    Document famDoc = doc.EditFamily(doorsAndWindowsGroup[i].FirstOrDefault().Symbol.Family);
+                    famDoc = doc.EditFamily(doorsAndWindowsGroup[i].FirstOrDefault().Symbol.Family);
                     FilteredElementCollector collector = new FilteredElementCollector(famDoc);
                     foreach (var dependentItem in collector.OfClass(typeof(Opening)))
                     {
@@ -288,9 +289,9 @@ namespace BIMConnect.Objects.Features
                 }
                 catch (Exception)
                 {
-
-                    // A family that cannot be opened for editing is skipped, leaving its instances
-                    // without cut-outs.
+                    // A family that cannot be opened or read is closed and skipped, leaving its
+                    // instances without cut-outs.
+                    famDoc?.Close(false);
                     continue;
                 }
                 // Transform Contours to Host

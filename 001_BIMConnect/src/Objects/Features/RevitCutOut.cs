@@ -436,6 +436,7 @@ namespace BIMConnect.Objects.Features
                 templatePath = Path.Combine(app.Application.FamilyTemplatePath, @"Conceptual Mass\Mass.rft");
             }
 
+            FamilyInstance inst = null;
             try
             {
                 var familyDoc = app.Application.NewFamilyDocument(templatePath);
@@ -463,7 +464,7 @@ namespace BIMConnect.Objects.Features
 
                     // The instance is placed at the origin because the extrusion geometry already
                     // holds the contour's position.
-                    var inst = doc.Create.NewFamilyInstance(XYZ.Zero, symbol, StructuralType.NonStructural);
+                    inst = doc.Create.NewFamilyInstance(XYZ.Zero, symbol, StructuralType.NonStructural);
 
                     if (inst != null)
                     {
@@ -484,6 +485,9 @@ namespace BIMConnect.Objects.Features
             }
             catch (Exception)
             {
+                // A failure gives null and leaves no uncut instance behind.
+                if (inst != null)
+                    doc.Delete(inst.Id);
             }
 
             return opening;
