@@ -137,6 +137,8 @@ namespace BIMConnect.Tests
         {
             var app = TestHost.Start(clearSettings: false);
             var doc = ImportTests.Import(app, ImportExportFormat.kSMLX, ImportTests.Data("footing.smlx"));
+            // The mass template that cut-outs made as extrusions start from.
+            app.Application.FamilyTemplatePath = ImportTests.Data("");
             Polyline3d Contour(params double[] xz)
             {
                 var contour = new Polyline3d();
@@ -145,9 +147,11 @@ namespace BIMConnect.Tests
                 contour.IsClosed = true;
                 return contour;
             }
-            // A rectangle changed into a trapezoid: no wall opening is made between its corners.
-            var cut = new RevitCutOut(Contour(1, 0.5, 2, 0.5, 2, 1.5, 1, 1.5));
+            // A rectangle changed into a trapezoid is made as an extrusion, not as a wall opening between its corners,
+            // and a triangle beside it gets an opening family of its own.
+            var cut = new RevitCutOut(Contour(1, 0.5, 2, 0.5, 2, 1.5, 1, 1.5)) { Id = 1 };
             cut.Contour = Contour(1, 0.5, 2, 0.5, 1.8, 1.5, 1.2, 1.5);
+            var triangle = new RevitCutOut(Contour(3, 0.5, 4, 0.5, 3.5, 1.5)) { Id = 2 };
             // A round hole (its family put beside the add-in's templates) keeps its location relative to its system.
             string family = Path.Combine(Path.GetDirectoryName(typeof(RevitRoundHole).Assembly.Location), "Family Templates", "AS_EXT_ROUND_HOLE.rfa");
             File.Copy(ImportTests.Data("AS_EXT_ROUND_HOLE.rfa"), family, true);
@@ -159,6 +163,7 @@ namespace BIMConnect.Tests
                 {
                     t.Start();
                     cut.CreateToRevit(app, Of<Wall>(doc).Single());
+                    triangle.CreateToRevit(app, Of<Wall>(doc).Single());
                     hole.CreateToRevit(app, Of<Wall>(doc).Single());
                     t.Commit();
                 }
@@ -168,6 +173,7 @@ namespace BIMConnect.Tests
                 File.Delete(family);
             }
             Assert.Single(Of<Opening>(doc));
+            Assert.Equal(2, Of<FamilyInstance>(doc).Where(i => i.Symbol.FamilyName.StartsWith("Opening_")).Select(i => i.Symbol.Family.Id).Distinct().Count());
             var placed = Of<FamilyInstance>(doc).Single(i => i.Symbol.FamilyName == "AS_EXT_ROUND_HOLE");
             Assert.True(((LocationPoint)placed.Location).Point.IsAlmostEqualTo(new XYZ(7, 4, 10.05)));
             Assert.Equal(0.3048, ((GREXHole)hole.GetGTCObject(new GREXModelClass())).get_Location(0).x, 6);

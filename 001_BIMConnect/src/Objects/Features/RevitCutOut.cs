@@ -446,8 +446,9 @@ namespace BIMConnect.Objects.Features
                 var success = familyDoc.StartAndCommit(BIMConnectResManager.GetString("R179"),
                     () => CreateExtrusionOpening(familyDoc));
 
-                // The family name includes the host id, so each host gets its own opening family.
-                var familyName = "Opening_" + element.Id;
+                // The family name includes the host id and the cut-out's id, so each cut-out gets
+                // its own opening family.
+                var familyName = "Opening_" + element.Id + "_" + Id;
                 var famFile = RevitFamily.SaveAsFamily(familyDoc, familyName);
                 var symbol = RevitFamily.LoadFamily(doc, famFile, familyName);
 
