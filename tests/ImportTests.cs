@@ -225,6 +225,15 @@ namespace BIMConnect.Tests
         }
 
         [Fact]
+        public void ConcreteMembersSharingASectionAskForTheConcreteFamilyOnly()
+        {
+            GREXModel model = new GREXModelClass();
+            Assert.True(new ExchangeFormatsManager(ImportExportFormat.kSMLX, false).Execute(ref model, ImportTests.Data("concrete.smlx")));
+            var descriptors = RevitLinkUtils.GetDescriptors(((IGREXModel)model).Objects.Cast<IGREXObject>());
+            Assert.Equal(new[] { "R300X500 Beam True" }, descriptors.Select(d => d.SectionName + " " + d.ObjectType + " " + d.IsConcrete));
+        }
+
+        [Fact]
         public void AnObjectItsWrapperRefusesIsLeftOutAndTheRestComesIn()
         {
             var app = StartWithFamilyW();

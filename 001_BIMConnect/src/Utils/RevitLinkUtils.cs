@@ -1348,13 +1348,13 @@ namespace BIMConnect.Utils
                     // Lines whose material cannot be read are ignored.
                     if (material != null)
                     {
-                        // The first concrete line fills concrete. Any later line reaching here
-                        // while steel is empty fills steel, and the scan stops once both are set.
+                        // The first concrete line fills concrete and the first other line fills
+                        // steel; the scan stops once both are set.
                         if (concrete == null && material.MaterialType == eMaterialType.kMaterialTypeConcrete)
                         {
                             concrete = line;
                         }
-                        else if (steel == null)
+                        else if (steel == null && material.MaterialType != eMaterialType.kMaterialTypeConcrete)
                         {
                             steel = line;
                         }
