@@ -186,6 +186,30 @@ namespace BIMConnect.Tests
         }
 
         [Fact]
+        public void AFrameGivesItsSweptProfileOrElseItsAnalyticalCurve()
+        {
+            var doc = ImportTests.StartWithFamilies().ActiveUIDocument.Document;
+            FamilyInstance swept, plain;
+            using (var t = new Transaction(doc, "Add"))
+            {
+                t.Start();
+                var symbol = new FilteredElementCollector(doc).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>().First(s => s.Name == "W310X60");
+                symbol.Activate();
+                var level = Level.Create(doc, 0);
+                swept = doc.Create.NewFamilyInstance(Line.CreateBound(new XYZ(0, 0, 10), new XYZ(10, 0, 10)), symbol, level, StructuralType.Beam);
+                plain = doc.Create.NewFamilyInstance(Line.CreateBound(new XYZ(0, 5, 10), new XYZ(10, 5, 10)), symbol, level, StructuralType.Beam);
+                t.Commit();
+            }
+            var profile = new Profile();
+            profile.Curves.Append(Line.CreateBound(new XYZ(0, 0, 0), new XYZ(1, 0, 0)));
+            profile.Curves.Append(Line.CreateBound(new XYZ(1, 0, 0), new XYZ(0, 0, 0)));
+            swept.SweptProfile = new SweptProfile(profile);
+
+            Assert.Equal(2, Utils.RevitLinkUtils.GetCurvesFromFrame(swept).Size);
+            Assert.Equal(5, Assert.Single(Utils.RevitLinkUtils.GetCurvesFromFrame(plain)).GetEndPoint(1).Y, 6);
+        }
+
+        [Fact]
         public void WithTheViewSettingOnlyWhatTheActiveViewShowsComesOut()
         {
             var app = ImportExportFile();

@@ -280,14 +280,13 @@ namespace BIMConnect.Utils
         {
             CurveArray a = new CurveArray();
             Autodesk.Revit.DB.Structure.AnalyticalModel model = famInstance.GetAnalyticalModel();
-            bool failSweept = false;
+            bool failSweept = true;
             if (model != null)
             {
                 try
                 {
-                    // When a swept profile is found, or reading it throws, the analytical active
-                    // curves are appended to the returned array. With a profile but no swept data,
-                    // the array stays empty.
+                    // The swept profile's curves are returned when it can be read; without one, or
+                    // when reading it throws, the analytical active curves are returned.
                     if (famInstance.HasSweptProfile())
                     {
                         SweptProfile rSweptProfile2 = famInstance.GetSweptProfile();
@@ -297,7 +296,7 @@ namespace BIMConnect.Utils
                             if (temp != null)
                             {
                                 a = temp.Curves;
-                                failSweept = true;
+                                failSweept = false;
                             }
                         }
                     }
