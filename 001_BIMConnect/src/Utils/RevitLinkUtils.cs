@@ -888,7 +888,7 @@ namespace BIMConnect.Utils
                     }
                     // nCounter is used as a 1-based position. Out-of-range values keep the default
                     // image "1".
-                    if (nCounter < _bitmaps.Count)
+                    if (nCounter > 0 && nCounter <= _bitmaps.Count)
                     {
                         theImage = _bitmaps[nCounter - 1];
                     }
