@@ -110,7 +110,10 @@ namespace BIMConnect.Utils
             // Without a readable definition file, nothing is created or bound.
             DefinitionFile myDefFile = App.Application.OpenSharedParameterFile();
             if (myDefFile == null)
+            {
+                App.Application.SharedParametersFilename = oldSharedParameterFileName;
                 return;
+            }
 
             Transaction transaction = null;
             try
@@ -159,13 +162,14 @@ namespace BIMConnect.Utils
                     InstanceBinding instBinding = App.Application.Create.NewInstanceBinding(sets[index]);
                     doctBindingMap.Insert(listSharedParam[index], instBinding, BuiltInParameterGroup.PG_IDENTITY_DATA);
                 }
-                // The user's original shared parameter file is restored on the success path only.
+                // The user's original shared parameter file is restored here and on failure.
                 App.Application.SharedParametersFilename = oldSharedParameterFileName;
                 if (transaction != null)
                     transaction.Commit();
             }
             catch (Exception ex)
             {
+                App.Application.SharedParametersFilename = oldSharedParameterFileName;
                 if (transaction != null)
                     if (transaction.HasStarted())
                     {
