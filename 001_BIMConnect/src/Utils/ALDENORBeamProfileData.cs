@@ -77,11 +77,11 @@ namespace BIMConnect.Utils
             // fix reference offsets
             if (info.HasRecord == false)
             {
-                // Without a mapping record the Y offset changes sign; otherwise a mirrored beam or
-                // mirrored mapping flips the Z offset.
+                // Without a mapping record the Y offset changes sign; otherwise a mirrored profile
+                // (beam or mapping mirrored, not both) flips the Z offset.
                 m_Data.OffsetOnY *=  -1.0d;
             }
-            else if (beam.IsMirrored == 1 || Convert.ToInt32(info.IsMirror) == 1)
+            else if (m_Data.IsMirrored)
             {
                 m_Data.OffsetOnZ *=  -1.0d;
             }
