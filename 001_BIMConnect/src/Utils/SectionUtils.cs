@@ -72,7 +72,7 @@ namespace BIMConnect.Utils
                 var revitTypeName = fsPartNoParam.GetParameterValue<string>();
 
                 MappingUtils.GetASProfileForRevit(revitFamilyName, revitTypeName, out string asFamilyName, out string asTypeName);
-                if (!string.IsNullOrEmpty(asFamilyName) && !string.IsNullOrEmpty(revitTypeName))
+                if (!string.IsNullOrEmpty(asFamilyName) && !string.IsNullOrEmpty(asTypeName))
                 {
                     MappingUtils.GetGTCProfileForAS(asFamilyName, asTypeName, out string gtcFamilyName, out string gtcTypeName);
 
