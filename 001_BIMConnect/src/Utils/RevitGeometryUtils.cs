@@ -241,8 +241,7 @@ namespace BIMConnect.Utils
 
         /// <summary>
         /// Finds at most one cut plane at the start and one at the end. The result is ordered start
-        /// then end. Any exception yields the planes collected so far, which is an empty list when
-        /// the exception is thrown inside the loop.
+        /// then end. An exception goes to the caller, so that the export reports the element as failed.
         /// </summary>
         public static List<RevitCuttingPlane> GetCuttingPlanesFromBody(Revit.XYZ pntStart, Revit.XYZ pntEnd, Revit.Solid body, bool skipCheckMinDist, double minFaceArea)
         {
@@ -352,14 +351,15 @@ namespace BIMConnect.Utils
             }
             catch (Exception)
             {
-
+                throw;
             }
             return cuttingPlanes;
         }
 
         /// <summary>
         /// Returns one contour per solid that has a face with an X-axis normal. Only the first edge
-        /// loop of that face is used. An exception returns the contours collected so far.
+        /// loop of that face is used. An exception goes to the caller, so that the export reports the
+        /// element as failed.
         /// </summary>
         public static List<Asgx.Polyline3d> GetSectionContours(FamilySymbol symbol)
         {
@@ -386,6 +386,7 @@ namespace BIMConnect.Utils
             }
             catch (Exception)
             {
+                throw;
             }
             return contours;
         }
