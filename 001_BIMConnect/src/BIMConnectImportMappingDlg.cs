@@ -271,11 +271,13 @@ namespace BIMConnect
             // Without the application there is no active document to load a family into.
             if (_app == null)
                 return;
-            OpenFileDialog dlg = GetOpenFileDialog();
-            if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
-                return;
-
-            var filePath = (string)dlg.FileName;
+            string filePath;
+            using (OpenFileDialog dlg = GetOpenFileDialog())
+            {
+                if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                    return;
+                filePath = dlg.FileName;
+            }
             // Remembered so the next file dialog opens in the same folder.
             BIMConnectSettings.LastLoadedFamilyPath = Path.GetDirectoryName(filePath);
             Document doc = RevitLinkUtils.getActiveDocument(_app);
@@ -306,22 +308,24 @@ namespace BIMConnect
             }
 
             // The section names of all unknown descriptors are passed to the selection dialog.
-            var newForm = new BIMConnectSelectTypes(filePath, allSymbols, m_unknownDescriptors.Select(x => x.SectionName).ToList());
-            if (newForm.ShowDialog() == DialogResult.OK)
+            using (var newForm = new BIMConnectSelectTypes(filePath, allSymbols, m_unknownDescriptors.Select(x => x.SectionName).ToList()))
             {
-                selectedSymbols = newForm.SelectedSymbols;
-                for (int i = 0; i < selectedSymbols.Count; i++)
+                if (newForm.ShowDialog() == DialogResult.OK)
                 {
-                    var specificId = selectedSymbols[i];
-                    var element = FamilyMappingUtils.Instance.LoadFamilySymbol(doc, filePath, specificId);
-                    if (element != null)
+                    selectedSymbols = newForm.SelectedSymbols;
+                    for (int i = 0; i < selectedSymbols.Count; i++)
                     {
-                        // Types loaded this way are registered under MissingKey for both standard
-                        // and name, so they are not tied to any unknown descriptor. The file is
-                        // indexed once per loaded type.
-                        MappingElement el = new MappingElement(RevitLinkUtils.GetSyncObjectTypeFromSymbol(element), FamilyMappingUtils.MissingKey, FamilyMappingUtils.MissingKey, element.Family.Name, specificId, element.Id);
-                        FamilyMappingUtils.Instance.AddType(el);
-                        indexingServiceObj.IndexFile(filePath);
+                        var specificId = selectedSymbols[i];
+                        var element = FamilyMappingUtils.Instance.LoadFamilySymbol(doc, filePath, specificId);
+                        if (element != null)
+                        {
+                            // Types loaded this way are registered under MissingKey for both standard
+                            // and name, so they are not tied to any unknown descriptor. The file is
+                            // indexed once per loaded type.
+                            MappingElement el = new MappingElement(RevitLinkUtils.GetSyncObjectTypeFromSymbol(element), FamilyMappingUtils.MissingKey, FamilyMappingUtils.MissingKey, element.Family.Name, specificId, element.Id);
+                            FamilyMappingUtils.Instance.AddType(el);
+                            indexingServiceObj.IndexFile(filePath);
+                        }
                     }
                 }
             }
