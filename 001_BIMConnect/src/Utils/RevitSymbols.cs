@@ -1217,13 +1217,22 @@ namespace BIMConnect.Utils
             Matrix3d trans = new Matrix3d().SetToAlignCoordSys(Point3d.kOrigin, Vector3d.kXAxis, Vector3d.kYAxis, Vector3d.kZAxis,
                 Point3d.kOrigin, -Vector3d.kYAxis, Vector3d.kZAxis, -Vector3d.kXAxis);
             contour.TransformBy(trans);
-            TransactionManager.StartAndCommit(familyDoc, "Create profile", () =>
+            try
             {
-                // The contour goes back from millimeters to feet, because family geometry uses
-                // internal units.
-                CreateExtrusion(uiapp, familyDoc, contour.MMToFeet(), symbolName);
-                return true;
-            }, new DynamicProfilePreprocessor());
+                TransactionManager.StartAndCommit(familyDoc, "Create profile", () =>
+                {
+                    // The contour goes back from millimeters to feet, because family geometry uses
+                    // internal units.
+                    CreateExtrusion(uiapp, familyDoc, contour.MMToFeet(), symbolName);
+                    return true;
+                }, new DynamicProfilePreprocessor());
+            }
+            catch (Exception)
+            {
+                // A profile that cannot be made leaves no open family document behind.
+                familyDoc.Close(false);
+                throw;
+            }
             string filePath = RevitFamily.SaveAsFamily(familyDoc, standard);
 
             List<ElementId> ids = RevitFamily.LoadEntireFamily(doc, filePath, symbolName, FamilyMappingUtils.Instance.GetCategory(desc.ObjectType));

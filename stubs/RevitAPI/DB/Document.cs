@@ -315,6 +315,7 @@ namespace Autodesk.Revit.DB
         internal Transaction OpenTransaction { get; set; }
         internal IEnumerable<Element> Elements => _elements;
         internal bool IsClosed { get; private set; }
+        public bool IsValidObject => !IsClosed;
 
         private readonly Units _units = new Units();
         public Units GetUnits() => _units;

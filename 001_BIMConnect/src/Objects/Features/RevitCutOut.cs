@@ -437,9 +437,10 @@ namespace BIMConnect.Objects.Features
             }
 
             FamilyInstance inst = null;
+            Document familyDoc = null;
             try
             {
-                var familyDoc = app.Application.NewFamilyDocument(templatePath);
+                familyDoc = app.Application.NewFamilyDocument(templatePath);
 
                 RevitFamily.SetFamilyOptions(familyDoc);
 
@@ -486,9 +487,12 @@ namespace BIMConnect.Objects.Features
             }
             catch (Exception)
             {
-                // A failure gives null and leaves no uncut instance behind.
+                // A failure gives null and leaves no uncut instance behind, nor an open family
+                // document.
                 if (inst != null)
                     doc.Delete(inst.Id);
+                if (familyDoc != null && familyDoc.IsValidObject)
+                    familyDoc.Close(false);
             }
 
             return opening;
