@@ -128,19 +128,18 @@ namespace BIMConnect.Utils
             pathFile += smlxFile;
             report.AddReportLine(pathFile);
 
-            // The lines are added from parallel threads, so the order of the count and error lines
-            // is not fixed.
-            System.Threading.Tasks.Parallel.ForEach(_dict, entry => 
+            foreach (var entry in _dict)
             {
                 report.AddReportLine(entry.Value.Name + " : " + entry.Value.Count);
-            });
+            }
 
             if (_errorMessages.Count > 0)
             {
                 report.AddReportLine(BIMConnectResManager.GetString("R202"));
-                System.Threading.Tasks.Parallel.ForEach(_errorMessages, entry => {
+                foreach (var entry in _errorMessages)
+                {
                     report.AddReportLine(entry);
-                });
+                }
             }
 
             // The file name is fixed, so each report replaces the previous one in the temp folder.
