@@ -134,8 +134,12 @@ namespace BIMConnectSync
 
         private void OnIdling(object sender, IdlingEventArgs e)
         {
+            // A session ended by a change of document stops listening.
             if (null == _syncManager || null == _hostAppLink)
+            {
+                (sender as UIApplication).Idling -= OnIdling;
                 return;
+            }
             Document doc = (sender as UIApplication).getActiveDocument();
             // The check is repeated inside the loop because an applied request may start a task;
             // remaining requests then wait for the next idle event.
