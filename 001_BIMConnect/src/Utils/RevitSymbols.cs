@@ -695,28 +695,28 @@ namespace BIMConnect.Utils
                 symbol = defaultSymbol.Duplicate(name) as FamilySymbol;
                 Parameter par = null;
                 // Section Size
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH);
                 ParameterUtils.SetParameterValue(ref par, sectionType.B.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
                 ParameterUtils.SetParameterValue(ref par, sectionType.H.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_FLANGETHICKNESS);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_FLANGETHICKNESS);
                 ParameterUtils.SetParameterValue(ref par, sectionType.Tf.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_WEBTHICKNESS);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_WEBTHICKNESS);
                 ParameterUtils.SetParameterValue(ref par, sectionType.Tw.MeterToFeet());
                 // Transition 
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_WEBFILLET);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_WEBFILLET);
                 ParameterUtils.SetParameterValue(ref par, sectionType.R1.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_FLANGEFILLET);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_FLANGEFILLET);
                 ParameterUtils.SetParameterValue(ref par, sectionType.R2.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_BOLT_SPACING);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_BOLT_SPACING);
                 ParameterUtils.SetParameterValue(ref par, sectionType.W1.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_BOLT_SPACING_TWO_ROWS);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_BOLT_SPACING_TWO_ROWS);
                 ParameterUtils.SetParameterValue(ref par, sectionType.W2.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_BOLT_SPACING_BETWEEN_ROWS);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_BOLT_SPACING_BETWEEN_ROWS);
                 ParameterUtils.SetParameterValue(ref par, sectionType.W3.MeterToFeet());
                 // H3 is an angle in decimal degrees, converted to the internal angle unit instead
                 // of using MeterToFeet.
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STEEL_SECTION_DES_HEIGTH);
+                par = symbol.get_Parameter(BuiltInParameter.STEEL_SECTION_DES_HEIGTH);
                 ParameterUtils.SetParameterValue(ref par, UnitUtils.ConvertToInternalUnits(sectionType.H3, DisplayUnitType.DUT_DECIMAL_DEGREES));
             }
             catch (System.Exception ex)
@@ -738,22 +738,22 @@ namespace BIMConnect.Utils
                 symbol = defaultSymbol.Duplicate(name) as FamilySymbol;
                 Parameter par = null;
                 // Section Size
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
                 ParameterUtils.SetParameterValue(ref par, sectionType.H.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_WEBTHICKNESS);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_WEBTHICKNESS);
                 ParameterUtils.SetParameterValue(ref par, sectionType.Tw.MeterToFeet());
                 // Flange Size
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_IWELDED_TOPFLANGEWIDTH);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_IWELDED_TOPFLANGEWIDTH);
                 ParameterUtils.SetParameterValue(ref par, sectionType.B1.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_IWELDED_BOTTOMFLANGEWIDTH);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_IWELDED_BOTTOMFLANGEWIDTH);
                 ParameterUtils.SetParameterValue(ref par, sectionType.B2.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_IWELDED_TOPFLANGETHICKNESS);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_IWELDED_TOPFLANGETHICKNESS);
                 ParameterUtils.SetParameterValue(ref par, sectionType.Tf1.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_IWELDED_BOTTOMFLANGETHICKNESS);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_IWELDED_BOTTOMFLANGETHICKNESS);
                 ParameterUtils.SetParameterValue(ref par, sectionType.Tf2.MeterToFeet());
                 // E is written as the vertical centroid offset, because this shape is asymmetric
                 // top to bottom.
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_CENTROID_VERTICAL);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_CENTROID_VERTICAL);
                 ParameterUtils.SetParameterValue(ref par, sectionType.E.MeterToFeet());
             }
             catch (System.Exception ex)
@@ -775,28 +775,28 @@ namespace BIMConnect.Utils
                 symbol = defaultSymbol.Duplicate(name) as FamilySymbol;
                 Parameter par = null;
                 // Section Size
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH);
                 ParameterUtils.SetParameterValue(ref par, sectionType.B.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
                 ParameterUtils.SetParameterValue(ref par, sectionType.H.MeterToFeet());
                 // Flange Structure 
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_FLANGETHICKNESS);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_FLANGETHICKNESS);
                 ParameterUtils.SetParameterValue(ref par, sectionType.Tf.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_WEBTHICKNESS);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_WEBTHICKNESS);
                 ParameterUtils.SetParameterValue(ref par, sectionType.Tw.MeterToFeet());
                 // Fillet Size
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_WEBFILLET);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_WEBFILLET);
                 ParameterUtils.SetParameterValue(ref par, sectionType.R1.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_FLANGEFILLET);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_FLANGEFILLET);
                 ParameterUtils.SetParameterValue(ref par, sectionType.R2.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_BOLT_SPACING);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_BOLT_SPACING);
                 ParameterUtils.SetParameterValue(ref par, sectionType.W1.MeterToFeet());
                 // For channels the centroid offset E is horizontal.
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_CENTROID_HORIZ);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_CENTROID_HORIZ);
                 ParameterUtils.SetParameterValue(ref par, sectionType.E.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STEEL_SECTION_DES_HEIGTH);
+                par = symbol.get_Parameter(BuiltInParameter.STEEL_SECTION_DES_HEIGTH);
                 ParameterUtils.SetParameterValue(ref par, UnitUtils.ConvertToInternalUnits(sectionType.H3, DisplayUnitType.DUT_DECIMAL_DEGREES));
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STEEL_SECTION_SLOPE);
+                par = symbol.get_Parameter(BuiltInParameter.STEEL_SECTION_SLOPE);
                 ParameterUtils.SetParameterValue(ref par, 0.11083333333);
             }
             catch (System.Exception ex)
@@ -818,18 +818,18 @@ namespace BIMConnect.Utils
                 symbol = defaultSymbol.Duplicate(name) as FamilySymbol;
                 Parameter par = null;
                 // Flange Width, Section Depth
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH);
                 ParameterUtils.SetParameterValue(ref par, sectionType.B.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
                 ParameterUtils.SetParameterValue(ref par, sectionType.H.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_PIPESTANDARD_WALLNOMINALTHICKNESS);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_PIPESTANDARD_WALLNOMINALTHICKNESS);
                 ParameterUtils.SetParameterValue(ref par, sectionType.Tf.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.GENERIC_START_LEVEL);
+                par = symbol.get_Parameter(BuiltInParameter.GENERIC_START_LEVEL);
                 ParameterUtils.SetParameterValue(ref par, sectionType.H1.MeterToFeet());
                 // Fillet
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_HSS_INNERFILLET);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_HSS_INNERFILLET);
                 ParameterUtils.SetParameterValue(ref par, sectionType.R.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_CENTROID_HORIZ);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_CENTROID_HORIZ);
                 ParameterUtils.SetParameterValue(ref par, sectionType.E.MeterToFeet());
             }
             catch (System.Exception ex)
@@ -851,20 +851,20 @@ namespace BIMConnect.Utils
                 symbol = defaultSymbol.Duplicate(name) as FamilySymbol;
                 Parameter par = null;
                 // Flange Width, Section Depth
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH);
                 ParameterUtils.SetParameterValue(ref par, sectionType.B.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
                 ParameterUtils.SetParameterValue(ref par, sectionType.H.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_PIPESTANDARD_WALLNOMINALTHICKNESS);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_PIPESTANDARD_WALLNOMINALTHICKNESS);
                 ParameterUtils.SetParameterValue(ref par, sectionType.Tf.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.GENERIC_START_LEVEL);
+                par = symbol.get_Parameter(BuiltInParameter.GENERIC_START_LEVEL);
                 ParameterUtils.SetParameterValue(ref par, sectionType.H1.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STEEL_SECTION_DES_DIAMETER);
+                par = symbol.get_Parameter(BuiltInParameter.STEEL_SECTION_DES_DIAMETER);
                 ParameterUtils.SetParameterValue(ref par, sectionType.B1.MeterToFeet());
                 // Fillet
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_HSS_INNERFILLET);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_HSS_INNERFILLET);
                 ParameterUtils.SetParameterValue(ref par, sectionType.R1.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_CENTROID_HORIZ);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_CENTROID_HORIZ);
                 ParameterUtils.SetParameterValue(ref par, sectionType.E.MeterToFeet());
             }
             catch (System.Exception ex)
@@ -886,10 +886,10 @@ namespace BIMConnect.Utils
                 symbol = defaultSymbol.Duplicate(name) as FamilySymbol;
                 Parameter par = null;
                 // Flange Width
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH);
                 ParameterUtils.SetParameterValue(ref par, sectionType.B.MeterToFeet());
                 // Section Depth
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
                 ParameterUtils.SetParameterValue(ref par, sectionType.H.MeterToFeet());
             }
             catch (System.Exception ex)
@@ -911,16 +911,16 @@ namespace BIMConnect.Utils
                 symbol = defaultSymbol.Duplicate(name) as FamilySymbol;
                 Parameter par = null;
                 // Flange Width
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH);
                 ParameterUtils.SetParameterValue(ref par, sectionType.B.MeterToFeet());
                 // Section Depth
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
                 ParameterUtils.SetParameterValue(ref par, sectionType.H.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_PIPESTANDARD_WALLNOMINALTHICKNESS);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_PIPESTANDARD_WALLNOMINALTHICKNESS);
                 ParameterUtils.SetParameterValue(ref par, sectionType.S.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_HSS_OUTERFILLET);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_HSS_OUTERFILLET);
                 ParameterUtils.SetParameterValue(ref par, sectionType.R1.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_HSS_INNERFILLET);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_HSS_INNERFILLET);
                 ParameterUtils.SetParameterValue(ref par, sectionType.R2.MeterToFeet());
             }
             catch (System.Exception ex)
@@ -942,29 +942,29 @@ namespace BIMConnect.Utils
                 symbol = defaultSymbol.Duplicate(name) as FamilySymbol;
                 Parameter par = null;
                 // Flange Width
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH);
                 ParameterUtils.SetParameterValue(ref par, sectionType.B.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
                 ParameterUtils.SetParameterValue(ref par, sectionType.H.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_FLANGETHICKNESS);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_FLANGETHICKNESS);
                 ParameterUtils.SetParameterValue(ref par, sectionType.Tf.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_WEBTHICKNESS);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_WEBTHICKNESS);
                 ParameterUtils.SetParameterValue(ref par, sectionType.Tw.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_WEBFILLET);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_WEBFILLET);
                 ParameterUtils.SetParameterValue(ref par, sectionType.R1.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_FLANGEFILLET);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_FLANGEFILLET);
                 ParameterUtils.SetParameterValue(ref par, sectionType.R2.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STEEL_SECTION_DES_SIDE_ROUND);
+                par = symbol.get_Parameter(BuiltInParameter.STEEL_SECTION_DES_SIDE_ROUND);
                 ParameterUtils.SetParameterValue(ref par, sectionType.R3.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STEEL_SECTION_WORKLINED_LEFT);
+                par = symbol.get_Parameter(BuiltInParameter.STEEL_SECTION_WORKLINED_LEFT);
                 ParameterUtils.SetParameterValue(ref par, sectionType.W1.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STEEL_SECTION_WORKLINED_RIGHT);
+                par = symbol.get_Parameter(BuiltInParameter.STEEL_SECTION_WORKLINED_RIGHT);
                 ParameterUtils.SetParameterValue(ref par, sectionType.W2.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STEEL_SECTION_WORKLINEW);
+                par = symbol.get_Parameter(BuiltInParameter.STEEL_SECTION_WORKLINEW);
                 ParameterUtils.SetParameterValue(ref par, sectionType.W3.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_CENTROID_HORIZ);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_CENTROID_HORIZ);
                 ParameterUtils.SetParameterValue(ref par, sectionType.eY.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_CENTROID_VERTICAL);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_CENTROID_VERTICAL);
                 ParameterUtils.SetParameterValue(ref par, sectionType.eZ.MeterToFeet());
             }
             catch (System.Exception ex)
@@ -986,21 +986,21 @@ namespace BIMConnect.Utils
                 symbol = defaultSymbol.Duplicate(name) as FamilySymbol;
                 Parameter par = null;
                 // Flange Width
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH);
                 ParameterUtils.SetParameterValue(ref par, sectionType.B.MeterToFeet());
                 // Section Depth
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
                 ParameterUtils.SetParameterValue(ref par, sectionType.H.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_PIPESTANDARD_WALLNOMINALTHICKNESS);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_PIPESTANDARD_WALLNOMINALTHICKNESS);
                 ParameterUtils.SetParameterValue(ref par, sectionType.Tf.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.GENERIC_START_LEVEL);
+                par = symbol.get_Parameter(BuiltInParameter.GENERIC_START_LEVEL);
                 ParameterUtils.SetParameterValue(ref par, sectionType.H1.MeterToFeet());
                 // R Root
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_HSS_INNERFILLET);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_HSS_INNERFILLET);
                 ParameterUtils.SetParameterValue(ref par, sectionType.R.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_CENTROID_HORIZ);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_CENTROID_HORIZ);
                 ParameterUtils.SetParameterValue(ref par, sectionType.eX.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_CENTROID_VERTICAL);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_CENTROID_VERTICAL);
                 ParameterUtils.SetParameterValue(ref par, sectionType.eY.MeterToFeet());
             }
             catch (System.Exception ex)
@@ -1021,21 +1021,21 @@ namespace BIMConnect.Utils
             {
                 symbol = defaultSymbol.Duplicate(name) as FamilySymbol;
                 Parameter par = null;
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH);
                 // The overall width is both flanges minus one flange thickness. Example: Bf1 0.05,
                 // Bf2 0.04 and Tf 0.005 give 0.085 m.
                 ParameterUtils.SetParameterValue(ref par, (sectionType.Bf1 + sectionType.Bf2 - sectionType.Tf).MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_PIPESTANDARD_WALLNOMINALTHICKNESS);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_PIPESTANDARD_WALLNOMINALTHICKNESS);
                 ParameterUtils.SetParameterValue(ref par, sectionType.Tf.MeterToFeet());
                 // R Root
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_HSS_INNERFILLET);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_HSS_INNERFILLET);
                 ParameterUtils.SetParameterValue(ref par, sectionType.R.MeterToFeet());
                 // Section Depth
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
                 ParameterUtils.SetParameterValue(ref par, sectionType.H.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.GENERIC_WIDTH1);
+                par = symbol.get_Parameter(BuiltInParameter.GENERIC_WIDTH1);
                 ParameterUtils.SetParameterValue(ref par, sectionType.Bf2.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.GENERIC_START_LEVEL);
+                par = symbol.get_Parameter(BuiltInParameter.GENERIC_START_LEVEL);
                 // Dy plus the flange thickness. Example: Dy 0.02 and Tf 0.005 give 0.025 m.
                 ParameterUtils.SetParameterValue(ref par, (sectionType.Dy + sectionType.Tf).MeterToFeet());
             }
@@ -1058,24 +1058,24 @@ namespace BIMConnect.Utils
                 symbol = defaultSymbol.Duplicate(name) as FamilySymbol;
                 Parameter par = null;
                 // Flange Width
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH);
                 ParameterUtils.SetParameterValue(ref par, sectionType.B.MeterToFeet());
                 // Web Thickness 
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_WEBTHICKNESS);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_WEBTHICKNESS);
                 ParameterUtils.SetParameterValue(ref par, sectionType.Tw.MeterToFeet());
                 // R Root
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_WEBFILLET);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_WEBFILLET);
                 ParameterUtils.SetParameterValue(ref par, sectionType.R1.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STEEL_SECTION_DES_HEIGTH);
+                par = symbol.get_Parameter(BuiltInParameter.STEEL_SECTION_DES_HEIGTH);
                 ParameterUtils.SetParameterValue(ref par, UnitUtils.ConvertToInternalUnits(sectionType.H3, DisplayUnitType.DUT_DECIMAL_DEGREES));
                 // Section Depth
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT);
                 ParameterUtils.SetParameterValue(ref par, sectionType.H.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_FLANGETHICKNESS);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_FLANGETHICKNESS);
                 ParameterUtils.SetParameterValue(ref par, sectionType.Tf.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_FLANGEFILLET);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_ISHAPE_FLANGEFILLET);
                 ParameterUtils.SetParameterValue(ref par, sectionType.R2.MeterToFeet());
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_CENTROID_VERTICAL);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_CENTROID_VERTICAL);
                 ParameterUtils.SetParameterValue(ref par, sectionType.E.MeterToFeet());
             }
             catch (System.Exception ex)
@@ -1097,10 +1097,10 @@ namespace BIMConnect.Utils
                 symbol = defaultSymbol.Duplicate(name) as FamilySymbol;
                 Parameter par = null;
                 // Diameter
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_DIAMETER);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_DIAMETER);
                 ParameterUtils.SetParameterValue(ref par, sectionType.D.MeterToFeet());
                 // Wall Thickness 
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_PIPESTANDARD_WALLNOMINALTHICKNESS);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_PIPESTANDARD_WALLNOMINALTHICKNESS);
                 ParameterUtils.SetParameterValue(ref par, sectionType.T.MeterToFeet());
             }
             catch (System.Exception ex)
@@ -1121,7 +1121,7 @@ namespace BIMConnect.Utils
             {
                 symbol = defaultSymbol.Duplicate(name) as FamilySymbol;
                 Parameter par = null;
-                par = ((Element)symbol).get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_DIAMETER);
+                par = symbol.get_Parameter(BuiltInParameter.STRUCTURAL_SECTION_COMMON_DIAMETER);
                 // Solid round sections carry their size in H, which is written to the diameter
                 // parameter.
                 ParameterUtils.SetParameterValue(ref par, sectionType.H.MeterToFeet());
@@ -1158,10 +1158,10 @@ namespace BIMConnect.Utils
                 symbol = defaultSymbol.Duplicate(name) as FamilySymbol;
                 Parameter par = null;
                 // Width
-                par = ((Element)symbol).LookupParameter("b");
+                par = symbol.LookupParameter("b");
                 ParameterUtils.SetParameterValue(ref par, webWidth);
                 // Height
-                par = ((Element)symbol).LookupParameter("h");
+                par = symbol.LookupParameter("h");
                 ParameterUtils.SetParameterValue(ref par, webHeight);
             }
             catch (System.Exception ex)
