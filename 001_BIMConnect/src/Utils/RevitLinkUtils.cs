@@ -331,13 +331,13 @@ namespace BIMConnect.Utils
         /// </summary>
         public static Element GetElement(ElementId id, Document doc)
         {
-            Element I = null;
+            Element element = null;
             // Ids of zero or below return null without querying the document.
             if (doc != null && id != null && id.IntegerValue > 0)
             {
-                I = doc.GetElement(id);
+                element = doc.GetElement(id);
             }
-            return I;
+            return element;
         }
 
         /// <summary>
@@ -429,7 +429,7 @@ namespace BIMConnect.Utils
                     if (!tempCurve.IsBound)
                     {
                         Arc arcRevit = (Arc)tempCurve;
-                        vNormRevit = (XYZ)arcRevit.Normal;
+                        vNormRevit = arcRevit.Normal;
                         normalDefinedFromArc = true;
                     }
                     else
@@ -835,14 +835,14 @@ namespace BIMConnect.Utils
                     var pts = GetIListXYZFromGeometryObject(edgeArray.get_Item(i));
                     for (int k = 0; k < pts.Count; k++)
                     {
-                        Point3d ll = pts[k].ToPoint3d();
-                        ll.TransformBy(mxWcsAxisInv);
+                        Point3d localPoint = pts[k].ToPoint3d();
+                        localPoint.TransformBy(mxWcsAxisInv);
 
                         //Compare only with x axis because the cylinder is 
                         //rotated for global world alignment
-                        if (dBestDist < ll.x)
+                        if (dBestDist < localPoint.x)
                         {
-                            dBestDist = ll.x;
+                            dBestDist = localPoint.x;
                             resultPt = pts[k].ToPoint3d();
                             bresult = true;
                         }
@@ -1480,19 +1480,19 @@ namespace BIMConnect.Utils
             Parameter param = null;
 
             param = doProjectInfo.get_Parameter(BuiltInParameter.PROJECT_NAME);
-            model.ProjectName = (string)param.GetParameterValue<string>();
+            model.ProjectName = param.GetParameterValue<string>();
 
             param = doProjectInfo.get_Parameter(BuiltInParameter.PROJECT_NUMBER);
-            model.Number = (string)param.GetParameterValue<string>();
+            model.Number = param.GetParameterValue<string>();
 
             param = doProjectInfo.get_Parameter(BuiltInParameter.PROJECT_ADDRESS);
-            model.BuildingLocation = (string)param.GetParameterValue<string>();
+            model.BuildingLocation = param.GetParameterValue<string>();
 
             param = doProjectInfo.get_Parameter(BuiltInParameter.PROJECT_ISSUE_DATE);
-            model.ConstructionDate = (string)param.GetParameterValue<string>();
+            model.ConstructionDate = param.GetParameterValue<string>();
 
             param = doProjectInfo.get_Parameter(BuiltInParameter.PROJECT_STATUS);
-            model.ProjectStatus = (string)param.GetParameterValue<string>();
+            model.ProjectStatus = param.GetParameterValue<string>();
             // The application prefix is set after the fields.
             model.SetPrefix(eApplicationPrefix.eApplicationPrefix_GTC);
 
@@ -1546,7 +1546,7 @@ namespace BIMConnect.Utils
                 secondPt = (((IGREXGridLine)(object)entireList[0]).End.ToPoint3d())
                                                 .Subtract(((IGREXGridLine)(object)entireList[0]).Start.ToPoint3d());
             }
-            else if (typeof(T) == typeof(Element) && (entireList[0] as Element) is Grid)
+            else if (typeof(T) == typeof(Element) && entireList[0] is Grid)
             {
                 var grid = entireList[0] as Grid;
                 secondPt = grid.Curve.GetEndPoint(1).ToPoint3d().Subtract(grid.Curve.GetEndPoint(0).ToPoint3d());
@@ -1634,16 +1634,16 @@ namespace BIMConnect.Utils
             {
                 // The settings assembly is found among the loaded ones and queried by reflection.
                 // Any failure gives an empty string.
-                Assembly assBimConnect = AppDomain.CurrentDomain.GetAssemblies()
+                Assembly settingsAssembly = AppDomain.CurrentDomain.GetAssemblies()
                                             .Where(x => x.GetName().Name.Equals(HardcodedValues.ASSettings)).FirstOrDefault();
-                if (assBimConnect != null)
+                if (settingsAssembly != null)
                 {
-                    Type tModelManager = assBimConnect.GetTypes()
+                    Type tSettingsHandler = settingsAssembly.GetTypes()
                                                 .Where(x => x.Name.Equals(HardcodedValues.ASSettingsHandler)).FirstOrDefault();
-                    if (tModelManager != null)
+                    if (tSettingsHandler != null)
                     {
-                        MethodInfo methodInfo = tModelManager.GetMethod("GetValue", new[] { typeof(string), typeof(string), typeof(object) });
-                        PropertyInfo propInfo = tModelManager.GetProperty("Instance", BindingFlags.Static | BindingFlags.Public);
+                        MethodInfo methodInfo = tSettingsHandler.GetMethod("GetValue", new[] { typeof(string), typeof(string), typeof(object) });
+                        PropertyInfo propInfo = tSettingsHandler.GetProperty("Instance", BindingFlags.Static | BindingFlags.Public);
 
                         if (methodInfo != null && propInfo != null)
                         {
