@@ -426,13 +426,13 @@ namespace BIMConnect.Utils
                     Vector3d faceCSX, faceCSY, faceCSZ;
                     faceCS.GetCoordSystem(out faceCSOrigin, out faceCSX, out faceCSY, out faceCSZ);
 
-                    Vector3d targentialPoint = curveOfPrimary.GetTangentVector(faceCSOrigin);
+                    Vector3d tangentAtOrigin = curveOfPrimary.GetTangentVector(faceCSOrigin);
                     // The face Z is made to point away from the kept part: against the primary
                     // tangent at the start end, along it at the end end.
                     if (dCalcLenBack < dCalcLenShort)
                     {
                         end = Beam.eEnd.kStartEnd;
-                        if (faceCSZ.DotProduct(targentialPoint) > 0)
+                        if (faceCSZ.DotProduct(tangentAtOrigin) > 0)
                         {
                             faceCS.SetCoordSystem(faceCSOrigin, faceCSX, -faceCSY, -faceCSZ);
                         }
@@ -441,7 +441,7 @@ namespace BIMConnect.Utils
                     else
                     {
                         end = Beam.eEnd.kEndEnd;
-                        if (faceCSZ.DotProduct(targentialPoint) < 0)
+                        if (faceCSZ.DotProduct(tangentAtOrigin) < 0)
                         {
                             faceCS.SetCoordSystem(faceCSOrigin, faceCSX, -faceCSY, -faceCSZ);
                         }
@@ -483,12 +483,12 @@ namespace BIMConnect.Utils
                     curve = curveOfPrimary;
                 }
                 Point3d closestPointTo = curve.GetClosestPointTo(point);
-                Vector3d direction2 = curve.GetTangentVector(closestPointTo);
+                Vector3d tangent = curve.GetTangentVector(closestPointTo);
                 // The along-axis direction is reversed for non-mirrored sections, so mirroring
                 // changes which way local Z runs.
                 if (!mainBeam.IsCrossSectionMirrored)
                 {
-                    direction2 *= -1.0;
+                    tangent *= -1.0;
                 }
                 // The normal is taken at the start origin, and closestPointTo is replaced with the
                 // point the call returns, which becomes the frame origin.
@@ -497,9 +497,9 @@ namespace BIMConnect.Utils
                 {
                     x = mainBeam.PhysCSStart.GetZ();
                 }
-                Vector3d y = x.CrossProduct(direction2);
+                Vector3d y = x.CrossProduct(tangent);
                 Matrix3d source = new Matrix3d();
-                source.SetCoordSystem(closestPointTo, y, x, direction2);
+                source.SetCoordSystem(closestPointTo, y, x, tangent);
                 Matrix3d inverse = source.GetInverse();
                 Point3d pointOnFaceInMemberCS = new Point3d(point);
                 Vector3d directionPointingToFace = new Vector3d(direction);
@@ -517,11 +517,11 @@ namespace BIMConnect.Utils
         /// </summary>
         public static Vector3d GetCurrentSys2PhysOffset3d(this Beam mainBeam)
         {
-            Point3d point3d = Point3d.kOrigin;
-            Point3d point3d2 = Point3d.kOrigin;
-            point3d.TransformBy(mainBeam.SysCSStart);
-            point3d2.TransformBy(mainBeam.PhysCSStart);
-            return point3d2 - point3d;
+            Point3d sysOrigin = Point3d.kOrigin;
+            Point3d physOrigin = Point3d.kOrigin;
+            sysOrigin.TransformBy(mainBeam.SysCSStart);
+            physOrigin.TransformBy(mainBeam.PhysCSStart);
+            return physOrigin - sysOrigin;
         }
 
         /// <summary>
@@ -606,7 +606,7 @@ namespace BIMConnect.Utils
         public static List<Point3d> IntersectCurves(Curve3d curve, Curve3d curveBoundary, Vector3d direction, Tol tol)
         {
             List<Point3d> list = new List<Point3d>();
-            bool flag = false;
+            bool intersectBoundaryPlane = false;
             Plane plane = null;
             if (curveBoundary is CircArc3d)
             {
@@ -616,48 +616,48 @@ namespace BIMConnect.Utils
                 // defers that to the common step below.
                 if (circArc3d.Normal.IsParallelTo(direction, tol))
                 {
-                    flag = true;
+                    intersectBoundaryPlane = true;
                 }
                 else
                 {
-                    Point3d[] array = new Point3d[0];
-                    List<Point3d> list2 = new List<Point3d>();
+                    Point3d[] planePoints = new Point3d[0];
+                    List<Point3d> pointsOnBoundary = new List<Point3d>();
                     if (!circArc3d.Normal.IsPerpendicularTo(direction, tol))
                     {
-                        plane.IntersectWith(curve, ref array, tol);
-                        GetClosestPointsToCurve(curveBoundary, array, ref list2, tol);
-                        list.AddRange(list2);
+                        plane.IntersectWith(curve, ref planePoints, tol);
+                        GetClosestPointsToCurve(curveBoundary, planePoints, ref pointsOnBoundary, tol);
+                        list.AddRange(pointsOnBoundary);
                     }
-                    curve.Project(plane, circArc3d.Normal).IntersectWith(curveBoundary, out Point3d[] array2, tol);
-                    for (int i = 0; i < array2.Length; i++)
+                    curve.Project(plane, circArc3d.Normal).IntersectWith(curveBoundary, out Point3d[] crossings, tol);
+                    for (int i = 0; i < crossings.Length; i++)
                     {
-                        plane = new Plane(array2[i], (array2[i] - circArc3d.Center).Normalize());
-                        array = new Point3d[0];
-                        list2.Clear();
-                        plane.IntersectWith(curve, ref array, tol);
-                        GetClosestPointsToCurve(curveBoundary, array, ref list2, tol);
-                        list.AddRange(list2);
+                        plane = new Plane(crossings[i], (crossings[i] - circArc3d.Center).Normalize());
+                        planePoints = new Point3d[0];
+                        pointsOnBoundary.Clear();
+                        plane.IntersectWith(curve, ref planePoints, tol);
+                        GetClosestPointsToCurve(curveBoundary, planePoints, ref pointsOnBoundary, tol);
+                        list.AddRange(pointsOnBoundary);
                     }
                 }
             }
             else if (curveBoundary is Line3d)
             {
-                flag = true;
+                intersectBoundaryPlane = true;
                 Line3d line3d = curveBoundary as Line3d;
                 plane = new Plane(line3d.PointOnLine, line3d.Direction, direction.CrossProduct(line3d.Direction));
             }
             else if (curveBoundary is LineSeg3d)
             {
-                flag = true;
+                intersectBoundaryPlane = true;
                 LineSeg3d lineSeg3d = curveBoundary as LineSeg3d;
-                Vector3d direction2 = (lineSeg3d.StartPoint - lineSeg3d.EndPoint).Normalize();
-                plane = new Plane(lineSeg3d.StartPoint, direction2, direction.CrossProduct(direction2));
+                Vector3d segmentDirection = (lineSeg3d.StartPoint - lineSeg3d.EndPoint).Normalize();
+                plane = new Plane(lineSeg3d.StartPoint, segmentDirection, direction.CrossProduct(segmentDirection));
             }
-            if (plane != null && flag)
+            if (plane != null && intersectBoundaryPlane)
             {
-                Point3d[] array3 = new Point3d[0];
-                plane.IntersectWith(curve, ref array3, tol);
-                GetClosestPointsToCurve(curveBoundary, array3, ref list, tol);
+                Point3d[] boundaryPlanePoints = new Point3d[0];
+                plane.IntersectWith(curve, ref boundaryPlanePoints, tol);
+                GetClosestPointsToCurve(curveBoundary, boundaryPlanePoints, ref list, tol);
             }
             return list;
         }
