@@ -711,8 +711,8 @@ namespace BIMConnect.Utils
                     // The next vertex wraps to index 0 on the last pass, so the closing segment
                     // back to the first vertex also gets a bulge. The record always holds as many
                     // bulges as points.
-                    var midPoint = sectionContour.Vertices[(vIdx + 1) % sectionContour.VertexCount];
-                    var bulge = sectionContour.VertexInformation[vIdx].GetBulge(point, midPoint, sectionContour.Normal);
+                    var nextPoint = sectionContour.Vertices[(vIdx + 1) % sectionContour.VertexCount];
+                    var bulge = sectionContour.VertexInformation[vIdx].GetBulge(point, nextPoint, sectionContour.Normal);
                     // Vertices are in feet and are converted to metres before they are stored.
                     // Bulges are stored as computed.
                     section.AddPoint(point.FeetToMeter().ToGeometryPoint());
