@@ -230,8 +230,7 @@ namespace BIMConnect.Utils
                     {
                         typeXaxis = new Asgx.Vector3d(0, 0, 1);
                     }
-                    var tempXaxis = typeXaxis;
-                    var planarFace = solid.GetPlanarFace(tempXaxis.ToXYZ(), 0.01);
+                    var planarFace = solid.GetPlanarFace(typeXaxis.ToXYZ(), 0.01);
                     if (planarFace != null)
                         faceArea = planarFace.Area;
                 }
