@@ -29,7 +29,7 @@ namespace BIMConnect.Utils
             // m_Data.ReferenceAxis.
             SetRefAxis(beam, info);
             SetAngle(beam, info);
-            SetOffsetsAdJustifications(beam, info);
+            SetOffsetsAndJustifications(beam, info);
             SetExtensions(beam);
         }
 
@@ -66,13 +66,13 @@ namespace BIMConnect.Utils
                 m_Data.MidPoint = midPoint.MeterToFeet();
         }
 
-        private void SetOffsetsAdJustifications(IGREXBeam beam, IFamilyProfileInfo info)
+        private void SetOffsetsAndJustifications(IGREXBeam beam, IFamilyProfileInfo info)
         {
-            IGREXObject4 newobject = beam as IGREXObject4;
+            IGREXObject4 beamObject = beam as IGREXObject4;
 
             // Read the reference offsets from the beam.
-            m_Data.OffsetOnY = newobject.OffsetOnX.MeterToFeet();
-            m_Data.OffsetOnZ = newobject.OffsetOnY.MeterToFeet();
+            m_Data.OffsetOnY = beamObject.OffsetOnX.MeterToFeet();
+            m_Data.OffsetOnZ = beamObject.OffsetOnY.MeterToFeet();
 
             // fix reference offsets
             if (info.HasRecord == false)
@@ -103,8 +103,7 @@ namespace BIMConnect.Utils
                 RevitLinkUtils.ISEQUAL(info.Angle, 180, 1e-9) ||
                 RevitLinkUtils.ISEQUAL(info.Angle, 270, 1e-9))
             {
-                double rotationAngle = info.Angle;
-                Utilities.RotateReferenceAxis(rotationAngle, ref axis);
+                Utilities.RotateReferenceAxis(info.Angle, ref axis);
             }
 
             m_Data.ReferenceAxis = axis;

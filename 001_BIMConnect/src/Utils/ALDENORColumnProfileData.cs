@@ -15,7 +15,7 @@ namespace BIMConnect.Utils
         public GTCColumnProfileData(IGREXColumn column, IFamilyProfileInfo info)
         {
             // On null input _data stays null and GetProfileData returns null.
-            if (column == null || info == null || column == null)
+            if (column == null || info == null)
             {
                 return;
             }
@@ -47,9 +47,8 @@ namespace BIMConnect.Utils
                 addAngle *= -1;
             }
 
-            var z = new XYZ(0,0,1);
             // Non-vertical columns get a quarter turn subtracted.
-            if (!start.Subtract(end).IsParallelTo(z))
+            if (!start.Subtract(end).IsParallelTo(XYZ.BasisZ))
             {
                 addAngle -= Math.PI/2.0;
             }
