@@ -13,14 +13,14 @@ namespace BIMConnect.Utils
     {
         public static List<RVT.ViewPlan> GetStructureViewsForLevels(Document revitDoc)
         {
-            List<RVT.ViewPlan> structurWillViews = new List<ViewPlan>();
+            List<RVT.ViewPlan> levelViews = new List<ViewPlan>();
             foreach (RVT.ViewPlan view in new FilteredElementCollector(revitDoc).OfClass(typeof(RVT.ViewPlan)).Cast<RVT.ViewPlan>())
             {
                 if (view.ViewType == ViewType.EngineeringPlan && view.Discipline == ViewDiscipline.Structural)
                 {
                     // Assumes every matching view has a GenLevel, because a null level here would
                     // throw.
-                    var structureView = structurWillViews.FirstOrDefault(vp => vp.GenLevel.Id == view.GenLevel.Id);
+                    var structureView = levelViews.FirstOrDefault(vp => vp.GenLevel.Id == view.GenLevel.Id);
                     if (structureView != null)
                     {
                         // If the kept view's name contains the new view's name, the view with the
@@ -28,17 +28,17 @@ namespace BIMConnect.Utils
                         // kept.
                         if (structureView.Name.Contains(view.Name))
                         {
-                            structurWillViews.Remove(structureView);
-                            structurWillViews.Add(view);
+                            levelViews.Remove(structureView);
+                            levelViews.Add(view);
                         }
                     }
                     else
                     {
-                        structurWillViews.Add(view);
+                        levelViews.Add(view);
                     }
                 }
             }
-            return structurWillViews.OrderBy(vp => vp.GenLevel.Elevation).ToList();
+            return levelViews.OrderBy(vp => vp.GenLevel.Elevation).ToList();
         }
     }
 }
