@@ -32,25 +32,25 @@ namespace BIMConnect.Utils
             if (wallType == null)
                 return false;
 
-            double dThickness = 0.0;
+            double width = 0.0;
             string strMaterial = string.Empty;
 
             const double _foot_to_mm = 0.0032808399 * 304.8;
             // get_Parameter returns null when a type lacks the parameter, so AsDouble would throw
             // here. The parameters are those WallFoundationTypeCreator writes: the foundation
             // thickness, and the two side widths A and A_2.
-            double base_offset = wallType.get_Parameter(BuiltInParameter.STRUCTURAL_FOUNDATION_THICKNESS).AsDouble() * _foot_to_mm;
-            double param_height = wallType.get_Parameter(BuiltInParameter.WALL_FOUNDATION_A).AsDouble() * _foot_to_mm;
-            double param_d1 = wallType.get_Parameter(BuiltInParameter.WALL_FOUNDATION_A_2).AsDouble() * _foot_to_mm;
+            double thickness = wallType.get_Parameter(BuiltInParameter.STRUCTURAL_FOUNDATION_THICKNESS).AsDouble() * _foot_to_mm;
+            double widthA = wallType.get_Parameter(BuiltInParameter.WALL_FOUNDATION_A).AsDouble() * _foot_to_mm;
+            double widthA2 = wallType.get_Parameter(BuiltInParameter.WALL_FOUNDATION_A_2).AsDouble() * _foot_to_mm;
             // The compared width is the sum of the two sides, for example 300 + 300 = 600.
-            dThickness = param_height + param_d1;
+            width = widthA + widthA2;
 
-            var refereceId = wallType.ParameterValue<ElementId>(BuiltInParameter.STRUCTURAL_MATERIAL_PARAM);
+            var materialId = wallType.ParameterValue<ElementId>(BuiltInParameter.STRUCTURAL_MATERIAL_PARAM);
             Material revitMaterial = null;
             // An explicit structural material is preferred. Otherwise the material is resolved
             // from a reference to the type itself.
-            if (refereceId != null && refereceId != ElementId.InvalidElementId)
-                revitMaterial = wallType.Document.GetElement(refereceId) as Autodesk.Revit.DB.Material;
+            if (materialId != null && materialId != ElementId.InvalidElementId)
+                revitMaterial = wallType.Document.GetElement(materialId) as Autodesk.Revit.DB.Material;
             else
                 revitMaterial = RevitMaterials.GetMaterial(wallType.Document, new Autodesk.Revit.DB.Reference(wallType));
 
@@ -61,7 +61,7 @@ namespace BIMConnect.Utils
 
             // Sizes match within the ISEQUAL tolerance. Material names match exactly after
             // invariant lower-casing.
-            if (RevitLinkUtils.ISEQUAL(base_offset, m_dThickness) && RevitLinkUtils.ISEQUAL(dThickness, m_dWidth) && strMaterial.Equals(m_strMaterial))
+            if (RevitLinkUtils.ISEQUAL(thickness, m_dThickness) && RevitLinkUtils.ISEQUAL(width, m_dWidth) && strMaterial.Equals(m_strMaterial))
                 return true;
 
             return false;
@@ -94,7 +94,7 @@ namespace BIMConnect.Utils
 
             string strMaterial = string.Empty;
             const double _foot_to_mm = 0.0032808399 * 304.8;
-            double param_height = wallType.get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM).AsDouble() * _foot_to_mm;
+            double width = wallType.get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM).AsDouble() * _foot_to_mm;
 
             Material revitMaterial = RevitMaterials.GetMaterial(wallType.Document, new Autodesk.Revit.DB.Reference(wallType));
 
@@ -103,7 +103,7 @@ namespace BIMConnect.Utils
             else
                 strMaterial = wallType.Name.ToLowerInvariant();
 
-            if (RevitLinkUtils.ISEQUAL(param_height, m_dThickness) && strMaterial.Equals(m_strMaterial))
+            if (RevitLinkUtils.ISEQUAL(width, m_dThickness) && strMaterial.Equals(m_strMaterial))
                 return true;
 
             return false;
@@ -135,7 +135,7 @@ namespace BIMConnect.Utils
 
             string strMaterial = string.Empty;
             const double _foot_to_mm = 0.0032808399 * 304.8;
-            double param_height = floorType.get_Parameter(BuiltInParameter.FLOOR_ATTR_THICKNESS_PARAM).AsDouble() * _foot_to_mm;
+            double thickness = floorType.get_Parameter(BuiltInParameter.FLOOR_ATTR_THICKNESS_PARAM).AsDouble() * _foot_to_mm;
 
             Material revitMaterial = RevitMaterials.GetMaterial(floorType.Document, new Autodesk.Revit.DB.Reference(floorType));
 
@@ -144,7 +144,7 @@ namespace BIMConnect.Utils
             else
                 strMaterial = floorType.Name.ToLowerInvariant();
 
-            if (RevitLinkUtils.ISEQUAL(param_height, m_dThickness) && strMaterial.Equals(m_strMaterial))
+            if (RevitLinkUtils.ISEQUAL(thickness, m_dThickness) && strMaterial.Equals(m_strMaterial))
                 return true;
 
             return false;
