@@ -106,7 +106,7 @@ namespace BIMConnect.Utils
 
             if (startLevel != null)
             {
-                elevation = startPoint.Z - (startLevel as Level).ProjectElevation;
+                elevation = startPoint.Z - startLevel.ProjectElevation;
 
                 elevationParameter = element.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION);
                 ParameterUtils.SetParameterValue(ref elevationParameter, elevation);
@@ -115,7 +115,7 @@ namespace BIMConnect.Utils
             var endLevel = RevitLevels.GetRevitLevel(app, endPoint.Z, endPoint.Z);
             if (endLevel != null)
             {
-                elevation = endPoint.Z - (endLevel as Level).ProjectElevation;
+                elevation = endPoint.Z - endLevel.ProjectElevation;
 
                 elevationParameter = element.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END1_ELEVATION);
                 ParameterUtils.SetParameterValue(ref elevationParameter, elevation);
@@ -143,11 +143,11 @@ namespace BIMConnect.Utils
                     // applied relative to it.
                     ParameterUtils.SetParameterValue(ref parameter, level.Id);
                     double heightOffset = 0.0;
-                    heightOffset = startPoint.Z - (level as Level).ProjectElevation;
+                    heightOffset = startPoint.Z - level.ProjectElevation;
                     Parameter startElevation = element.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION);
                     ParameterUtils.SetParameterValue(ref startElevation, heightOffset);
 
-                    heightOffset = endPoint.Z - (level as Level).ProjectElevation;
+                    heightOffset = endPoint.Z - level.ProjectElevation;
                     Parameter endElevation = element.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END1_ELEVATION);
                     ParameterUtils.SetParameterValue(ref endElevation, heightOffset);
                 }

@@ -80,7 +80,7 @@ namespace BIMConnect.Utils
                     param.SetParameterValue<ElementId>(level.Id);
                     // The offset is measured from ProjectElevation, so startPoint.Z has to be
                     // given in project coordinates.
-                    offset = startPoint.Z - (level as Autodesk.Revit.DB.Level).ProjectElevation;
+                    offset = startPoint.Z - level.ProjectElevation;
                     param = element.get_Parameter(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM);
                     param.SetParameterValue<double>(offset);
                 }
@@ -92,7 +92,7 @@ namespace BIMConnect.Utils
                 if (param != null)
                 {
                     param.SetParameterValue<ElementId>(level2.Id);
-                    offset = endPoint.Z - (level2 as Autodesk.Revit.DB.Level).ProjectElevation;
+                    offset = endPoint.Z - level2.ProjectElevation;
                     param = element.get_Parameter(BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM);
                     param.SetParameterValue<double>(offset);
                 }
