@@ -25,13 +25,13 @@ namespace BIMConnect.Utils
             PrintMessage("\n");
 
             System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace(e, true);
-            int formatter = 0;
+            int frameIndex = 0;
             foreach (System.Diagnostics.StackFrame frame in st.GetFrames())
             {
                 System.Reflection.MethodBase methodbase = frame.GetMethod();
 
                 // padding
-                PrintMessage(formatter.ToString("d02"));
+                PrintMessage(frameIndex.ToString("d02"));
                 if (methodbase.IsStatic)
                 {
                     PrintMessage(" static ");
@@ -89,14 +89,14 @@ namespace BIMConnect.Utils
                 }
 
                 // Zero offsets are left out of the line.
-                if (frame.GetILOffset() != unchecked((int)0))
+                if (frame.GetILOffset() != 0)
                 {
                     PrintMessage("+ ");
                     PrintMessage(frame.GetILOffset().ToString());
                     PrintMessage(" bytes(IL) ");
                 }
 
-                if (frame.GetNativeOffset() != unchecked((int)0))
+                if (frame.GetNativeOffset() != 0)
                 {
                     PrintMessage("+ ");
                     PrintMessage(frame.GetNativeOffset().ToString());
@@ -120,7 +120,7 @@ namespace BIMConnect.Utils
                 }
 
                 PrintMessage("\n");
-                formatter = formatter + 1;
+                frameIndex = frameIndex + 1;
 
             }
 
