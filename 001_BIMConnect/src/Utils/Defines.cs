@@ -14,7 +14,6 @@ namespace BIMConnect.Utils
         /// </summary>
         public static T TryCatch<T>(Func<T> function)
         {
-            T returnValue = default(T);
             try
             {
                 return function();
@@ -22,7 +21,7 @@ namespace BIMConnect.Utils
             catch (Exception)
             {
             }
-            return returnValue;
+            return default(T);
         }
 
         /// <summary>
@@ -31,7 +30,6 @@ namespace BIMConnect.Utils
         /// </summary>
         public static T TryCatch<T, R>(Func<T> function, Func<R> exception)
         {
-            T returnValue = default(T);
             try
             {
                 return function();
@@ -40,7 +38,7 @@ namespace BIMConnect.Utils
             {
                 exception();
             }
-            return returnValue;
+            return default(T);
         }
     }
 }
