@@ -64,7 +64,7 @@ namespace BIMConnect.Utils
                 return;
             }
             // Fallback label for failures whose type has no entry in the table.
-            string newType = _dict[SyncObjectType.Unknown].Name;
+            string typeName = _dict[SyncObjectType.Unknown].Name;
             if (_dict.ContainsKey(syncType))
             {
                 if (element != null)
@@ -74,14 +74,14 @@ namespace BIMConnect.Utils
                 }
                 else
                 {
-                    newType = _dict[syncType].Name;
+                    typeName = _dict[syncType].Name;
                 }
             }
 
             if (element == null)
             {
                 string message = "Name : ";
-                message += newType;
+                message += typeName;
                 message += " ";
                 message += "GTC ID : ";
                 message += grexObject.ID;
