@@ -278,7 +278,7 @@ namespace BIMConnect.Utils
 
                     type.H = revit_H;
                     type.B = revit_B;
-                    // W1 is overwritten with zero on line 401, so this value does not last.
+                    // W1 is overwritten with zero below, so this value does not last.
                     type.W1 = revit_B;
                     type.Tw = revit_Tw;
                     type.Tf = revit_Tf;
