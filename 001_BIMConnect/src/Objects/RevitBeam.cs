@@ -266,7 +266,7 @@ namespace BIMConnect.Objects
       AnalyticalModel analModel = familyInstance.GetAnalyticalModel();
       if (analModel != null)
       {
-        para = (analModel as Element).get_Parameter(BuiltInParameter.STRUCTURAL_ADD_RIGID_LINKS_DURING_ANALYTICAL);
+        para = analModel.get_Parameter(BuiltInParameter.STRUCTURAL_ADD_RIGID_LINKS_DURING_ANALYTICAL);
         ParameterUtils.SetParameterValue(ref para, _rigidLinks);
       }
 
@@ -307,10 +307,10 @@ namespace BIMConnect.Objects
           {
             featuresAdded = true;
             var ds = filerObj as Autodesk.AdvanceSteel.Modelling.Beam;
-            (ds as AtomicElement).Coating = this.Coating;
-            (ds as AtomicElement).Assembly = this.Phase;
-            (ds as AtomicElement).Note = this.PostIt;
-            (ds as ConstructionElement).Role = this.JointTransferID;
+            ds.Coating = this.Coating;
+            ds.Assembly = this.Phase;
+            ds.Note = this.PostIt;
+            ds.Role = this.JointTransferID;
             // The transaction is committed only when a beam element was obtained. Otherwise it is
             // left uncommitted.
             ft.Commit();

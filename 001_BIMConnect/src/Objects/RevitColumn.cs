@@ -300,7 +300,7 @@ namespace BIMConnect.Objects
             if (!symbol.IsActive)
                 symbol.Activate();
 
-            var column = doc.Create.NewFamilyInstance(profileData.StartPoint, symbol, level, StructuralType.Column) as FamilyInstance;
+            var column = doc.Create.NewFamilyInstance(profileData.StartPoint, symbol, level, StructuralType.Column);
             if (column == null)
                 return null;
 

@@ -136,7 +136,7 @@ namespace BIMConnect.Objects
             Name = wall.Name;
 
             //Radius
-            p = (element as Wall).get_Parameter(BuiltInParameter.WALL_CENTER_LINE_RADIUS);
+            p = wall.get_Parameter(BuiltInParameter.WALL_CENTER_LINE_RADIUS);
             Radius = p.GetParameterValue<double>();
 
             return true;

@@ -71,7 +71,7 @@ namespace BIMConnect.Objects
             }
             else if (element is Autodesk.Revit.DB.WallFoundation)
             {
-                var typeId = (element as Autodesk.Revit.DB.WallFoundation).GetTypeId();
+                var typeId = element.GetTypeId();
                 if (typeId != null && typeId != ElementId.InvalidElementId)
                     revitObj = new RevitFootingC();
             }

@@ -186,7 +186,7 @@ namespace BIMConnect.Objects
 
 			aldenorObject.Normal = Normal.ToGeometryVector();
 			aldenorObject.AddPolyline(Contour.MMToMeter());
-			_featManager.SetAdapter(new PlateAdapter(aldenorObject as GREXPlate));
+			_featManager.SetAdapter(new PlateAdapter(aldenorObject));
 			_featManager.SaveToGTC(model);
 
 			Dictionary<int, GREXPlateFold> grexFolds = new Dictionary<int, GREXPlateFold>();
@@ -253,7 +253,7 @@ namespace BIMConnect.Objects
 			Contour.TransformBy(Matrix3d.GetTranslation(Offset * Normal));
 			CS = RevitGeometryUtils.GetCS(Contour);
 
-			_featManager.SetAdapter(new PlateAdapter(grexFoldedPlate as GREXPlate));
+			_featManager.SetAdapter(new PlateAdapter(grexFoldedPlate));
 			_featManager.SetFromGTC();
 			int nbOfFolds = grexFoldedPlate.NbOfFolds;
 			for (int i = 0; i < nbOfFolds; i++)
@@ -302,7 +302,7 @@ namespace BIMConnect.Objects
 					foreach (var plateFold in plateFolds)
 					{
 						var revitPlateFold = new RevitPlateFold();
-						revitPlateFold.SetFromAS(doc, plateFold as PlateFold);
+						revitPlateFold.SetFromAS(doc, plateFold);
 						revitPlateFold.MaterialId = MaterialId;
 						Folds.Add(revitPlateFold);
 						// Each relation is stored once, under the fold that drives it.

@@ -354,9 +354,9 @@ namespace BIMConnect.Objects
       {
         if (wallCurve is Arc)
         {
-          CircArc3d circArc = new CircArc3d(((wallCurve as Arc).GetCurveEndPoint(0).ToPoint3d()),
+          CircArc3d circArc = new CircArc3d((wallCurve.GetCurveEndPoint(0).ToPoint3d()),
             wallCurve.Evaluate(0.5, true).ToPoint3d(),
-            (wallCurve as Arc).GetCurveEndPoint(1).ToPoint3d());
+            wallCurve.GetCurveEndPoint(1).ToPoint3d());
 
           double dist = (wallCurve as Arc).Center.ToPoint3d().DistanceTo(StartPoint);
           // When the analytical arc's radius differs from the centre-to-StartPoint distance, the

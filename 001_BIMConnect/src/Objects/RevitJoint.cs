@@ -422,7 +422,7 @@ namespace BIMConnect.Objects
                 var newApproval = StructuralConnectionApprovalType.Create(doc, changeTo);
                 if (newApproval != null && newApproval is StructuralConnectionApprovalType)
                 {
-                    connection.ApprovalTypeId = (newApproval as StructuralConnectionApprovalType).Id;
+                    connection.ApprovalTypeId = newApproval.Id;
                 }
             }
             else

@@ -38,7 +38,7 @@ namespace BIMConnect.Objects
 
 			aldenorObject.Normal = Normal.ToGeometryVector();
 			aldenorObject.AddPolyline(Contour.MMToMeter());
-			_featManager.SetAdapter(new PlateAdapter(aldenorObject as GREXPlate));
+			_featManager.SetAdapter(new PlateAdapter(aldenorObject));
 			_featManager.SaveToGTC(model);
 
 			model.AddObject(aldenorObject);

@@ -591,7 +591,7 @@ namespace BIMConnect.Objects
             long holesCount = grexPlate.NbOfHoles;
             for (int i = 0; i < holesCount; i++)
             {
-                ADVANCEEXCHANGEMODELLib16.IGREXHole gHole = grexPlate.get_Hole((int)i);
+                ADVANCEEXCHANGEMODELLib16.IGREXHole gHole = grexPlate.get_Hole(i);
                 // Only the origin is scaled to millimetres; the axes are direction vectors and
                 // stay unscaled.
                 Autodesk.AdvanceSteel.Geometry.Matrix3d holeCS = gHole.CoordinateSystem.ToMatrix3d();
@@ -612,7 +612,7 @@ namespace BIMConnect.Objects
 
                     for (int j = 0; j < locationsCount; j++)
                     {
-                        Autodesk.AdvanceSteel.Geometry.Point3d pointHole = gHole.get_Location((int)j).ToPoint3d().MeterToMM();
+                        Autodesk.AdvanceSteel.Geometry.Point3d pointHole = gHole.get_Location(j).ToPoint3d().MeterToMM();
                         pointHole.TransformBy(localCS);
                         pointHole = pointHole.Project(planeZOrg, _normal);
                         hole.Locations.Add(pointHole);

@@ -175,7 +175,7 @@ namespace BIMConnect.Objects
                     return null;
                 if(symbol.IsFoundationSlab)
                     createdFloor = activeDoc.Create.NewFoundationSlab(loop, symbol, level, true, Normal.ToXYZ());
-                else createdFloor = (Autodesk.Revit.DB.Floor)activeDoc.Create.NewFloor(loop, symbol, level, true);
+                else createdFloor = activeDoc.Create.NewFloor(loop, symbol, level, true);
                 if(createdFloor is null)
                     return null;
                 // Regenerate before setting parameters so the new floor's parameters reflect the
