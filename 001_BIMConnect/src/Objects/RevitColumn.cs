@@ -343,7 +343,7 @@ namespace BIMConnect.Objects
 
             SteelUtils.AddFabricationInformationForUnfoldedProfile(column, doc, Section, profileData);
 
-            var faminfo = false;
+            var featuresAdded = false;
             // A fabrication object is created only when there is a coating other than "-" or
             // custom features to carry.
             if ((!string.IsNullOrEmpty(Coating) && !Coating.Equals("-")) || _featManager.HasFeatures)
@@ -353,7 +353,7 @@ namespace BIMConnect.Objects
                     var obj = SteelUtils.AddFabricationInformationForRevitElements(doc, new List<Reference> { new Reference(column) }).FirstOrDefault();
                     if (obj != null && obj is Beam)
                     {
-                        faminfo = true;
+                        featuresAdded = true;
                         (obj as Beam).Coating = Coating;
                         (obj as Beam).Assembly = Phase;
                         (obj as Beam).Note = PostIt;
@@ -371,7 +371,7 @@ namespace BIMConnect.Objects
 
             // Extensions are set on the family only when no fabrication object took over the
             // column.
-            if (!faminfo)
+            if (!featuresAdded)
                 ColumnUtils.SetExtensions(column, profileData);
 
             return column;

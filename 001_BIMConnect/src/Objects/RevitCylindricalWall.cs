@@ -334,8 +334,8 @@ namespace BIMConnect.Objects
                     // The point on the face at the middle of its UV box, offset from the axis
                     // origin by Radius along the face normal, fixes which side the contour normal
                     // must face.
-                    Autodesk.Revit.DB.UV randomUV = bBox.Min + 0.5 * (bBox.Max - bBox.Min);
-                    Vector3d normal = ccFace.ComputeNormal(randomUV).ToVector3d();
+                    Autodesk.Revit.DB.UV midUV = bBox.Min + 0.5 * (bBox.Max - bBox.Min);
+                    Vector3d normal = ccFace.ComputeNormal(midUV).ToVector3d();
                     normal.Normalize();
                     normal = normal * Radius;
                     Point3d wallPlacePoint = new Point3d(AxeOrigin);
@@ -379,15 +379,15 @@ namespace BIMConnect.Objects
             double dfRadius = ptStart.DistanceTo(origin);
             Vector3d toStart = ptStart.Subtract(origin).Normalize();
             Vector3d toMid = ptMiddle.Subtract(origin).Normalize();
-            Vector3d test = new Vector3d(AxeDirection);
+            Vector3d rotationAxis = new Vector3d(AxeDirection);
             // The rotation axis is flipped so the sweep turns the same way as the contour normal;
             // otherwise the mid-point would land on the opposite arc.
             if (AxeDirection.CrossProduct(so).DotProduct(Normal) < 0)
-                test.Negate();
-            double dfAngleMid = toStart.GetAngleTo(toMid, test);
+                rotationAxis.Negate();
+            double dfAngleMid = toStart.GetAngleTo(toMid, rotationAxis);
             // Rotating by half the start-to-end angle puts the third point in the middle of the
             // arc, at the same radius.
-            toStart.RotateBy(dfAngleMid / 2, test);
+            toStart.RotateBy(dfAngleMid / 2, rotationAxis);
             toStart = toStart * dfRadius;
             Point3d ptMid = new Point3d(origin);
             ptMid.Add(toStart);
@@ -403,11 +403,11 @@ namespace BIMConnect.Objects
         private void ProjectPoint(ref Point3d pt, double dfNewDist)
         {
             Plane ptPlane = new Plane(pt, AxeDirection);
-            Point3d usedAxeDir = new Point3d(AxeOrigin);
-            usedAxeDir = usedAxeDir.OrthoProject(ptPlane);
-            Vector3d directionPt = pt.Subtract(usedAxeDir).Normalize();
+            Point3d axisPoint = new Point3d(AxeOrigin);
+            axisPoint = axisPoint.OrthoProject(ptPlane);
+            Vector3d directionPt = pt.Subtract(axisPoint).Normalize();
             directionPt = directionPt * dfNewDist;
-            pt = new Point3d(usedAxeDir);
+            pt = new Point3d(axisPoint);
             pt.Add(directionPt);
         }
         #endregion

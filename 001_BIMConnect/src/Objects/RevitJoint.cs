@@ -213,9 +213,9 @@ namespace BIMConnect.Objects
                     while (queue.HasItems)
                     {
                         Reference reference1 = queue.Dequeue();
-                        RevitObject extensionObj = RevitFactoryObject.GetObject(doc, reference1);
-                        if (extensionObj != null)
-                            Components.Add(extensionObj, reference1);
+                        RevitObject component = RevitFactoryObject.GetObject(doc, reference1);
+                        if (component != null)
+                            Components.Add(component, reference1);
                     }
                 }
             }
@@ -470,9 +470,9 @@ namespace BIMConnect.Objects
                 Vector3d plainNormal = cs.GetZ();
                 Point3d origin = cs.GetOrigin();
                 //Find the centerline of brace
-                Point3d cutStart = element1.PhysCSStart.GetOrigin();
-                Point3d endStart = element1.PhysCSEnd.GetOrigin();
-                Vector3d direction = cutStart.Subtract(endStart);
+                Point3d beamStart = element1.PhysCSStart.GetOrigin();
+                Point3d beamEnd = element1.PhysCSEnd.GetOrigin();
+                Vector3d direction = beamStart.Subtract(beamEnd);
                 // This direction is perpendicular to both that normal and the first beam's axis.
                 // Both axes are projected along it onto a plane through the cut origin, so their
                 // crossing can be found in that plane.

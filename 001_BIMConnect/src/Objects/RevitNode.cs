@@ -47,8 +47,8 @@ namespace BIMConnect.Objects
             var revitDoc = RevitLinkUtils.getActiveDocument(RevitLinkUtils.App);
 
 
-            var allLines = (object[])model.Objects;
-            var lines = allLines.OfType<IGREXLine>();
+            var allObjects = (object[])model.Objects;
+            var lines = allObjects.OfType<IGREXLine>();
 
             var node = new GREXNodeClass();
             SetInfo(node);

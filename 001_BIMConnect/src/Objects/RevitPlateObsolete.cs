@@ -1021,15 +1021,15 @@ namespace BIMConnect.Objects
             FamilyInstance revitElement = null;
             try
             {
-                Autodesk.Revit.DB.Document revyFam = app.Application.NewFamilyDocument(strFamilyTemplate);
-                if (revyFam == null)
+                Autodesk.Revit.DB.Document familyDoc = app.Application.NewFamilyDocument(strFamilyTemplate);
+                if (familyDoc == null)
                     return revitElement;
 
-                Element ext = CreateExtrusion(app, revyFam);
+                Element ext = CreateExtrusion(app, familyDoc);
                 if (ext != null)
                 {
                     string strFamilyName = FamilyPlate + _id.ToString();
-                    string familyFilePath = RevitFamily.SaveAsFamily(revyFam, strFamilyName);
+                    string familyFilePath = RevitFamily.SaveAsFamily(familyDoc, strFamilyName);
 
                     FamilySymbol familySymbol = RevitFamily.LoadFamily(revitDoc, familyFilePath, strFamilyName);
                     if (familySymbol != null)
@@ -1047,7 +1047,7 @@ namespace BIMConnect.Objects
                 }
                 else
                 {
-                    revyFam.Close(false);
+                    familyDoc.Close(false);
                 }
             }
             catch (Exception ex)
@@ -1243,9 +1243,9 @@ namespace BIMConnect.Objects
                 pCenter.TransformBy(tMatrix);
 
                 // The bulge slot carries the distance from the first vertex to the centre.
-                double diameter = origin.DistanceTo(p2);
+                double radius = origin.DistanceTo(p2);
                 gContour.AddPoint(pCenter.ToGeometryPoint());
-                gContour.AddBulge(diameter);
+                gContour.AddBulge(radius);
             }
             else
             {

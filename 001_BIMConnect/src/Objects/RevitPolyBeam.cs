@@ -68,8 +68,8 @@ namespace BIMConnect.Objects
             {
                 var dir = lsPts[1].Subtract(lsPts[0]);
                 dir.Normalize();
-                var wPlane = new Vector3d(0, 0, 1);
-                angle = normal.GetAngleTo(wPlane, dir);
+                var worldZ = new Vector3d(0, 0, 1);
+                angle = normal.GetAngleTo(worldZ, dir);
             }
 
             // N points give N-1 segments; with zero or one point no segment is created and the
