@@ -461,7 +461,7 @@ namespace BIMConnect.Objects
       section.AddBulge(0);
       section.AddBulge(0);
       section.Family = eSectionFamily.GREXSection_Custom;
-      section.put_IntParameter("ApplicationPrefix", 4);
+      section.put_IntParameter(SectionUtils.ApplicationPrefix, (int)SyncPrefix.Revit);
       return section;
     }
   }

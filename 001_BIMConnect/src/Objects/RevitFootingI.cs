@@ -20,7 +20,7 @@ namespace BIMConnect.Objects
             this.Origin = new XYZ();
         }
 
-        #region РазмерSync
+        #region Sync
         public override GRExchange.IGREXObject GetGTCObject(GRExchange.GREXModel model)
         {
             GRExchange.GREXFootingI grexFootingI = new GRExchange.GREXFootingIClass();
@@ -72,7 +72,7 @@ namespace BIMConnect.Objects
         }
         #endregion
 
-        #region РазмерRevit
+        #region Revit
         public override bool SetFromRevit(Document doc, Autodesk.Revit.DB.Reference reference)
         {
             base.SetFromRevit(doc, reference);
@@ -123,8 +123,7 @@ namespace BIMConnect.Objects
             if (RevitLinkUtils.ISEQUAL(this.Height, 0)) this.Height = 0.4;
 
             //Origin
-            var temp = GetOrigin(elementIns).FeetToMeter();
-            this.Origin = temp;
+            this.Origin = GetOrigin(elementIns).FeetToMeter();
 
             //Angle
             if (elementIns.Location != null && elementIns.Location is LocationPoint)
