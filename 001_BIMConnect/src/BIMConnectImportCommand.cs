@@ -59,7 +59,7 @@ namespace BIMConnect
 
             RevitCache.ClearAll();
 
-            return Result.Succeeded; ;
+            return Result.Succeeded;
          }
          catch (Exception ex) {
             // Any exception is logged and reported as Failed to the host rather than propagated.

@@ -44,12 +44,12 @@ namespace BIMConnect
          StorageTableUtils.Create(doc, true);
          RevitGrid.Clear();
          RevitLinkUtils.ImportProjectInfo(model);
-         List<IGREXObject> objects = new List<IGREXObject>(((IGREXModel)model).Objects.Cast<IGREXObject>());
+         List<IGREXObject> objects = new List<IGREXObject>(model.Objects.Cast<IGREXObject>());
          Service ser = new Service(RevitLinkUtils.GetOrCreateUserApplicationPath());
          List<int> ignoreIds = RevitLinkUtils.GetIgnoreIds(objects, out _pointsOnCreatedObjectsMap, model);
          // Ignored objects are dropped before descriptors are resolved, so they are never mapped
          // or created.
-         objects.RemoveAll(x => { return ignoreIds.Contains((int)x.ID); });
+         objects.RemoveAll(x => { return ignoreIds.Contains(x.ID); });
          FamilyDescriptorArray descriptors = FamilyMappingUtils.Instance.ResolveDescriptors(ser, new ProfileDataProvider(), doc, RevitLinkUtils.GetDescriptors(objects));
          // The mapping dialog appears only when there are descriptors to resolve.
          if (descriptors.Any() && new BIMConnectImportMappingDlg(descriptors, uiApp).ShowDialog() == DialogResult.Cancel) {
