@@ -26,7 +26,7 @@ namespace BIMConnect
             lbAdskAdvancePackage.Text = BIMConnectResManager.GetString("R103") + "\r\n" + buildInfo.GTCFileVersion;
 
             // Replaces the picture embedded by the designer with the shared "About" resource.
-            AboutImg.Image = (Image) BIMConnectResManager.GetObject<System.Drawing.Bitmap> ("About");
+            AboutImg.Image = BIMConnectResManager.GetObject<System.Drawing.Bitmap> ("About");
 
             this.Text = BIMConnectResManager.GetString("R125");
             string copyrights = BIMConnectResManager.GetObject<string>("ASExtCopyrights");

@@ -320,12 +320,12 @@ namespace BIMConnect
             // Any failure loading pictures is ignored, so the dialog still works without them.
             try
             {
-                pictureBox1.Image = (Image)BIMConnectResManager.GetObject<Bitmap>("homepage");
-                pictureBox2.Image = (Image)BIMConnectResManager.GetObject<Bitmap>("1");
-                // The first picture stays two seconds; timer_thick then sets shorter intervals.
+                pictureBox1.Image = BIMConnectResManager.GetObject<Bitmap>("homepage");
+                pictureBox2.Image = BIMConnectResManager.GetObject<Bitmap>("1");
+                // The first picture stays two seconds; timer_Tick then sets shorter intervals.
                 _timer.Interval = 2000;
                 _timer.Enabled = true;
-                _timer.Tick += new EventHandler(timer_thick);
+                _timer.Tick += new EventHandler(timer_Tick);
                 _timer.Start();
             }
             catch (System.Exception)
@@ -338,7 +338,7 @@ namespace BIMConnect
         /// picture 9 shows 1 again. The interval set here is the wait before the next tick:
         /// pictures 1 and 5 stay 1000 ms, the rest 500 ms.
         /// </summary>
-        private void timer_thick(object sender, EventArgs e)
+        private void timer_Tick(object sender, EventArgs e)
         {
             try
             {
@@ -347,7 +347,7 @@ namespace BIMConnect
                 // A null image leaves the current picture in place.
                 if (image != null)
                 {
-                    pictureBox2.Image = (Image)image;
+                    pictureBox2.Image = image;
                 }
                 if (_counter == 9)
                 {
