@@ -59,7 +59,7 @@ namespace BIMConnect
             m_dataGridView.GridColor = System.Drawing.SystemColors.ActiveBorder;
             m_dataGridView.RowHeadersVisible = false;
 
-            m_dataGridView.CellValueChanged += new DataGridViewCellEventHandler(OnCellValueChanged); ;
+            m_dataGridView.CellValueChanged += new DataGridViewCellEventHandler(OnCellValueChanged);
             m_dataGridView.CurrentCellDirtyStateChanged += new EventHandler(this.CurrentCellDirtyStateChanged);
             m_dataGridView.CellClick += new DataGridViewCellEventHandler(OnCellClick);
 
@@ -315,14 +315,14 @@ namespace BIMConnect
                     selectedSymbols = newForm.SelectedSymbols;
                     for (int i = 0; i < selectedSymbols.Count; i++)
                     {
-                        var specificId = selectedSymbols[i];
-                        var element = FamilyMappingUtils.Instance.LoadFamilySymbol(doc, filePath, specificId);
+                        var symbolName = selectedSymbols[i];
+                        var element = FamilyMappingUtils.Instance.LoadFamilySymbol(doc, filePath, symbolName);
                         if (element != null)
                         {
                             // Types loaded this way are registered under MissingKey for both standard
                             // and name, so they are not tied to any unknown descriptor. The file is
                             // indexed once per loaded type.
-                            MappingElement el = new MappingElement(RevitLinkUtils.GetSyncObjectTypeFromSymbol(element), FamilyMappingUtils.MissingKey, FamilyMappingUtils.MissingKey, element.Family.Name, specificId, element.Id);
+                            MappingElement el = new MappingElement(RevitLinkUtils.GetSyncObjectTypeFromSymbol(element), FamilyMappingUtils.MissingKey, FamilyMappingUtils.MissingKey, element.Family.Name, symbolName, element.Id);
                             FamilyMappingUtils.Instance.AddType(el);
                             indexingServiceObj.IndexFile(filePath);
                         }
@@ -348,9 +348,9 @@ namespace BIMConnect
                     {
                         for (int j = 0; j < m_dataGridView.RowCount; j++)
                         {
-                            // Column 1 is SECTION_COL_INDEX. Every row whose section name matches
-                            // a selected row's is filled, not only the selected row.
-                            if (((string)m_dataGridView[1, j].Value).CompareTo(secStd) == 0
+                            // Every row whose section name matches a selected row's is filled, not
+                            // only the selected row.
+                            if (((string)m_dataGridView[SECTION_COL_INDEX, j].Value).CompareTo(secStd) == 0
                                 && m_dataGridView[FAMILY_COL_INDEX, j] is DataGridViewComboBoxCell
                                 && m_dataGridView[SYMBOL_COL_INDEX, j] is DataGridViewComboBoxCell)
                             {
