@@ -278,22 +278,22 @@ namespace BIMConnect
          if (defaultLibrary.Contains("Libraries"))
             libPath = System.IO.Path.Combine(defaultLibrary.Substring(0, defaultLibrary.IndexOf("Libraries")), "Libraries");
          else {
-            RegistryKey hcmedfKey = null;
+            RegistryKey contentKey = null;
             // The version number fills the {0} placeholder, e.g. "2020" gives
             // "...\RevitContent\2020.0\RVT".
             string registryStringKey = string.Format(HardcodedValues.RevitContent, versionNumber);
             try {
-               hcmedfKey = Registry.LocalMachine.OpenSubKey(registryStringKey);
-               if (null != hcmedfKey) {
-                  object contentPath = hcmedfKey.GetValue("C_LIBRARIES");
+               contentKey = Registry.LocalMachine.OpenSubKey(registryStringKey);
+               if (null != contentKey) {
+                  object contentPath = contentKey.GetValue("C_LIBRARIES");
                   if (null != contentPath && contentPath is string)
                      libPath = (string)contentPath;
-                  hcmedfKey.Close();
+                  contentKey.Close();
                }
             }
             catch (Exception) {
-               if (null != hcmedfKey)
-                  hcmedfKey.Close();
+               if (null != contentKey)
+                  contentKey.Close();
             }
          }
          if (string.IsNullOrEmpty(libPath))
