@@ -62,10 +62,10 @@ namespace BIMConnect.Objects.Features
         public override Matrix3d GetCS()
         {
             var offset = _item.Offset;
-            var normal = _item.ToPolyline();
-            var npNormal = _item.Normal.ToVector3d();
-            normal.TransformBy(Matrix3d.GetTranslation(offset * npNormal));
-            return normal.GetCS();
+            var polyline = _item.ToPolyline();
+            var normal = _item.Normal.ToVector3d();
+            polyline.TransformBy(Matrix3d.GetTranslation(offset * normal));
+            return polyline.GetCS();
         }
 
         /// <summary>

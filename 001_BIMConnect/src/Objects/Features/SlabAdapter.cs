@@ -13,15 +13,15 @@ namespace BIMConnect.Objects.Features
         public SlabAdapter(GREXSlab item) : base(item) { }
         public override double CutBackEnd { set { } }
         public override double CutBackStart { set { } }
-        public override int FeaturesCount { get { return ((IGREXSlab)_item).NbOfCutOuts; } }
-        public override int HolesCount { get { return ((IGREXSlab)_item).NbOfHoles; } }
-        public override void AddCutOut(IGREXCutOut cutOut) { if (cutOut != null) { ((IGREXSlab)_item).AddCutOut(cutOut); } }
-        public override void AddHole(GREXHole hole) { if (hole != null) { ((IGREXSlab)_item).AddHole(hole); } }
+        public override int FeaturesCount { get { return _item.NbOfCutOuts; } }
+        public override int HolesCount { get { return _item.NbOfHoles; } }
+        public override void AddCutOut(IGREXCutOut cutOut) { if (cutOut != null) { _item.AddCutOut(cutOut); } }
+        public override void AddHole(GREXHole hole) { if (hole != null) { _item.AddHole(hole); } }
         /// <summary>
         /// Out-of-range indices give null instead of reaching the COM indexer.
         /// </summary>
-        public override IGREXCutOut GetCutOut(int index) { return ((index < 0) || (index >= FeaturesCount)) ? null : ((IGREXSlab)_item).CutOut[index]; }
-        public override GREXHole GetHole(int index) { return ((index < 0) || (index >= HolesCount)) ? null : ((IGREXSlab)_item).Hole[index]; }
+        public override IGREXCutOut GetCutOut(int index) { return ((index < 0) || (index >= FeaturesCount)) ? null : _item.CutOut[index]; }
+        public override GREXHole GetHole(int index) { return ((index < 0) || (index >= HolesCount)) ? null : _item.Hole[index]; }
         public override Matrix3d GetCS() { return Matrix3d.kIdentity; }
         /// <summary>
         /// Holes are placed on the slab outline shifted along its normal by the slab offset, so the
@@ -29,13 +29,12 @@ namespace BIMConnect.Objects.Features
         /// </summary>
         public override Matrix3d GetOwnerCSHole()
         {
-            var offset = ((IGREXSlab)_item).Offset;
-            var polyline = (((IGREXSurface)_item).ToPolyline());
-            ADVANCEEXCHANGEMODELLib16.GREXDirection normal = ((IGREXSlab)_item).Normal;
+            var offset = _item.Offset;
+            var polyline = _item.ToPolyline();
+            ADVANCEEXCHANGEMODELLib16.GREXDirection normal = _item.Normal;
             var dir = normal.ToVector3d();
             polyline.TransformBy(Matrix3d.GetTranslation(offset * dir));
-            var cs = polyline.GetCS();
-            return cs;
+            return polyline.GetCS();
         }
     }
 }
