@@ -223,16 +223,16 @@ namespace BIMConnect.Objects.Features
                 for (int j = 0; j < curves.Count; j++)
                 {
                     var curve = curves[j];
-                    var xyz = last.GetEndPoint(1);
-                    var xyz2 = curve.GetEndPoint(0);
-                    var xyz3 = curve.GetEndPoint(1);
-                    if (xyz.IsAlmostEqualTo(xyz2))
+                    var lastEnd = last.GetEndPoint(1);
+                    var curveStart = curve.GetEndPoint(0);
+                    var curveEnd = curve.GetEndPoint(1);
+                    if (lastEnd.IsAlmostEqualTo(curveStart))
                     {
                         sortedCurves.Add(curve);
                         curves.RemoveAt(j);
                         break;
                     }
-                    if (xyz.IsAlmostEqualTo(xyz3))
+                    if (lastEnd.IsAlmostEqualTo(curveEnd))
                     {
                         sortedCurves.Add(curve.CreateReversed());
                         curves.RemoveAt(j);
@@ -304,9 +304,9 @@ namespace BIMConnect.Objects.Features
                         {
                             var mat = new Matrix3d();
                             mat.SetCoordSystem(totalTransform.Origin.ToPoint3d(), totalTransform.BasisX.ToVector3d(), totalTransform.BasisY.ToVector3d(), totalTransform.BasisZ.ToVector3d());
-                            foreach (var subITem in temp)
+                            foreach (var contour in temp)
                             {
-                                var transformed = new Polyline3d(subITem);
+                                var transformed = new Polyline3d(contour);
                                 transformed.TransformBy(mat);
                                 contours.Add(transformed);
                             }
