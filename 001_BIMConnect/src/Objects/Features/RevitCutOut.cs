@@ -208,7 +208,7 @@ namespace BIMConnect.Objects.Features
 
         private Opening CreateOpening(Document doc, Element element)
         {
-            var opening = (Opening)null;
+            Opening opening = null;
 
             //create an opening in any host which is either a wall or a floor
             //only rectangular and polygonal ones will work
@@ -390,8 +390,7 @@ namespace BIMConnect.Objects.Features
             // is the offset itself. Example: offset 0.2 ft, thickness 0.1 ft gives index 3 and
             // lower face 0.2 ft. A zero thickness divides by zero.
             var index = surface.Offset.MeterToFeet() / thickness + 1.0;
-            var lowerZPos = thickness * (index - 1);
-            return lowerZPos;
+            return thickness * (index - 1);
         }
 
         private double GetUpperZPos(IGREXSurface surface)
@@ -400,8 +399,7 @@ namespace BIMConnect.Objects.Features
             var index = surface.Offset.MeterToFeet() / thickness + 1.0;
             // Upper face is one thickness above the lower face. With offset 0.2 ft and thickness
             // 0.1 ft this gives 0.3 ft.
-            var upperZPos = thickness * (index);
-            return upperZPos;
+            return thickness * (index);
         }
 
         #endregion

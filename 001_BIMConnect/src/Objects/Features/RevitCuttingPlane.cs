@@ -49,8 +49,8 @@ namespace BIMConnect.Objects.Features
 
             // Plane frame and owner frame are both converted from feet to metres before composing,
             // so the exchange frame is entirely in metres.
-            var origin = GetCS().FeetToMeter().TransformBy(OwnerCS.FeetToMeter());
-            grexData.CoordinateSystem = origin.ToCoordinateSystem();
+            var cs = GetCS().FeetToMeter().TransformBy(OwnerCS.FeetToMeter());
+            grexData.CoordinateSystem = cs.ToCoordinateSystem();
 
             return grexData;
         }
@@ -82,8 +82,7 @@ namespace BIMConnect.Objects.Features
 
             // The shortening recipe's Z axis points opposite to the normal used here, so it is
             // negated.
-            var zVector = asBeamShortening.Recipe.Mat2WCS.GetZ().Negate();
-            Normal = zVector;
+            Normal = asBeamShortening.Recipe.Mat2WCS.GetZ().Negate();
             IsOnStart = asBeamShortening.End == Beam.eEnd.kStart;
             Origin = asBeamShortening.CS.GetOrigin().MMToFeet();
             // Advance Steel lengths are in millimetres; stored values are in feet.

@@ -52,10 +52,10 @@ namespace BIMConnect.Objects.Features
             IGREXObject grexObject = base.GetGTCObject(model);
             if (grexObject != null)
             {          
-                ((grexObject as GREXHole) as IGREXHole).Alpha = Alpha_e;
-                ((grexObject as GREXHole) as IGREXHole).HeadDiameter = HeadDiameter.FeetToMeter();
-                ((grexObject as GREXHole) as IGREXHole).SunkDepth = SunkDepth.FeetToMeter();
-                ((grexObject as GREXHole) as IGREXHole).Tapping = Convert.ToInt32(IsTappingRight);               
+                (grexObject as GREXHole).Alpha = Alpha_e;
+                (grexObject as GREXHole).HeadDiameter = HeadDiameter.FeetToMeter();
+                (grexObject as GREXHole).SunkDepth = SunkDepth.FeetToMeter();
+                (grexObject as GREXHole).Tapping = Convert.ToInt32(IsTappingRight);               
             }    
        
             return grexObject;

@@ -104,9 +104,9 @@ namespace BIMConnect.Objects.Features
                 var outerContour = plate.GetOuterContour(new Matrix3d(), false, true, Autodesk.AdvanceSteel.Modeler.BodyContext.eBodyContext.kNormal);
                 // Here the inverse is scaled to feet after inversion, unlike the beam case where
                 // only the origin is converted.
-                OwnerCS = RevitGeometryUtils.GetCS(outerContour).GetInverse().MMToFeet(); ;
+                OwnerCS = RevitGeometryUtils.GetCS(outerContour).GetInverse().MMToFeet();
             }
-            Reference = SteelElementProperties.GetReference(doc, ((FilerObject)fo).GetUniqueId());
+            Reference = SteelElementProperties.GetReference(doc, fo.GetUniqueId());
 
             JointTransferID = fo.Role;
         }

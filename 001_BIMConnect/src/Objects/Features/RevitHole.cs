@@ -168,12 +168,12 @@ namespace BIMConnect.Objects.Features
         {
             base.SetFromAS(doc, fo);
 
-            ConnectionHoleFeature p1Connection = fo as ConnectionHoleFeature;
+            ConnectionHoleFeature holeFeature = fo as ConnectionHoleFeature;
             Point3d[] Points;
             // Origins come back in world millimetres. Each one is brought into the connection's
             // local system before it is stored.
-            p1Connection.GetElementOrigins(out Points);
-            Matrix3d inverseCs = p1Connection.CS.GetInverse();
+            holeFeature.GetElementOrigins(out Points);
+            Matrix3d inverseCs = holeFeature.CS.GetInverse();
             for (int i = 0; i < Points.Length; i++)
             {
                 Point3d point = new Point3d(Points[i]);
@@ -184,9 +184,9 @@ namespace BIMConnect.Objects.Features
             
             // The order of OwnerCS and the connection system in this product decides the final
             // placement, so it must not be swapped.
-            this.CS = this.OwnerCS * p1Connection.CS.MMToFeet();
-            this.Diameter = p1Connection.Hole.Diameter.MMToFeet();
-            this.Depth = p1Connection.Depth.MMToFeet();
+            this.CS = this.OwnerCS * holeFeature.CS.MMToFeet();
+            this.Diameter = holeFeature.Hole.Diameter.MMToFeet();
+            this.Depth = holeFeature.Depth.MMToFeet();
         }
 
         /// <summary>
