@@ -131,14 +131,12 @@ namespace BIMConnectSync
 				footing.get_Volume( out width, out length, out height );
 				// "N2" formats with the current culture, including group separators. For example,
 				// 1234.5 becomes "1,234.50".
-				var s = "Footing" + width.ToString( "N2" ) + "x" + length.ToString( "N2" ) + "x" + height.ToString( "N2" );
-				return s;
+				return "Footing" + width.ToString( "N2" ) + "x" + length.ToString( "N2" ) + "x" + height.ToString( "N2" );
 			}
 			else if ( obj is IGREXJoint )
 			{
 				// A joint's type is its internal name.
-				var name = (obj as IGREXJoint).InternalName;
-				return name;
+				return (obj as IGREXJoint).InternalName;
 			}
 			return null;
 		}
@@ -187,7 +185,7 @@ namespace BIMConnectSync
 				return null;
 
 			// The active document supplies the unit settings used by FormatLength.
-			var document = RevitLinkUtils.getActiveDocument( RevitLinkUtils.App ) as Autodesk.Revit.DB.Document;
+			var document = RevitLinkUtils.getActiveDocument( RevitLinkUtils.App );
 
 			if ( obj is IGREXSurface )
 			{
@@ -207,7 +205,7 @@ namespace BIMConnectSync
 				return null;
 
 			// The active document supplies the unit settings used by FormatAngle.
-			var document = RevitLinkUtils.getActiveDocument( RevitLinkUtils.App ) as Autodesk.Revit.DB.Document;
+			var document = RevitLinkUtils.getActiveDocument( RevitLinkUtils.App );
 			IFamilyProfileDataProvider aldenorData = null;
 
 			if ( obj is GREXBeam )
@@ -276,7 +274,7 @@ namespace BIMConnectSync
 			if ( obj == null )
 				return null;
 
-			var document = RevitLinkUtils.getActiveDocument( RevitLinkUtils.App ) as Autodesk.Revit.DB.Document;
+			var document = RevitLinkUtils.getActiveDocument( RevitLinkUtils.App );
 			string value = "";
 			var sGridLines = new List<object>();
 			if ( obj is GREXGrid )
@@ -334,7 +332,7 @@ namespace BIMConnectSync
 		{
 			if ( obj == null )
 				return null;
-			var document = RevitLinkUtils.getActiveDocument( RevitLinkUtils.App ) as Autodesk.Revit.DB.Document;
+			var document = RevitLinkUtils.getActiveDocument( RevitLinkUtils.App );
 
 			string value = "";
 			if ( obj is GREXGrid )
