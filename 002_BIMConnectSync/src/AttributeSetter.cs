@@ -123,7 +123,7 @@ namespace BIMConnectSync
                     FilerObject filerObj = doc.GetFilerObject(reference);
                     if (filerObj != null)
                     {
-                        ((filerObj as Plate) as PlateBase).Thickness = ((fileObject as IGREXPlate).Thickness).MeterToMM();
+                        (filerObj as Plate).Thickness = ((fileObject as IGREXPlate).Thickness).MeterToMM();
                         result = true;
                         baseTransaction.Commit();
                     }
@@ -480,10 +480,10 @@ namespace BIMConnectSync
                 XYZ end = beam.CADEnd.ToXYZ().MeterToFeet();
                 // The midpoint lets CreateCurve build a curve through three points. When it is
                 // null the midpoint is passed as null and conversion is skipped.
-                XYZ rayDir = RevitLinkUtils.GetMidPoint(beam);
-                if (rayDir != null)
+                XYZ midPoint = RevitLinkUtils.GetMidPoint(beam);
+                if (midPoint != null)
                 {
-                    rayDir = rayDir.MeterToFeet();
+                    midPoint = midPoint.MeterToFeet();
                 }
                 RVT.Element element = doc.GetElement(reference);
                 // Beams that are not placed by a curve keep their location, and only the
@@ -491,7 +491,7 @@ namespace BIMConnectSync
                 if (element.Location != null && element.Location is LocationCurve)
                 {
                     LocationCurve locationCurve = (LocationCurve)element.Location;
-                    Curve curve  = RevitLinkUtils.CreateCurve(start, end, rayDir);
+                    Curve curve  = RevitLinkUtils.CreateCurve(start, end, midPoint);
                     if (curve != null)
                     {
                         locationCurve.Curve = curve;
@@ -603,7 +603,7 @@ namespace BIMConnectSync
                             filer.WriteItem(keyValPair.Value, keyValPair.Key);
                         }
                         (filerObj as UserAutoConstructionObject).Load(filer);
-                        (filerObj as UserAutoConstructionObject as PassiveConstructionObject).Update();
+                        (filerObj as UserAutoConstructionObject).Update();
                         result = true;
                         baseTransaction.Commit();
                     }
@@ -696,7 +696,7 @@ namespace BIMConnectSync
         /// <param name="references">Revit object reference</param>
         /// <param name="app">Revit running instance</param>
         /// <returns>True for success and otherwise false</returns>
-        public static bool SetGridLinesX(IGREXObject fileObject, IGREXObject hostobject, IList<Reference> references, UIApplication app)
+        public static bool SetGridLinesX(IGREXObject fileObject, IGREXObject hostObject, IList<Reference> references, UIApplication app)
         {
             bool result = false;
             try
@@ -775,7 +775,7 @@ namespace BIMConnectSync
                     // recreated.
                     if (recreate)
                     {
-                        RevitGrid.ReCreateGridAxis(app, gtcLine, hostobject, revitGrid);
+                        RevitGrid.ReCreateGridAxis(app, gtcLine, hostObject, revitGrid);
                     }
                 }
                 foreach (IGREXGridLine gridLine in gtcLines)
@@ -785,7 +785,7 @@ namespace BIMConnectSync
                     RevitGrid.GtcToRevitAxis gtcToRevit = new RevitGrid.GtcToRevitAxis(gridLine);
                     // Each newly created grid is recorded in storage together with the source
                     // grid, so later syncs can find it again.
-                    StorageTableUtils.Insert(RevitGrid.CreateToRevit(app, gtcToRevit, ref width, ref height, ref structureViews), gtcGrid as IGREXObject);
+                    StorageTableUtils.Insert(RevitGrid.CreateToRevit(app, gtcToRevit, ref width, ref height, ref structureViews), gtcGrid);
                 }
                 // Success means the whole pass ran without throwing; any exception yields false,
                 // and changes made before it are not undone here.
