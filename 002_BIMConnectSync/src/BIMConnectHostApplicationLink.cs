@@ -949,7 +949,7 @@ namespace BIMConnectSync
         {
           unresolvedObjects.Add(fileObjectsArray[index]);
         }
-        else if (changeType == 0)
+        else if (changeType == ChangeType.ctModification)
         {
           // Assumes acceptedAttributes holds one string array per change entry, aligned by index
           // with changeTypes, hostObjects and fileObjects; a shorter array throws
