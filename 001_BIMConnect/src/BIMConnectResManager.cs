@@ -66,14 +66,14 @@ namespace BIMConnect
 
         private static CultureInfo GetCulture(Autodesk.Revit.ApplicationServices.LanguageType country)
         {
-            Dictionary<Autodesk.Revit.ApplicationServices.LanguageType, string> supportedCutlureMap = new Dictionary<Autodesk.Revit.ApplicationServices.LanguageType, string>()
+            Dictionary<Autodesk.Revit.ApplicationServices.LanguageType, string> supportedCultureMap = new Dictionary<Autodesk.Revit.ApplicationServices.LanguageType, string>()
             {
                 { Autodesk.Revit.ApplicationServices.LanguageType.English_USA,"en-US"},
             };
             // Only English_USA is mapped, so every other host language resolves to en-US as well.
-            if (supportedCutlureMap.ContainsKey(country))
+            if (supportedCultureMap.ContainsKey(country))
             {
-                return new CultureInfo(supportedCutlureMap[country]);
+                return new CultureInfo(supportedCultureMap[country]);
             }
             return new CultureInfo("en-US");
         }

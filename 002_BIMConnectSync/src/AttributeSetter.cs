@@ -106,7 +106,7 @@ namespace BIMConnectSync
                 // Plates are only edited when the referenced element is a structural connection
                 // plate. Any other category returns false before a fabrication transaction is
                 // opened.
-                Category revitCategory = reference.GetCateogry(doc);
+                Category revitCategory = reference.GetCategory(doc);
                 if(revitCategory == null)
                 {
                     return result;
@@ -430,7 +430,7 @@ namespace BIMConnectSync
             //Plate
             if (fileObject is IGREXPlate)
             {
-                Category revitCategory = reference.GetCateogry(doc);
+                Category revitCategory = reference.GetCategory(doc);
                 if(revitCategory == null)
                 {
                     return result;

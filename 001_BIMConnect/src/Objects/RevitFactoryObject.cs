@@ -50,7 +50,7 @@ namespace BIMConnect.Objects
                 // Only basic walls are mapped; a curved basic wall becomes a cylindrical wall.
                 if (wall.WallType != null && wall.WallType.Kind == WallKind.Basic)
                 {
-                    if(element.IsCilindricalWall())
+                    if(element.IsCylindricalWall())
                         revitObj = new RevitCylindricalWall();
                     else
                         revitObj = new RevitPolygonalWall();

@@ -306,7 +306,7 @@ namespace BIMConnect.Utils
         }
 
         /// <summary>The category of the referenced element or subelement; null when it is not in the document.</summary>
-        public static Category GetCateogry(this Reference reference, Document doc)
+        public static Category GetCategory(this Reference reference, Document doc)
         {
             if (reference == null || doc == null)
                 return null;
@@ -320,7 +320,7 @@ namespace BIMConnect.Utils
         }
 
         /// <summary>A wall whose location line is an arc.</summary>
-        public static bool IsCilindricalWall(this Element element)
+        public static bool IsCylindricalWall(this Element element)
         {
             return element is Wall && (element.Location as LocationCurve)?.Curve is Arc;
         }

@@ -37,7 +37,7 @@ namespace BIMConnect.Utils
             // A missing key and a stored value of another type both yield a new default instance.
             return new T();
         }
-        public bool ConstainsKey(Type key)
+        public bool ContainsKey(Type key)
         {
             if (key == null)
                 return false;

@@ -83,7 +83,7 @@ namespace BIMConnect.Utils
 
       string strCategory = "NA";
       string strName = "NA";
-      Category cat = reference.GetCateogry(_doc);
+      Category cat = reference.GetCategory(_doc);
 
       if (cat != null)
       {

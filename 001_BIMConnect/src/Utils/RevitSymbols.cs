@@ -137,7 +137,7 @@ namespace BIMConnect.Utils
             
             Type type = typeof(T);
             List<T> objs = new List<T>();
-            if (GenericTypes.ConstainsKey(type))
+            if (GenericTypes.ContainsKey(type))
             {
                 objs = GenericTypes.GetValue<List<T>>(type);
             }
@@ -161,7 +161,7 @@ namespace BIMConnect.Utils
 
 			Type type = typeof(T);
 			List<T> objs = new List<T>();
-			if (GenericTypes.ConstainsKey(type))
+			if (GenericTypes.ContainsKey(type))
 			{
 				objs = GenericTypes.GetValue<List<T>>(type);
 			}

@@ -368,7 +368,7 @@ namespace BIMConnect.Utils
                     }
                     else
                     {
-                        GetClosetPointToCurve(pointList, curveofprimaryinfinity, dStart, dEnd, ref returnPoint, nPrefEndPoint, tol);
+                        GetClosestPointToCurve(pointList, curveofprimaryinfinity, dStart, dEnd, ref returnPoint, nPrefEndPoint, tol);
                     }
 
 
@@ -688,7 +688,7 @@ namespace BIMConnect.Utils
         /// neither end is given. An empty list leaves the output unchanged, because FirstOrDefault
         /// returns null.
         /// </summary>
-        public static void GetClosetPointToCurve(List<Point3d> points, Curve3d curve, double dStart, double dEnd,
+        public static void GetClosestPointToCurve(List<Point3d> points, Curve3d curve, double dStart, double dEnd,
             ref Point3d closestPoint, int nPreferedBeamEnd, Tol tol)
         {
             List<GeomInfo> geomInfoList = new List<GeomInfo>();
