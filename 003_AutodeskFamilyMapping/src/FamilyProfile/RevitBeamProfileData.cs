@@ -16,7 +16,7 @@ namespace Autodesk.FamilyMapping.FamilyProfile
     {
         private FamilyProfileData _data;
 
-        public RevitBeamProfileData(Element element, Document doc, IFamilyProfileInfo info, bool isDynamic, bool bIgoneCutbacks)
+        public RevitBeamProfileData(Element element, Document doc, IFamilyProfileInfo info, bool isDynamic, bool bIgnoreCutbacks)
         {
             // Created before any early return, so a null, non-FamilyInstance or non-beam element
             // still yields default data rather than null.
@@ -99,7 +99,7 @@ namespace Autodesk.FamilyMapping.FamilyProfile
                 Parameter parameter = null;
                 // The stored extensions are the negated Revit values, so a positive Revit
                 // extension becomes a negative value here; when cutbacks are ignored both stay 0.
-                if( !bIgoneCutbacks )
+                if( !bIgnoreCutbacks )
                 {
                     parameter = fi.get_Parameter(BuiltInParameter.START_EXTENSION);
                     _data.StartExtension = -(parameter.GetParameterValue<double>());

@@ -15,7 +15,7 @@ namespace Autodesk.FamilyMapping.FamilyProfile
     {
         private FamilyProfileData _data;
 
-        public RevitColumnProfileData(Element element, Document doc, IFamilyProfileInfo info, bool isDynamic, bool bIgoneCutbacks)
+        public RevitColumnProfileData(Element element, Document doc, IFamilyProfileInfo info, bool isDynamic, bool bIgnoreCutbacks)
         {
             _data = new FamilyProfileData();
 
@@ -77,7 +77,7 @@ namespace Autodesk.FamilyMapping.FamilyProfile
                 _data.Angle = angle;
 
                 // we need to retrieve angle cutbacks for the inclined column element
-                if (!bIgoneCutbacks && rf.IsSlantedColumn)
+                if (!bIgnoreCutbacks && rf.IsSlantedColumn)
                 {
                     Parameter parameter = rf.get_Parameter(BuiltInParameter.SLANTED_COLUMN_BASE_EXTENSION);
                     _data.StartExtension = parameter.GetParameterValue<double>();
