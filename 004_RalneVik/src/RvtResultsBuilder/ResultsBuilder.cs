@@ -112,15 +112,15 @@ namespace RvtResultsBuilder
           var loadInfo = doc.GetElement(load.Key);
           dataList.Add(loadInfo.Name);
           // Each row has 14 entries. Entry 0 is the combination name, entries 1 to 12 hold start
-          // and end values at the indices given by dict, and entry 13 is the combination id.
+          // and end values at the indices given by ResultRowIndices, and entry 13 is the combination id.
           // Result types that are not returned stay 0.0.
-          dataList.AddRange(ArrayList.Repeat(0.0, 2 * dict.Count).OfType<object>().ToList());
+          dataList.AddRange(ArrayList.Repeat(0.0, 2 * ResultRowIndices.Count).OfType<object>().ToList());
           dataList.Add(load.Key.IntegerValue);
           foreach (var graph in load)
           {
-            if (dict.ContainsKey(graph.ResultType))
+            if (ResultRowIndices.ContainsKey(graph.ResultType))
             {
-              int[] values = dict[graph.ResultType];
+              int[] values = ResultRowIndices[graph.ResultType];
               // The first graph point is taken as the member start and the last point as the
               // member end.
               dataList[values[0]] = graph.Points.First().V;
@@ -199,7 +199,7 @@ namespace RvtResultsBuilder
     /// Maps each result type to its {start, end} row indices. ChangeSigns uses these indices
     /// directly, so the two must change together.
     /// </summary>
-    static Dictionary<LinearResultType, int[]> dict = new Dictionary<LinearResultType, int[]>()
+    static Dictionary<LinearResultType, int[]> ResultRowIndices = new Dictionary<LinearResultType, int[]>()
     {
       {LinearResultType.Mx, new int[]{1,2}},
       {LinearResultType.My, new int[]{3,4}},
@@ -225,10 +225,10 @@ namespace RvtResultsBuilder
         return 0;
       }
       var elementId = model.GetElementId();
-      var eleCurve = doc.GetElement(elementId);
-      if (eleCurve is FamilyInstance)
+      var element = doc.GetElement(elementId);
+      if (element is FamilyInstance)
       {
-        var fInstance = eleCurve as FamilyInstance;
+        var fInstance = element as FamilyInstance;
         var v0 = new XYZ(0, 0, 1);
         var facePerpendicular = fInstance.FacingFlipped ? fInstance.FacingOrientation.Negate() : fInstance.FacingOrientation;
         if (model.GetCurve() != null)
